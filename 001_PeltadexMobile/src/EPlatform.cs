@@ -1,0 +1,13 @@
+namespace Peltadex.Mobile
+{
+	/// <summary>
+	/// Value reported by IMobileApp.Platform for the running device.
+	/// </summary>
+	public enum EPlatform
+	{
+		iOS,
+		Android,
+		Mono,
+		WinPhone,
+	}
+}

@@ -1,0 +1,10 @@
+namespace Peltadex.Mobile
+{
+	/// <summary>
+	/// Exposes an integer identity for the implementing instance.
+	/// </summary>
+	public interface IInstanceId
+	{
+		int InstanceId { get; }
+	}
+}
