@@ -11,5 +11,9 @@ namespace Peltadex.Mobile
 		Back,
 		ClosePopup,
 		OpenPopup,
+		/// <summary>
+		/// Slides in as a push and slides back out the same way when popped.
+		/// </summary>
+		PushPop,
 	}
 }

@@ -229,7 +229,7 @@ namespace Peltadex.Mobile.Droid
          {
             stack.Add(new ViewLayer(nt, GetViewInfo(nt)));
             // The regular view found here becomes layer 0 of the returned stack.
-            if(stack.Last().Kind == EViewKind.View)      // if its a regular view, don't go down the nav stack anymore
+            if(stack.Last().Kind == ViewKind.Default)      // if its a regular view, don't go down the nav stack anymore
                break;
          }
          stack.Reverse();         // put back into original order
@@ -281,7 +281,7 @@ namespace Peltadex.Mobile.Droid
          // we'll see a group of views
          List<ViewLayer> info = GetDisplayStack();
          // Layer 0 replaces the content container; pop-overs are only ever added on top of it.
-         if(info.Count != 0 && info[0].Kind != EViewKind.View)
+         if(info.Count != 0 && info[0].Kind != ViewKind.Default)
             throw new System.Exception("Pop-over views can not be layer0 of the view stack");
 
          // Recycle any views that are already loaded so they are not recreated when navigating around
