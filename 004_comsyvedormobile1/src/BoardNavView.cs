@@ -8,7 +8,6 @@ using Android.Graphics.Drawables;
 using Peltadex.Mobile;
 using Peltadex.Mobile.Droid;
 using MobileBullet;
-using Resource = Com.Visions.TalroTo.Droid.Resource;
 using Android.Text;
 
 namespace com.syvedor.mobile1

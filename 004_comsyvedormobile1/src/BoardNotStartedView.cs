@@ -9,7 +9,6 @@ using Android.Views.Animations;
 using Peltadex.Mobile;
 using Peltadex.Mobile.Droid;
 using MobileBullet;
-using Resource = Com.Visions.TalroTo.Droid.Resource;
 using Java.Text;
 using Android.Text;
 
