@@ -1,0 +1,9 @@
+namespace Peltadex.Mobile
+{
+	/// <summary>
+	/// Statistics an ICache reports through its Stats property.
+	/// </summary>
+	public class CacheStats
+	{
+	}
+}
