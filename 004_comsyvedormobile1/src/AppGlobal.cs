@@ -7,6 +7,7 @@ using Android.OS;
 using Android.Runtime;
 using Peltadex.Mobile;
 using Peltadex.Mobile.Droid;
+using Peltadex.Mobile.Sqlite;
 using MobileBullet;
 
 namespace com.syvedor.mobile1 {

@@ -16,6 +16,7 @@ using Android.Views.InputMethods;
 using Android.Text;
 using System.Globalization;
 using System.IO;
+using MobileBullet;
 
 namespace com.syvedor.mobile1 {
 	/// <summary>
@@ -23,8 +24,41 @@ namespace com.syvedor.mobile1 {
 	/// "appDB" and "boardDB"; each file extra that is null or empty gets no checkbox and is never
 	/// attached.
 	/// </summary>
+	[Activity]
 	public class BugReportView : FragmentActivity {
 		private const string BugReportEmailAddress = "android-bug@mobile-app.example";
+
+		/// <summary>
+		/// Gathers a screenshot of the activity, the app log, logcat, the app and board databases and the
+		/// environment info (with any crash reports), then opens the report screen with them.
+		/// </summary>
+		public static void Start(Activity activity) {
+			var dir = DroidAppBase<GlobalState>.ApplicationDirectory;
+			var intent = new Intent(activity, typeof(BugReportView));
+
+			var ssPath = Path.Combine(dir, "bugreport.jpg");
+			DroidUtil.TakeScreenShot(activity, ssPath);
+			intent.PutExtra(ZENVOTROTag.ScreenShotPath, ssPath);
+
+			var logger = Log.Instance as DroidLogger;
+			if (logger != null) {
+				var logPath = Path.Combine(dir, "bugreport.log");
+				logger.DumpLog(logPath);
+				intent.PutExtra(ZENVOTROTag.LogPath, logPath);
+			}
+
+			var logcatPath = Path.Combine(dir, "logcat.txt");
+			DroidUtil.DumpLogcat(logcatPath);
+			intent.PutExtra(ZENVOTROTag.LogcatPath, logcatPath);
+
+			intent.PutExtra(ZENVOTROTag.AppDBPath, GlobalState.AppDbFilepath);
+			intent.PutExtra(ZENVOTROTag.BoardDBPath, GlobalState.BoardDbFilepath);
+			var env = DevOnly.EnvStatus;
+			if (File.Exists(CrashReporting.ReportPath))
+				env += File.ReadAllText(CrashReporting.ReportPath);
+			intent.PutExtra(ZENVOTROTag.EnvInfo, env);
+			activity.StartActivity(intent);
+		}
 
 		/// <summary>
 		/// Called when the activity is first created.

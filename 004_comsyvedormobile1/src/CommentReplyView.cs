@@ -34,7 +34,7 @@ namespace com.syvedor.mobile1 {
 			var BotBarCommonView = topLayout.AppendView(Gui.BottomBar(ctx, m_Model.BottomBarModel, Resource.Id.elem_bottom_bar, topLayout.FillWrap()));
 			BotBarCommonView.RelLayoutParams().AddRule(LayoutRules.AlignParentBottom);
 
-			var webView = topLayout.AppendView(Gui.WebView(ctx, model: m_Model, id: Resource.Id.webview, layoutParameters: topLayout.FillFill()));
+			var webView = topLayout.AppendView(Gui.WebView(ctx, model: m_Model, id: Resource.Id.webview, layoutParams: topLayout.FillFill()));
 			webView.RelLayoutParams().AddRule(LayoutRules.Below, Resource.Id.elem_nav_bar);
 			webView.RelLayoutParams().AddRule(LayoutRules.Above, Resource.Id.elem_bottom_bar);
 

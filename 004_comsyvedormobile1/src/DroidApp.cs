@@ -8,6 +8,7 @@ using Peltadex.Mobile;
 using Peltadex.Mobile.Droid;
 
 using MobileBullet;
+using MobileAppViewNames = MobileBullet.MBViewTypeId;
 
 namespace com.syvedor.mobile1
 {
@@ -42,15 +43,15 @@ namespace com.syvedor.mobile1
             MapViewType(MobileAppViewNames.Home, typeof(HomeView));
             MapViewType(MobileAppViewNames.Profile, typeof(ProfileView));
             MapViewType(MobileAppViewNames.ProfileSummary, typeof(ProfileSummaryView));
-            MapViewType(MobileAppViewNames.BoardNavigaton, typeof(BoardNavView));
+            MapViewType(MobileAppViewNames.BoardNavigation, typeof(BoardNavView));
             // Overlay views are shown over the current screen instead of replacing it.
-            MapViewType(MobileAppViewNames.Tutorial, typeof(TutorialView), ViewKind.Overlay);
+            MapViewType(MobileAppViewNames.Tutorial, typeof(TutorialView), ViewKind.PopOver);
             MapViewType(MobileAppViewNames.Question, typeof(QuestionView));
             MapViewType(MobileAppViewNames.CommentReply, typeof(CommentReplyView));
-            MapViewType(MobileAppViewNames.ToDo, typeof(ToDoView), ViewKind.Overlay);
-            MapViewType(MobileAppViewNames.Activity, typeof(ActivityView), ViewKind.Overlay);
-            MapViewType(MobileAppViewNames.PrivateMessages, typeof(PrivateMessagesView), ViewKind.Overlay);
-            MapViewType(MobileAppViewNames.Notifications, typeof(NotificationsView), ViewKind.Overlay);
+            MapViewType(MobileAppViewNames.ToDo, typeof(ToDoView), ViewKind.PopOver);
+            MapViewType(MobileAppViewNames.Activity, typeof(ActivityView), ViewKind.PopOver);
+            MapViewType(MobileAppViewNames.PrivateMessages, typeof(PrivateMessagesView), ViewKind.PopOver);
+            MapViewType(MobileAppViewNames.Notifications, typeof(NotificationsView), ViewKind.PopOver);
             MapViewType(MobileAppViewNames.EditAttachments, typeof(EditAttachmentsView));
             MapViewType(MobileAppViewNames.ViewAttachment, typeof(ViewAttachmentsView));
             MapViewType(MobileAppViewNames.Conversation, typeof(ConversationView));

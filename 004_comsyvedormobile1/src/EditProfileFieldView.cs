@@ -35,7 +35,7 @@ namespace com.syvedor.mobile1 {
       title.RelLayoutParams().AddRule(LayoutRules.Below, Resource.Id.elem_nav_bar);
 
       //bottom bar
-      View bottomBar = root.AppendView(Gui.BottomBar(ctx, BottomBarSubModel.Part.Left, m_Model.RTL, Resource.Id.elem_bottom_bar,
+      View bottomBar = root.AppendView(Gui.BottomBar(ctx, BottomBarSubModel.Part.SendBtn, m_Model.RTL, Resource.Id.elem_bottom_bar,
         ViewExtn.FillWrap(root)));
       bottomBar.RelLayoutParams().AddRule(LayoutRules.AlignParentBottom);
       {//set the TextViews
@@ -51,7 +51,7 @@ namespace com.syvedor.mobile1 {
 
       //body of view
       switch (m_Model.FieldDisplayMethod) {
-        case EditProfileFieldViewModel.DisplayMethod.Text:
+        case EditProfileFieldViewModel.DisplayMethod.SingleLineText:
           var edit = root.AppendView(new EditTextEx(ctx) {Id = Resource.Id.edit_body, LayoutParameters = 
             ViewExtn.FillFill(root) });
           edit.RelLayoutParams().AddRule(LayoutRules.Below, Resource.Id.title);
@@ -76,7 +76,7 @@ namespace com.syvedor.mobile1 {
 
           edit.RequestFocus();
           break;
-        case EditProfileFieldViewModel.DisplayMethod.Select:
+        case EditProfileFieldViewModel.DisplayMethod.SingleChoiceList:
 
           var listView = root.AppendView(new ListView(ctx) {
             Id = Resource.Id.edit_body,
@@ -108,13 +108,13 @@ namespace com.syvedor.mobile1 {
       var btnSend = view.GetViewById<Button>(Resource.Id.btn_send);
       btnSend.Enabled = m_Model.SendButtonEnabled;
       switch (m_Model.FieldDisplayMethod) {
-        case EditProfileFieldViewModel.DisplayMethod.Text:
+        case EditProfileFieldViewModel.DisplayMethod.SingleLineText:
           var editBody = view.GetViewById<EditText>(Resource.Id.edit_body);
           // Cursor-preserving set keeps the caret in place when the model echoes back what was
           // typed.
           editBody.SetTextPreservingCursor((string) m_Model.FieldData);
           break;
-        case EditProfileFieldViewModel.DisplayMethod.Select:
+        case EditProfileFieldViewModel.DisplayMethod.SingleChoiceList:
           var listView = view.GetViewById<ListView>(Resource.Id.edit_body);
           // The list is rebuilt from PossibleValueNames on every full update.
           listView.UpdateAdapter(new ListAdapter<string>(ctx, m_Model.PossibleValueNames,

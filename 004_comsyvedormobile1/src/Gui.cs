@@ -541,7 +541,7 @@ namespace com.syvedor.mobile1
                 Id = Resource.Id.elem_response_bar,
                 LayoutParameters = view.FillWrap(),
             });
-            responseBar.Visibility = ((parts & BottomBarSubModel.Part.TransitionBar)!=0)
+            responseBar.Visibility = ((parts & BottomBarSubModel.Part.ResponseBar)!=0)
                 ?ViewStates.Visible:ViewStates.Gone;
             responseBar.SetBackgroundDrawable(BkgdBar(ctx));
             responseBar.SetPadding(touchableEdgePaddingPx);
@@ -553,7 +553,7 @@ namespace com.syvedor.mobile1
                 Id = Resource.Id.img_check,
                 LayoutParameters = responseBar.Layout(iconDiameterPx, iconDiameterPx),
             });
-            check.Visibility = ((parts & BottomBarSubModel.Part.TransitionBarCheckMark)!=0)
+            check.Visibility = ((parts & BottomBarSubModel.Part.CheckMark)!=0)
                 ?ViewStates.Visible:ViewStates.Gone;
             // The check mark sits at the start edge and the next button at the end edge. The sides
             // mirror for rtl.
@@ -571,7 +571,7 @@ namespace com.syvedor.mobile1
             var next = responseBar.AppendView(
                 Gui.RedBtn(ctx, iconSizePx, rtl, Resource.Id.btn_next, responseBar.WrapWrap())
             );
-            next.Visibility = ((parts & BottomBarSubModel.Part.TransitionBarNextButton)!=0)
+            next.Visibility = ((parts & BottomBarSubModel.Part.NextBtn)!=0)
                 ?ViewStates.Visible:ViewStates.Gone;
             next.RelLayoutParams().AddRule(rtl?LayoutRules.AlignParentLeft:LayoutRules.AlignParentRight);
             next.RelLayoutParams().AddRule(LayoutRules.CenterVertical);
@@ -582,7 +582,7 @@ namespace com.syvedor.mobile1
                 Id = Resource.Id.text_status,
                 LayoutParameters = responseBar.FillWrap(),
             });
-            status.Visibility = ((parts & BottomBarSubModel.Part.TransitionBarStatus)!=0)
+            status.Visibility = ((parts & BottomBarSubModel.Part.ResponseText)!=0)
                 ?ViewStates.Visible:ViewStates.Gone;
             // The status text fills the space between the check mark and the next button. Because
             // the start and end rules swap together, the order stays the same on both layouts.
@@ -619,7 +619,7 @@ namespace com.syvedor.mobile1
                 Id = Resource.Id.btn_attach,
                 LayoutParameters = commentBar.WrapWrap()
             });
-            attach.Visibility = ((parts & BottomBarSubModel.Part.CommentBarAttachButton)!=0)
+            attach.Visibility = ((parts & BottomBarSubModel.Part.AttachmentsBtn)!=0)
                 ?ViewStates.Visible:ViewStates.Gone;
             attach.RelLayoutParams().AddRule(rtl?LayoutRules.AlignParentRight:LayoutRules.AlignParentLeft);
             // RelativeLayout resolves anchor ids at layout time, so the text field can be added
@@ -637,7 +637,7 @@ namespace com.syvedor.mobile1
             var send = commentBar.AppendView(
                 Gui.RedBtn(ctx, iconSizePx, rtl, Resource.Id.btn_send, commentBar.WrapWrap())
             );
-            send.Visibility = ((parts & BottomBarSubModel.Part.CommentBarSendButton)!=0)
+            send.Visibility = ((parts & BottomBarSubModel.Part.SendBtn)!=0)
                 ?ViewStates.Visible:ViewStates.Gone;
             send.RelLayoutParams().AddRule(rtl?LayoutRules.AlignParentLeft:LayoutRules.AlignParentRight);
             send.RelLayoutParams().AddRule(LayoutRules.AlignBottom, Resource.Id.text_comment);
@@ -646,7 +646,7 @@ namespace com.syvedor.mobile1
                 Id = Resource.Id.text_comment,
                 LayoutParameters = commentBar.FillWrap(),
             });
-            commentText.Visibility = ((parts & BottomBarSubModel.Part.CommentBarText)!=0)
+            commentText.Visibility = ((parts & BottomBarSubModel.Part.CommentText)!=0)
                 ?ViewStates.Visible:ViewStates.Gone;
             // The text field fills the gap between attach and send, whose sides swap for rtl.
             commentText.RelLayoutParams().AddRule(rtl?LayoutRules.RightOf:LayoutRules.LeftOf, Resource.Id.btn_send);
@@ -672,17 +672,17 @@ namespace com.syvedor.mobile1
             var parts = model.Parts;
             var view = BottomBar(ctx, parts, model.RTL, id, layoutParams);
 
-            if ((parts & BottomBarSubModel.Part.TransitionBarNextButton)!=0) {
+            if ((parts & BottomBarSubModel.Part.NextBtn)!=0) {
                 Button next = view.GetViewById<Button>(Resource.Id.btn_next);
                 next.Click += (s,a) => { model.ActionNext(); };
             }
 
-            if ((parts & BottomBarSubModel.Part.CommentBarAttachButton)!=0) {
+            if ((parts & BottomBarSubModel.Part.AttachmentsBtn)!=0) {
                 ButtonWithOverlay attach = view.GetViewById<ButtonWithOverlay>(Resource.Id.btn_attach);
                 attach.Click += (s,a) => { model.ActionAttach(); };
             }
 
-            if ((parts & BottomBarSubModel.Part.CommentBarSendButton)!=0) {
+            if ((parts & BottomBarSubModel.Part.SendBtn)!=0) {
                 Button send = view.GetViewById<Button>(Resource.Id.btn_send);
                 send.Click += (s,a) => {
                     // the user pressed send, so reset the editing flag
@@ -699,7 +699,7 @@ namespace com.syvedor.mobile1
                 };
             }
 
-            if ((parts & BottomBarSubModel.Part.CommentBarText)!=0) {
+            if ((parts & BottomBarSubModel.Part.CommentText)!=0) {
                 var commentText = view.GetViewById<EditTextEx>(Resource.Id.text_comment);
                 // Model change events are suspended while the user is editing, so updates from the
                 // model do not overwrite text being typed.
@@ -742,31 +742,31 @@ namespace com.syvedor.mobile1
             var parts = model.Parts;
             var visibility = model.Visibility;
 
-            if ((parts & (BottomBarSubModel.Part.TransitionBar))!=0) {
+            if ((parts & (BottomBarSubModel.Part.ResponseBar))!=0) {
                 var responseBar = view.GetViewById<View>(Resource.Id.elem_response_bar);
-                responseBar.Visibility = (visibility & (BottomBarSubModel.Part.TransitionBar))!=0?ViewStates.Visible:ViewStates.Gone;
+                responseBar.Visibility = (visibility & (BottomBarSubModel.Part.ResponseBar))!=0?ViewStates.Visible:ViewStates.Gone;
             }
 
             // Response bar checkmark
-            if ((parts & BottomBarSubModel.Part.TransitionBarCheckMark)!=0)
+            if ((parts & BottomBarSubModel.Part.CheckMark)!=0)
             {
                 var check = view.GetViewById<ImageView>(Resource.Id.img_check);
-                check.Visibility = (visibility & BottomBarSubModel.Part.TransitionBarCheckMark)!=0?ViewStates.Visible:ViewStates.Gone;
+                check.Visibility = (visibility & BottomBarSubModel.Part.CheckMark)!=0?ViewStates.Visible:ViewStates.Gone;
             }
 
             // Response bar status text
-            if ((parts & BottomBarSubModel.Part.TransitionBarStatus)!=0)
+            if ((parts & BottomBarSubModel.Part.ResponseText)!=0)
             {
                 var status = view.GetViewById<TextView>(Resource.Id.text_status);
-                status.Visibility = (visibility & BottomBarSubModel.Part.TransitionBarStatus)!=0?ViewStates.Visible:ViewStates.Gone;
+                status.Visibility = (visibility & BottomBarSubModel.Part.ResponseText)!=0?ViewStates.Visible:ViewStates.Gone;
                 status.Text = model.ResponseBarText;
             }
 
             // Response bar next button
-            if ((parts & BottomBarSubModel.Part.TransitionBarNextButton)!=0)
+            if ((parts & BottomBarSubModel.Part.NextBtn)!=0)
             {
                 var next = view.GetViewById<Button>(Resource.Id.btn_next);
-                next.Visibility = (visibility & BottomBarSubModel.Part.TransitionBarNextButton)!=0?ViewStates.Visible:ViewStates.Gone;
+                next.Visibility = (visibility & BottomBarSubModel.Part.NextBtn)!=0?ViewStates.Visible:ViewStates.Gone;
                 next.Text = model.LabelNext;
             }
 
@@ -778,19 +778,19 @@ namespace com.syvedor.mobile1
             }
 
             // Comment attach button
-            if ((parts & BottomBarSubModel.Part.CommentBarAttachButton)!=0)
+            if ((parts & BottomBarSubModel.Part.AttachmentsBtn)!=0)
             {
                 int attachmentCount = model.AttachmentCount;
                 var attach = view.GetViewById<ButtonWithOverlay>(Resource.Id.btn_attach);
-                attach.Visibility = (visibility & BottomBarSubModel.Part.CommentBarAttachButton)!=0?ViewStates.Visible:ViewStates.Gone;
+                attach.Visibility = (visibility & BottomBarSubModel.Part.AttachmentsBtn)!=0?ViewStates.Visible:ViewStates.Gone;
                 attach.OverlayText = attachmentCount!=0?attachmentCount.ToString(CultureInfo.CurrentCulture):null; // null for no number on button
             }
 
             // Comment editing text field
-            if ((parts & BottomBarSubModel.Part.CommentBarText)!=0)
+            if ((parts & BottomBarSubModel.Part.CommentText)!=0)
             {
                 var commentText = view.GetViewById<EditTextEx>(Resource.Id.text_comment);
-                commentText.Visibility = (visibility & BottomBarSubModel.Part.CommentBarText)!=0?ViewStates.Visible:ViewStates.Gone;
+                commentText.Visibility = (visibility & BottomBarSubModel.Part.CommentText)!=0?ViewStates.Visible:ViewStates.Gone;
                 if (updateCommentText) {
                     // The hint shows only when the model allows it and the field does not have
                     // focus. IsHintText is set so TextChanged can tell the hint from typed text.
@@ -806,10 +806,10 @@ namespace com.syvedor.mobile1
             }
 
             // Comment editing send button
-            if ((parts & BottomBarSubModel.Part.CommentBarSendButton)!=0)
+            if ((parts & BottomBarSubModel.Part.SendBtn)!=0)
             {
                 var send = view.GetViewById<Button>(Resource.Id.btn_send);
-                send.Visibility = (visibility & BottomBarSubModel.Part.CommentBarSendButton)!=0?ViewStates.Visible:ViewStates.Gone;
+                send.Visibility = (visibility & BottomBarSubModel.Part.SendBtn)!=0?ViewStates.Visible:ViewStates.Gone;
                 // The model decides whether send is enabled. A disabled button takes the dimmed
                 // text colour from StandardBtnColours.
                 send.Enabled = model.SendButtonEnabled;

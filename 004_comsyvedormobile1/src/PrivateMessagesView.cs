@@ -101,7 +101,7 @@ namespace com.syvedor.mobile1
 						? convertView 
 						: Gui.MessageListItem(
 							ctx: m_ctx, 
-							itemsToShow: Gui.MessageListItemParts.All,
+							parts: Gui.MessageListItemParts.All,
 							id: Resource.Id.listitem_message, 
 							layoutParams: new AbsListView.LayoutParams(
 								width: ViewGroup.LayoutParams.MatchParent, 

@@ -24,7 +24,7 @@ namespace com.syvedor.mobile1
 			view.AppendView(	
 				Gui.NavBar(
 				ctx: ctx,
-				bar: m_Model.NavBarModel, 
+				model: m_Model.NavBarModel, 
 				id: Resource.Id.elem_nav_bar, 
 				layoutParams: view.FillWrap()
 			));

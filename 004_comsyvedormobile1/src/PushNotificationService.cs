@@ -16,6 +16,8 @@ namespace com.syvedor.mobile1
     [Service]
     public class PushNotificationService : PushNotificationServiceBase
     {
+        public const string PACKAGE_NAME = "com.syvedor.mobile1";
+
         public static string[] SenderIds
         {
             get
@@ -104,5 +106,6 @@ namespace com.syvedor.mobile1
     [IntentFilter(new string[] { ACTION_GCM_RECEIVE }, Categories = new string[] { PushNotificationService.PACKAGE_NAME })]
     public class PushNotificationBroadcastReceiver : PushNotificationBroadcastReceiverBase<PushNotificationService>
     {
+        public const string ACTION_GCM_RECEIVE = "com.google.android.c2dm.intent.RECEIVE";
     }
 }

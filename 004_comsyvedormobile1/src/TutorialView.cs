@@ -158,28 +158,28 @@ namespace com.syvedor.mobile1
 			// callout.
 			switch (m_Model.Target)
 			{
-				case TutorialViewModel.TargetControl.None:
+				case TutorialViewModel.TargetControl.Welcome:
 					callout.TargetControl(null, 0f, 0.8f);
 					break;
-				case TutorialViewModel.TargetControl.Home:
+				case TutorialViewModel.TargetControl.ToDo:
 					callout.TargetControl(Activity.GetViewById<Button>(Resource.Id.btn_todos), 0f, 0.8f);
 					break;
 				case TutorialViewModel.TargetControl.Activity:
 					callout.TargetControl(Activity.GetViewById<Button>(Resource.Id.btn_activity), 0f, 0.8f);
 					break;
-				case TutorialViewModel.TargetControl.Messages:
+				case TutorialViewModel.TargetControl.Conversations:
 					callout.TargetControl(Activity.GetViewById<Button>(Resource.Id.btn_messages), 0f, 0.8f);
 					break;
-				case TutorialViewModel.TargetControl.Alerts:
+				case TutorialViewModel.TargetControl.Notifications:
 					callout.TargetControl(Activity.GetViewById<Button>(Resource.Id.btn_notifications), 0f, 0.8f);
 					break;
 				case TutorialViewModel.TargetControl.Profile:
 					callout.TargetControl(Activity.GetViewById<Button>(Resource.Id.btn_profile), -0.8f, 0.5f);
 					break;
-				case TutorialViewModel.TargetControl.Board:
+				case TutorialViewModel.TargetControl.BoardNav:
 					callout.TargetControl(Activity.GetViewById<Button>(Resource.Id.btn_board), -0.8f, 0f);
 					break;
-				case TutorialViewModel.TargetControl.Utils:
+				case TutorialViewModel.TargetControl.Tutorial:
 					callout.TargetControl(Activity.GetViewById<Button>(Resource.Id.btn_tutorial), -0.8f, 0f);
 					break;
 				default:
@@ -201,8 +201,8 @@ namespace com.syvedor.mobile1
 			var margin = new Rect(MarginDefaultDimension, MarginDefaultDimension, MarginDefaultDimension, MarginDefaultDimension);
 
 			// top/bottom margins
-			if (target == TutorialViewModel.TargetControl.Home || target == TutorialViewModel.TargetControl.Activity
-				|| target == TutorialViewModel.TargetControl.Messages || target == TutorialViewModel.TargetControl.Alerts)
+			if (target == TutorialViewModel.TargetControl.ToDo || target == TutorialViewModel.TargetControl.Activity
+				|| target == TutorialViewModel.TargetControl.Conversations || target == TutorialViewModel.TargetControl.Notifications)
 			{
 				// top buttons
 				var nav = Activity.GetViewById<View>(Resource.Id.elem_nav_bar);
@@ -222,10 +222,10 @@ namespace com.syvedor.mobile1
 
 				if (target != TutorialViewModel.TargetControl.Profile)
 				{
-					// These are raw pixels, not dp. Board gives up 56 more, Utils 112, which lets
+					// These are raw pixels, not dp. BoardNav gives up 56 more, Tutorial 112, which lets
 					// the box reach further down.
 					margin.Bottom -= 56;
-					if (target == TutorialViewModel.TargetControl.Utils)
+					if (target == TutorialViewModel.TargetControl.Tutorial)
 						margin.Bottom -= 56;
 				}
 			}

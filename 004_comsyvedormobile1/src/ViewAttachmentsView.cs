@@ -32,9 +32,9 @@ namespace com.syvedor.mobile1
             // shown and fails at once.
             switch (m_Model.MediaDisplayMethod)
             {
-                case ViewAttachmentViewModel.DisplayMethod.Image: icon.SetImageResource(Resource.Drawable.ic_photo); break;
-                case ViewAttachmentViewModel.DisplayMethod.Video: icon.SetImageResource(Resource.Drawable.ic_video); break;
-                case ViewAttachmentViewModel.DisplayMethod.Audio: icon.SetImageResource(Resource.Drawable.ic_audio); break;
+                case ViewAttachmentViewModel.DisplayMethod.WebViewControl: icon.SetImageResource(Resource.Drawable.ic_photo); break;
+                case ViewAttachmentViewModel.DisplayMethod.VideoControl: icon.SetImageResource(Resource.Drawable.ic_video); break;
+                case ViewAttachmentViewModel.DisplayMethod.AudioControl: icon.SetImageResource(Resource.Drawable.ic_audio); break;
                 default: throw new Exception("Unknown attachment display method");
             }
 
@@ -76,7 +76,7 @@ namespace com.syvedor.mobile1
 
             switch (m_Model.MediaDisplayMethod)
             {
-                case ViewAttachmentViewModel.DisplayMethod.Image:
+                case ViewAttachmentViewModel.DisplayMethod.WebViewControl:
                     try
                     {
                         var webView = contents.AppendView(new Android.Webkit.WebView(ctx) { Id = Resource.Id.webview, LayoutParameters = ViewExtn.FillFill(contents) });
@@ -101,7 +101,7 @@ namespace com.syvedor.mobile1
                     }
                     break;
 
-                case ViewAttachmentViewModel.DisplayMethod.Video:
+                case ViewAttachmentViewModel.DisplayMethod.VideoControl:
                     try
                     {
                         m_MediaController = new Android.Widget.MediaController(ctx);
@@ -148,7 +148,7 @@ namespace com.syvedor.mobile1
                     }
                     break;
 
-                case ViewAttachmentViewModel.DisplayMethod.Audio:
+                case ViewAttachmentViewModel.DisplayMethod.AudioControl:
 
                     try
                     {

@@ -128,6 +128,11 @@ namespace com.syvedor.mobile1
             m_Model.DataUpdatingProgress -= HandleDataUpdatingProgress;
         }
 
+        void HandleModelChanged(object sender, ModelChangedEventArgs args)
+        {
+            UpdateUI(false);
+        }
+
         void HandleDataUpdatingProgress(object sender, DataUpdatingProgressEventArgs args)
         {
             // Progress events only refresh progress parts of the UI.
@@ -170,7 +175,7 @@ namespace com.syvedor.mobile1
                 case AnimationStyle.PushPop:
                     tx.SetCustomAnimations(slideProceedIn, slideProceedOut, slideBackIn, slideBackOut); 
                     break;
-                case AnimationStyle.Foward:
+                case AnimationStyle.Forward:
                     // Forward uses the back-style slides both ways.
                     tx.SetCustomAnimations(slideBackIn, slideBackOut, slideBackIn, slideBackOut); 
                     break;
@@ -178,7 +183,8 @@ namespace com.syvedor.mobile1
         }
 
         // -- IView --
-        public ModelBase Model { get { return m_Model; } }
+        public TModel Model { get { return m_Model; } }
+        ModelBase IVLMView.Model { get { return m_Model; } }
         public void HandleHWBackButtonPressed()
         {
             m_Model.ActionBackButton();
@@ -193,6 +199,8 @@ namespace com.syvedor.mobile1
                 options.Add(new KeyValuePair<string, Action>(
                     "{0}Echo to Logcat".Fmt(logger.EchoToLogcat ? "Don't " : ""),
                     () => {logger.EchoToLogcat = !logger.EchoToLogcat;}));
+
+                options.Add(new KeyValuePair<string, Action>("Report Problem", () => BugReportView.Start(Activity)));
 
                 options.Add(new KeyValuePair<string, Action>(
                     "{0}Echo to Network".Fmt(logger.EchoToNetwork ? "Don't " : ""),
