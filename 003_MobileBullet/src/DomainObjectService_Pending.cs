@@ -132,7 +132,7 @@ namespace MobileBullet
       {
          get
          {
-            return CurrentAttachmentUpload.State == AttachmentUploadEventArgs.SendProgress.Starting ||
+            return CurrentAttachmentUpload.State == AttachmentUploadEventArgs.SendProgress.Started ||
                CurrentAttachmentUpload.State == AttachmentUploadEventArgs.SendProgress.InProgress;
          }
       }
