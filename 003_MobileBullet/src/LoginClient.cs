@@ -7,7 +7,8 @@ namespace MobileBullet
 {
     public static class LoginClient
     {
-        private const string LoginUrlFormat = "https://api-host.example/api/Users?username={0}&password={1}";
+        // ZENVOTRO_LOGIN_URL, when set, replaces the address (same form, {0} user name, {1} password).
+        private static string LoginUrlFormat { get { return Environment.GetEnvironmentVariable("ZENVOTRO_LOGIN_URL") ?? "https://api-host.example/api/Users?username={0}&password={1}"; } }
 
         public delegate void LoginCallBack(string userLink, LoginResult result);
 
