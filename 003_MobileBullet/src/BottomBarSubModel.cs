@@ -1,7 +1,6 @@
 using System;
 using ZenraRix;
 using System.Collections.Generic;
-using StudentProf.MD;
 
 namespace MobileBullet
 {

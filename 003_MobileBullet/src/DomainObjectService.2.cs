@@ -10,9 +10,6 @@ using System.Linq.Expressions;
 using Peltadex.Mobile;
 using Peltadex.Mobile.Sqlite;
 using Database = Peltadex.Mobile.Sqlite.Database;
-using Peltadex.MobileService;
-using Peltadex.MobileService.Shared;
-using Peltadex.Magic;
 
 namespace MobileBullet
 {

@@ -4,8 +4,9 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.ServiceModel;
 using Peltadex.Mobile;
+using Peltadex.Mobile.Sqlite;
 using ZenraRix;
-using MagicDomainModel;
+using Exception = System.Exception;
 
 namespace MobileBullet
 {
@@ -136,13 +137,13 @@ namespace MobileBullet
         }
 
 
-        public List<ZenraRix.MobileQuestion> GetAnswerableVisibleQuestions()
+        public List<MobileQuestion> GetAnswerableVisibleQuestions()
         {
             return m_CachedAnswerableVisibleQuestions ?? (m_CachedAnswerableVisibleQuestions = DoGetVisibleQuestions(onlyAnswerable: true));
         }
 
 
-        private List<ZenraRix.MobileQuestion> DoGetVisibleQuestions(bool onlyAnswerable = false)
+        private List<MobileQuestion> DoGetVisibleQuestions(bool onlyAnswerable = false)
         {
             if (CurrentBoard == null)
             {
@@ -245,13 +246,13 @@ namespace MobileBullet
                 {
                     ++ptRoot;
 
-                    var ptEnd = ret.IndexOf(ptRoot, ret.Count - ptRoot, x => !x.ParentId.HasValue);
+                    var ptEnd = ret.FindIndex(ptRoot, ret.Count - ptRoot, x => !x.ParentId.HasValue);
                     if (ptEnd == -1)
                     {
                         ptEnd = ret.Count;
                     }
 
-                    ret.Sort(ptRoot, ptEnd - ptRoot, (lhs, rhs) => MsgOrder(lhs, rhs));
+                    ret.Sort(ptRoot, ptEnd - ptRoot, Comparer<MobileMessage>.Create((lhs, rhs) => MsgOrder(lhs, rhs)));
                     ptRoot = ptEnd;
                 }
             }
@@ -276,8 +277,8 @@ namespace MobileBullet
                         return new List<MobileMessage>(0);
                     }
 
-                    if (participant.RoleId == RoleTypes.Participant 
-                     && ZenraRix.IQuestionExtns.AccessType(question) == AccessTypes.AdminsForAll
+                    if (participant.RoleId == RoleTypes.Respondent 
+                     && ZenraRix.IQuestionExtns.AccessType(question) == AccessTypes.Restricted
                      && !question.IsAnswered)
                     {
                         return new List<MobileMessage>(0);
@@ -285,13 +286,13 @@ namespace MobileBullet
 
                     var all = GetMessages(questionId);
 
-                    if (participant.RoleId == RoleTypes.Participant)
+                    if (participant.RoleId == RoleTypes.Respondent)
                     {
                         all = all.Where(m => !m.IsObserverComment && !m.Censored);
                     }
 
-                    List<MobileMessage> ret = (participant.RoleId == RoleTypes.Participant 
-                                           && ZenraRix.IQuestionExtns.AccessType(question) == AccessTypes.ParticipantsPrivate)
+                    List<MobileMessage> ret = (participant.RoleId == RoleTypes.Respondent 
+                                           && ZenraRix.IQuestionExtns.AccessType(question) == AccessTypes.Closed)
                             ? ThreadAndSortMessages(all, m => m.AuthorId == participant.ParticipantId).ToListFast()
                             : ThreadAndSortMessages(all).ToListFast();
 
@@ -358,7 +359,7 @@ namespace MobileBullet
 
         public IEnumerable<MobileAttachment> GetAttachmentsForQuestion(int questionId)
         {
-            return GetWhere<MobileAttachment>(x => x.AttachedTo == AttachableDataTypes.Question && x.AttachTargetId == questionId);
+            return GetWhere<MobileAttachment>(x => x.AttachedTo == AttachTarget.Question && x.AttachTargetId == questionId);
         }
 
         public IEnumerable<MobileAttachment> GetAttachmentsForMessage(MobileMessage message)
@@ -369,10 +370,10 @@ namespace MobileBullet
                 return ReduceToLatest<MobileAttachment>(
                     server_objects: m_db_board
                         .Table<MobileAttachment>()
-                        .Where(x => x.AttachedTo == AttachableDataTypes.Message && x.AttachTargetId == message.Id),
+                        .Where(x => x.AttachedTo == AttachTarget.Message && x.AttachTargetId == message.Id),
                     pending_objects: m_db_board
                         .Table<PendingAttachment>()
-                        .Where(x => x.AttachedTo == AttachableDataTypes.Message && x.AttachTargetId == message.Id && x.SendState != IPending.SendState.SendFailed)
+                        .Where(x => x.AttachedTo == AttachTarget.Message && x.AttachTargetId == message.Id && x.SendState != IPending.SendState.SendFailed)
                     );
             }
 
@@ -383,23 +384,23 @@ namespace MobileBullet
                         server_objects: null,
                         pending_objects: m_db_board
                             .Table<PendingAttachment>()
-                            .Where(x => x.AttachedTo == AttachableDataTypes.PendingMessage && x.AttachTargetId == message.Id && x.SendState != IPending.SendState.SendFailed)
+                            .Where(x => x.AttachedTo == AttachTarget.PendingMessage && x.AttachTargetId == message.Id && x.SendState != IPending.SendState.SendFailed)
                         );
                 case IPending.PendingDataType.UpdateToServer:
                     return ReduceToLatest<MobileAttachment>(
                         server_objects: m_db_board
                             .Table<MobileAttachment>()
-                            .Where(x => x.AttachedTo == AttachableDataTypes.Message && x.AttachTargetId == message.Id),
+                            .Where(x => x.AttachedTo == AttachTarget.Message && x.AttachTargetId == message.Id),
                         pending_objects: m_db_board
                             .Table<PendingAttachment>()
-                            .Where(x => x.AttachedTo == AttachableDataTypes.Message && x.AttachTargetId == message.Id && x.SendState != IPending.SendState.SendFailed)
+                            .Where(x => x.AttachedTo == AttachTarget.Message && x.AttachTargetId == message.Id && x.SendState != IPending.SendState.SendFailed)
                         );
                 case IPending.PendingDataType.UpdateToPending:
                     return ReduceToLatest<MobileAttachment>(
                         server_objects: null,
                         pending_objects: m_db_board
                             .Table<PendingAttachment>()
-                            .Where(x => x.AttachedTo == AttachableDataTypes.PendingMessage && x.AttachTargetId == message.Id && x.SendState != IPending.SendState.SendFailed)
+                            .Where(x => x.AttachedTo == AttachTarget.PendingMessage && x.AttachTargetId == message.Id && x.SendState != IPending.SendState.SendFailed)
                         );
                 default:
                     throw new System.Exception("unknown pending message type");
@@ -415,7 +416,7 @@ namespace MobileBullet
                     throw new System.Exception("Shouldn't be querying for profile fields when there is no project");
                 }
             
-                return GetProfileFields().Any() || CurrentProject.ProfileImagesVisibility == ProfileFieldVisibilitySettings.AllParticipants;
+                return GetProfileFields().Any() || CurrentProject.ProfileImagesVisibility == ProfileFieldVisibilitySettings.Everyone;
             }
         }
 
@@ -429,7 +430,7 @@ namespace MobileBullet
             var totalFields = m_db_board.Table<MobileProfileField>().Count();
             var completedFields = GetProfileFieldValues().Count(pfv => pfv.HasValue());
 
-            if (CurrentProject.ProfileImagesVisibility == ProfileFieldVisibilitySettings.AllParticipants)
+            if (CurrentProject.ProfileImagesVisibility == ProfileFieldVisibilitySettings.Everyone)
             {
                 totalFields++;
                 if (CurrentParticipant.HasUserProfilePic() || m_db_board.Find<PendingParticipantThumbnail>(CurrentParticipant.Id) != null)

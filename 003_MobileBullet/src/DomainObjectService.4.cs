@@ -5,6 +5,7 @@ using Peltadex.Mobile;
 using Peltadex.Mobile.Sqlite;
 using ZenraRix;
 using System.IO;
+using Exception = System.Exception;
 
 namespace MobileBullet
 {
@@ -50,6 +51,31 @@ namespace MobileBullet
     /// </summary>
     static bool UnsentPredicate<TPending>(TPending pending) where TPending: IPendingDataCore { return pending.SendState==IPending.SendState.Waiting||pending.SendState==IPending.SendState.Sending||pending.SendState==IPending.SendState.Waiting; }
     static long PendingCreationOrderId<TPending>(TPending pending) where TPending: IPendingDataCore { return pending.CreationOrderId; }
+
+    /// <summary>
+    /// Starts sending the oldest unsent item of one queue: marks it Sending and hands it to send,
+    /// whose callback ends in SendPendingDataCB. False when the queue has nothing to send.
+    /// </summary>
+    bool SendPendingData<TPending,TResult>(Action<TPending,Action<TResult,Exception>> send,Action<TPending,TResult,Exception> callResult) where TPending: class, IPendingDataCore, new() where TResult: class
+    {
+      var pending = m_db_board.Table<TPending>().AsEnumerable().Where(x=>UnsentPredicate(x)).OrderBy(x=>PendingCreationOrderId(x)).FirstOrDefault();
+      if (pending == null) return false;
+      int pendingId = pending.Id;
+      Guid guid = pending.PendingDataGuid;
+      Log.Debug(this,"{0}({1} {2}) sending, attempt {3}".Fmt(typeof(TPending).Name,pendingId,guid,pending.UploadAttempts+1));
+      m_db_board.Table<TPending>().Update(x=>x.SendState,IPending.SendState.Sending,pendingId);
+      m_SendPendingInProgress = true;
+      try
+      {
+        send(pending,(result,error)=>SendPendingDataCB<TPending,TResult>(pendingId,guid,result,error,callResult));
+      }
+      catch (Exception ex)
+      {
+        // An item that cannot even be sent counts as a failed attempt, so the queue moves on.
+        SendPendingDataCB<TPending,TResult>(pendingId,guid,null,ex,callResult);
+      }
+      return true;
+    }
 
     /// <summary>
     /// Runs when a send completes. It clears the in-progress flag before anything else, so a send
@@ -216,7 +242,7 @@ namespace MobileBullet
       // Only message and private-message targets are sent. ClientOnly targets throw a distinct
       // message because they have no server id yet.
       if (geo.AttachedTo != AttachTarget.Message && geo.AttachedTo != AttachTarget.PrivateMessage)
-        throw new Exception((geo.AttachedTo&AttachTarget.ClientOnly) != 0 ? "Cannot send geo location because the associated target does not have a server assigned id" : "Only messages and private messages support geo location tags currently");
+        throw new Exception((geo.AttachedTo&AttachTarget.PendingBit) != 0 ? "Cannot send geo location because the associated target does not have a server assigned id" : "Only messages and private messages support geo location tags currently");
       var sendData = geo.ShallowCopy(new MobileGeoLocation());
       sendData.Id = -1;
       var newEntity = geo.PendingDataType == IPending.PendingDataType.NewEntity;
@@ -232,7 +258,7 @@ namespace MobileBullet
     void SendPendingAttachment(PendingAttachment att,Action<SendAttachmentRequestResponse,Exception> cb)
     {
       if (att.AttachedTo != AttachTarget.Message)
-        throw new Exception((att.AttachedTo&AttachTarget.ClientOnly) != 0 ? "Cannot send attachment because the associated target does not have a server assigned id" : "Only message attachments are currently supported");
+        throw new Exception((att.AttachedTo&AttachTarget.PendingBit) != 0 ? "Cannot send attachment because the associated target does not have a server assigned id" : "Only message attachments are currently supported");
       var sendData = att.ShallowCopy(new MobileAttachment());
       sendData.Id = -1;
       // Started is raised with the full file size before the call, so listeners see the total
@@ -252,7 +278,7 @@ namespace MobileBullet
     void SendPendingPollOptionResponse(PendingPollOptionResponse por,Action<SendPollOptionResponseRequestResponse,Exception> cb)
     {
       if (por.AttachedTo != AttachTarget.Message)
-        throw new Exception((por.AttachedTo&AttachTarget.ClientOnly) != 0 ? "Cannot send poll option response because the associated target does not have a server assigned id" : "Poll option responses can only be associated with messages currently");
+        throw new Exception((por.AttachedTo&AttachTarget.PendingBit) != 0 ? "Cannot send poll option response because the associated target does not have a server assigned id" : "Poll option responses can only be associated with messages currently");
       var sendData = por.ShallowCopy(new MobilePollOptionResponse());
       sendData.Id = -1;
       var newEntity = por.PendingDataType == IPending.PendingDataType.NewEntity;
@@ -338,6 +364,36 @@ namespace MobileBullet
         return;
       }
       throw new Exception("UpdateSentPendingData call for unknown pending data type");
+    }
+
+    /// <summary>
+    /// Records the id the server gave a sent item. Items attached to it while it was pending now
+    /// point at that id, so they can be sent too.
+    /// </summary>
+    void UpdateSentPendingData<TDom,TPending>(TPending pending,SendResponseBase resp) where TDom: MobileBaseData where TPending: class, TDom, IPendingData
+    {
+      m_db_board.Table<TPending>().Update(x=>x.SvrAssignedId,(int?)resp.SvrAssignedId,pending.Id);
+      var target = pending as IAttachTarget;
+      if (target == null || (target.AttachTargetType & AttachTarget.PendingBit) == 0) return;
+      foreach (var type in PendingTypes.Where(t=>t.Inherits(typeof(IPendingDataAttachable))))
+        m_db_board.Execute(Sql("update ",m_db_board.TableMetaData(type).Name," set ",Util<IPendingDataAttachable>.MemberName(x=>x.AttachedTo)," = ?, ",Util<IPendingDataAttachable>.MemberName(x=>x.AttachTargetId)," = ? where ",
+                                Util<IPendingDataAttachable>.MemberName(x=>x.AttachedTo)," = ? and ",Util<IPendingDataAttachable>.MemberName(x=>x.AttachTargetId)," = ?"),
+          new object[]{target.AttachTargetType & ~AttachTarget.PendingBit,resp.SvrAssignedId,target.AttachTargetType,pending.Id});
+    }
+
+    /// <summary>
+    /// The answer to RetrySendConfirmationNeeded: retry gives the item a fresh set of attempts,
+    /// otherwise it is marked SendFailed and not sent again.
+    /// </summary>
+    void SendPendingDataRetryConfirmation<TPending>(int pendingId,bool retry) where TPending: class, IPendingDataCore, new()
+    {
+      if (retry)
+      {
+        m_db_board.Table<TPending>().Update(x=>x.UploadAttempts,0,pendingId);
+        BeginSendPendingData();
+      }
+      else
+        m_db_board.Table<TPending>().Update(x=>x.SendState,IPending.SendState.SendFailed,pendingId);
     }
 
     void UpdateSentPendingAttachment(PendingAttachment pending,SendAttachmentRequestResponse resp,Exception error)

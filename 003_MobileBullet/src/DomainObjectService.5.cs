@@ -9,6 +9,7 @@ using System.Security.Cryptography;
 using Peltadex.Mobile;
 using Peltadex.Mobile.Sqlite;
 using ZenraRix;
+using Exception = System.Exception;
 
 namespace MobileBullet
 {

@@ -5,13 +5,10 @@ using System.Linq.Expressions;
 using Android.App;
 using Android.Util;
 using Peltadex.Mobile;
-using Peltadex.Mobile.Net;
 using Peltadex.Mobile.Sqlite;
-using Peltadex.Mobile.Sqlite.Pending;
 using ZenraRix;
-using ZenraRix.DataAccess;
-using MobileBullet.Interfaces;
 using Exception = System.Exception;
+using Log = Peltadex.Mobile.Log;
 
 namespace MobileBullet
 {
@@ -44,7 +41,7 @@ namespace MobileBullet
                 // Ids of questions the current participant has posted a top-level message to
                 // (ParentId is null), without duplicates. For example, messages on questions 3, 3
                 // and 7 give "3,7".
-                string questionIds = string.Join(",", (from m in GetWhere<MobileMessage>(x => x.AuthorId == participantId && x.ParentId == null, converState: true, includeDeleted: false)
+                string questionIds = string.Join(",", (from m in GetWhere<MobileMessage>(x => x.AuthorId == participantId && x.ParentId == null, latest: true)
                                                        select m.QuestionId).Distinct());
 
                 // Every question row is rewritten, not only the ones in the list. A question whose
@@ -75,12 +72,12 @@ namespace MobileBullet
                 // by att.AttachedTo below finds a map for any defined enum value.
                 Dictionary<AttachTarget, Dictionary<int, int>> attachCounts = Enum.GetValues(typeof(AttachTarget)).Cast<AttachTarget>().ToDictionary(k => k, k => new Dictionary<int, int>());
 
-                foreach (MobileAttachment att in GetAll<MobileAttachment>(converState: true, includeDeleted: false))
+                foreach (MobileAttachment att in GetAll<MobileAttachment>(latest: true))
                 {
                     Dictionary<int, int> attachCountsFor = attachCounts[att.AttachedTo];
                     int attCnt;
                     // A target seen for the first time counts from 0. For example, three
-                    // attachments on message 12 leave the MsgMessage map with 12 -> 3.
+                    // attachments on message 12 leave the Message map with 12 -> 3.
                     attCnt = attachCountsFor.TryGetValue(att.AttachTargetId, out attCnt) ? attCnt : 0;
                     attachCountsFor[att.AttachTargetId] = attCnt + 1;
                 }
@@ -112,7 +109,7 @@ namespace MobileBullet
                                          Util<PendingMessage>.MemberName(x => x.Id),
                                          " = ?");
 
-                Dictionary<int, int> questionAttachments = attachCounts[AttachTarget.MsgQuestion];
+                Dictionary<int, int> questionAttachments = attachCounts[AttachTarget.Question];
                 // Only Id and AttachmentCount are read, to compare against the tally without
                 // loading whole rows.
                 foreach (var dq in m_db_board.Table<MobileQuestion>().Select(x => new { Id = x.Id, AttachmentCount = x.AttachmentCount }))
@@ -127,7 +124,7 @@ namespace MobileBullet
                     }
                 }
 
-                Dictionary<int, int> messageAttachments = attachCounts[AttachTarget.MsgMessage];
+                Dictionary<int, int> messageAttachments = attachCounts[AttachTarget.Message];
                 foreach (var dm in m_db_board.Table<MobileMessage>().Select(x => new { Id = x.Id, AttachmentCount = x.AttachmentCount }))
                 {
                     int attachCount;
@@ -137,7 +134,7 @@ namespace MobileBullet
                     }
                 }
 
-                Dictionary<int, int> pendingMessageAttachments = attachCounts[AttachTarget.MsgPendingMessage];
+                Dictionary<int, int> pendingMessageAttachments = attachCounts[AttachTarget.PendingMessage];
                 foreach (var pm in m_db_board.Table<PendingMessage>().Select(x => new { Id = x.Id, AttachmentCount = x.AttachmentCount }))
                 {
                     int attachCount;
@@ -161,7 +158,7 @@ namespace MobileBullet
                 var start = CurrentBoard.StartDate;
                 var end = CurrentBoard.EndDate;
                 var sectionDates = new Dictionary<int, Tuple<DateTimeOffset, DateTimeOffset>>();
-                foreach (var section in GetAll<MobileSection>(converState: true, includeDeleted: false))
+                foreach (var section in GetAll<MobileSection>(latest: true))
                 {
                     // A section without its own publish or end date inherits the board's StartDate
                     // or EndDate. Each question update below then uses the section's resolved
@@ -598,12 +595,12 @@ namespace MobileBullet
         private void OnBoardOpenedOrClosed(object s, BoardOpenedOrClosedEventArgs a)
         {
             // restore to defaults on close
-            if (a.OpenState == EOpenState.Open || a.OpenState == EOpenState.Closed)
+            if (a.OpenState == EOpenState.Opened || a.OpenState == EOpenState.Closed)
             {
                 SetLocalizedCulture();
             }
 
-            if (a.OpenState == EOpenState.Open)
+            if (a.OpenState == EOpenState.Opened)
             {
                 // re-register for push notifications on re-open
                 RegisterForPushNotifications(PushNotificationToken);

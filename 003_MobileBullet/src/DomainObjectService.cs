@@ -6,8 +6,9 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using Peltadex.Mobile;
+using Peltadex.Mobile.Sqlite;
 using ZenraRix;
-using MagicDomainModel;
+using Exception = System.Exception;
 using PN = PushNotificationDomainModel;
 
 namespace MobileBullet
@@ -30,10 +31,10 @@ namespace MobileBullet
 
         #region Fields
 
-        Sqlite.Database m_db_app;
-        Sqlite.Database m_db_board;
+        Database m_db_app;
+        Database m_db_board;
         MBWSClient m_MBWSClient;
-        ITimer m_HeartBeatTimer;
+        Peltadex.Mobile.ITimer m_HeartBeatTimer;
         bool m_SendPendingInProgress;
 
         // Cached frequently used objects
@@ -62,6 +63,19 @@ namespace MobileBullet
         List<MobileNotification> m_CachedNotifications;
 
         bool m_MBSAvailable;
+
+        // Backing fields of the events BoardOpenedOrClosed, ConnectivityChanged, DataUpdated and
+        // DataUpdatingProgress.
+        static EventHandler<BoardOpenedOrClosedEventArgs> kk;
+        EventHandler<ConnectivityChangedEventArgs> kp;
+        EventHandler<DataUpdatedEventArgs> kq;
+        EventHandler<DataUpdatingProgressEventArgs> kr;
+
+        /// <summary>
+        /// SQL text from its parts (see Sqlite.Sql); values still go in as parameters.
+        /// </summary>
+        static string Sql(params object[] parts) { return Sqlite.Sql(parts); }
+        static System.Text.StringBuilder SqlAppend(System.Text.StringBuilder sb, params object[] parts) { return Sqlite.SqlAppend(sb, parts); }
 
         #endregion
 
@@ -152,6 +166,7 @@ namespace MobileBullet
                     {
                         Log.Info(this, "Connectivity changed: {0}".Fmt(MBSAvailable ? "Connected" : "Offline"));
                     };
+                GlobalState.AppBase.InternetConnectivityChanged += OnConnectivityChanged;
 
                 // 30000 ms is a 30 s heartbeat. The timer is created before any Start call, but it
                 // is only started once database initialization has succeeded.
@@ -212,12 +227,12 @@ namespace MobileBullet
                 {
                     // Culture follows the board on open and on close. Closing, or any other
                     // transitional state, leaves it unchanged.
-                    if (a.OpenState == EOpenState.Open || a.OpenState == EOpenState.Closed)
+                    if (a.OpenState == EOpenState.Opened || a.OpenState == EOpenState.Closed)
                     {
                         SetLocalizedCulture();
                     }
 
-                    if (a.OpenState == EOpenState.Open)
+                    if (a.OpenState == EOpenState.Opened)
                     {
                         // When a board opens, the token stored by an earlier
                         // RegisterForPushNotifications call, made while no board or project was
@@ -520,7 +535,7 @@ namespace MobileBullet
         internal MobileParticipant SystemUserParticipant { get {
             return m_CachedSystemUserParticipant != null ?
                 m_CachedSystemUserParticipant : m_db_board == null ? null :
-                (m_CachedSystemUserParticipant = m_db_board.Table<MobileParticipant>().FirstOrDefault(x => x.ProjectRoleId == (int)ProjectRoleTypeEnum.SystemUser)); }}
+                (m_CachedSystemUserParticipant = m_db_board.Table<MobileParticipant>().FirstOrDefault(x => x.ProjectRoleId == RoleTypes.System)); }}
 
         public void SetUser(string url)
         {
@@ -634,7 +649,7 @@ namespace MobileBullet
             }
         }
 
-        void HandleDbDataChanged(object sender, Sqlite.DataChangedArgs args)
+        void HandleDbDataChanged(object sender, DataChangedArgs args)
         {
             // This is more neatly handled in Java with triggers that fire methods in this class,
             // or in .NET using ISQLiteChangeHook.
@@ -659,7 +674,7 @@ namespace MobileBullet
                         // A delete clears the cached board participant whatever the row id,
                         // because the row being deleted may be the cached one. An insert or update
                         // only clears it when the row id matches.
-                        if ((m_CachedCurrentBoardParticipant != null && m_CachedCurrentBoardParticipant.Id == args.RowId) || args.ChangeType == Sqlite.ChangeType.Delete)
+                        if ((m_CachedCurrentBoardParticipant != null && m_CachedCurrentBoardParticipant.Id == args.RowId) || args.ChangeType == ChangeType.Delete)
                         {
                             m_CachedCurrentBoardParticipant = null;
                         }
@@ -668,7 +683,7 @@ namespace MobileBullet
                         // On a delete both participant caches are cleared whatever the row id. On
                         // other changes only the entry whose Id matches the changed row is
                         // dropped.
-                        if (args.ChangeType == Sqlite.ChangeType.Delete)
+                        if (args.ChangeType == ChangeType.Delete)
                         {
                             m_CachedCurrentParticipant = null;
                             m_CachedSystemUserParticipant = null;
@@ -792,7 +807,7 @@ namespace MobileBullet
 
                 // Anything other than a new pending object must still reference the original row
                 // it modifies.
-                if (po.PendingDataType != PendingDataType.New && IPending.GetOriginalRoot(po) == null)
+                if (po.PendingDataType != IPending.PendingDataType.NewEntity && IPending.GetOriginalRoot(po) == null)
                 {
                     throw new ArgumentException("Pending object does not have an original root object");
                 }
@@ -808,7 +823,7 @@ namespace MobileBullet
                 }
             }
 
-            var meta = Sqlite.TableMetaData.GetMetaData(obj.GetType());
+            var meta = TableMetaData.GetMetaData(obj.GetType());
 
             // It's possible that we got an out of range datetime from the server (that we sent).
             // Rather than propagating this to the server as a new outgoing value, and not knowing

@@ -14,6 +14,7 @@ using Peltadex.Mobile;
 using Peltadex.Mobile.Sqlite;
 using ZenraRix;
 using Logger = Android.Util.Log;
+using Exception = System.Exception;
 
 namespace MobileBullet
 {
@@ -77,7 +78,7 @@ namespace MobileBullet
       public MobileQuestionViewed QuestionLastViewed(int questionId)
       {
          // if this is an information officer then return a dummy questionViewed
-         if (CurrentParticipant.ProjectRoleId == RoleTypes.InformationOfficerOrConsultant)
+         if (CurrentParticipant.ProjectRoleId == RoleTypes.Observer)
          {
             // return dummy lastViewed
             return new MobileQuestionViewed(CurrentParticipant.Id, questionId, CurrentParticipant.ProjectRoleId) { LastAccessTime = Constants.SqlMaxTime };
@@ -85,7 +86,7 @@ namespace MobileBullet
          else
          {
             var qv = GetWhere<MobileQuestionViewed>(x => x.QuestionId == questionId &&
-               x.ParticipantId == CurrentParticipant.Id, descending: true);
+               x.ParticipantId == CurrentParticipant.Id).OrderByDescending(x => x.LastAccessTime);
             return qv.FirstOrDefault() ?? new MobileQuestionViewed(CurrentParticipant.Id, questionId, CurrentParticipant.ProjectRoleId);
          }
       }
@@ -96,7 +97,7 @@ namespace MobileBullet
       public int NewMessagesCount(int questionId)
       {
          // if information officer then return 0
-         if (CurrentParticipant.ProjectRoleId == RoleTypes.InformationOfficerOrConsultant)
+         if (CurrentParticipant.ProjectRoleId == RoleTypes.Observer)
             return 0;
          // get the questionViewed first
          var qv = QuestionLastViewed(questionId);
@@ -307,27 +308,12 @@ namespace MobileBullet
                   var pendingLocation = new PendingGeoLocation {
                      Latitude = pos.Latitude,
                      Longitude = pos.Longitude,
-                     SeenOn = DateTime.Now
+                     Timestamp = DateTimeOffset.UtcNow
                   };
-                  var source = 
-                     geo.Provider == "External GPS" ?
-                     GeolocationSource.ExternalGPSDevice :
-                     GeolocationSource.MobilePhoneGPS;
-                  if (targetType == typeof (MobilePost)) {
-                     var mp = new PendingMessageGeoLocation (pendingLocation, (ZenraRix.IMessage)target);
-                     mp.Source = source;
-                     AddPendingGeoLocation (mp);
-                     m_db_board.Update (new MessageGeoLocationStatus (mp.MessageId) { HasGeoLocation = true });
-                     RaiseDataUpdatedEvent (typeof (MessageGeoLocationStatus));
-
-                  } else if (targetType == typeof (PendingParticipantProfile)) {
-                     var pp = new PendingParticipantGeoLocation (pendingLocation,
-                        m_db_board.Find<PendingParticipantProfile> (targetId));
-                     pp.Source = source;
-                     m_db_board.DeleteWhere<PendingParticipantGeoLocation> (
-                        x => x.SendState == IPending.SendState.Unsent &&
-                        x.PendingParticipantProfileId == pp.PendingParticipantProfileId);
-                     AddPendingGeoLocation (pp);
+                  if (targetType == typeof (PendingMessage)) {
+                     pendingLocation.AttachedTo = target.AttachTargetType;
+                     pendingLocation.AttachTargetId = targetId;
+                     AddPendingGeoLocation (pendingLocation);
 
                   } else {
                      Log.Warn (this, "IGNORED Creating geolocation because target type '{0}' is not implemented".Fmt (targetType.Name));
@@ -408,7 +394,7 @@ namespace MobileBullet
                true, message.QuestionId);
          }
 
-         if (message.PendingDataType == CommunicationTypes.Post &&
+         if (message.PendingDataType == IPending.PendingDataType.NewEntity &&
              CurrentProject.EnableGeolocation) {
             // now we send the GPS coordinates as message properties
             CreateGeoLocation (view, message);

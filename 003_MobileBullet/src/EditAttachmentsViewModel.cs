@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Peltadex.Mobile;
 
 namespace MobileBullet
 {
@@ -22,7 +23,7 @@ namespace MobileBullet
 			};
 		}
 
-		protected override ZenraRix.MBBoardState ImplicitBoardState { get { return ZenraRix.MBBoardState.BoardIsVisible; } }
+		protected override MBBoardState ImplicitBoardState { get { return MBBoardState.BoardIsVisible; } }
 
 		protected override bool CheckPrerequisites()
 		{

@@ -1,6 +1,8 @@
 using System.Linq;
 using System.Collections.Generic;
 using System;
+using Peltadex.Mobile;
+using ZenraRix;
 
 namespace MobileBullet
 {
@@ -45,7 +47,7 @@ namespace MobileBullet
 			NavBarModel = new NavBarSubModel(this, part, string.Empty, false);
 		}
 
-		protected override ZenraRix.MBBoardState ImplicitBoardState { get { return ZenraRix.MBBoardState.BoardIsVisible; } }
+		protected override MBBoardState ImplicitBoardState { get { return MBBoardState.BoardIsVisible; } }
 
 		protected override bool CheckPrerequisites()
 		{
@@ -61,8 +63,8 @@ namespace MobileBullet
 			{
 				switch(m_Field.FieldType)
 				{
-					case ZenraRix.ProfileFieldTypes.ShortText: return DisplayMethod.SingleLineText;
-					case ZenraRix.ProfileFieldTypes.PicklistOption: return DisplayMethod.SingleChoiceList;
+					case ZenraRix.ProfileFieldTypes.Text: return DisplayMethod.SingleLineText;
+					case ZenraRix.ProfileFieldTypes.PredefinedValues: return DisplayMethod.SingleChoiceList;
 					default: throw new ArgumentOutOfRangeException();
 				}
 			}
@@ -74,8 +76,8 @@ namespace MobileBullet
 			{
 				switch(m_Field.FieldType)
 				{
-					case ZenraRix.ProfileFieldTypes.ShortText: return (m_Value ?? string.Empty);
-					case ZenraRix.ProfileFieldTypes.PicklistOption:
+					case ZenraRix.ProfileFieldTypes.Text: return (m_Value ?? string.Empty);
+					case ZenraRix.ProfileFieldTypes.PredefinedValues:
 						{
 							// -1 means nothing is chosen, either because no option is set or the
 							// stored id is no longer among the options.
@@ -94,7 +96,7 @@ namespace MobileBullet
 			{
 				switch(m_Field.FieldType)
 				{
-					case ZenraRix.ProfileFieldTypes.ShortText:
+					case ZenraRix.ProfileFieldTypes.Text:
 						{
 							// The enabled state is read before and after the change so the event
 							// fires only on a real flip.
@@ -107,7 +109,7 @@ namespace MobileBullet
 							RaiseModelChangedEvent(EModelChangedEventSource.ViewModelDataUpdated);
 							break;
 						}
-					case ZenraRix.ProfileFieldTypes.PicklistOption:
+					case ZenraRix.ProfileFieldTypes.PredefinedValues:
 						{
 							var selectionIndex = (int)value;
 							var hadChanged = (SendButtonEnabled);
@@ -161,7 +163,7 @@ namespace MobileBullet
 			};
 			GlobalState.DOS.AddPendingProfileFieldValue(changed);
 			// The change is queued locally first; navigating back does not wait for it to be sent.
-			Nav.NavBack(View, Peltadex.Mobile.AnimationStyle.Slide);
+			Nav.NavBack(View, Peltadex.Mobile.AnimationStyle.Back);
 		}
 
 		public override bool IsTypeOfInterest(Type type)

@@ -107,37 +107,36 @@ namespace MobileBullet
                     return (hasChanges);
                 }
 
-                if (m_Question.AnswerTypeId == Magic.AnswerTypes.None)
+                if (m_Question.AnswerTypeId == Magic.AnswerTypes.Text)
                 {
                     return hasChanges;
                 }
 
                 bool hasValidImageAttachment = false;
 
-                // Every answer type except None must be listed here; an unlisted one throws from a
+                // Every answer type except Text must be listed here; an unlisted one throws from a
                 // property getter, which Body's setter and Post both read.
                 switch (m_Question.AnswerTypeId)
                 {
-                    case Magic.AnswerTypes.Image:
-                    case Magic.AnswerTypes.ImageVideoFile:
-                        // For image answer types this is true only when attachments changed and at
+                    case Magic.AnswerTypes.Webcam:
+                    case Magic.AnswerTypes.Video:
+                        // For webcam and video answer types this is true only when attachments changed and at
                         // least one attachment, new or existing, is a video.
                         hasValidImageAttachment = HasAttachmentChanges && Attachments.Any<MobileAttachment>(x => x.MediaType == Magic.MediaFileTypes.Video);
                         break;
 
-                    case Magic.AnswerTypes.SingleLineText:
-                    case Magic.AnswerTypes.MultiLineText:
+                    case Magic.AnswerTypes.Text:
                         hasValidImageAttachment = false;
                         break;
 
                     case Magic.AnswerTypes.Poll:                // A poll response is valid when the selected options have changed
-                    case Magic.AnswerTypes.Binary:
-                    case Magic.AnswerTypes.PollSurvey:
+                    case Magic.AnswerTypes.MultiAnswerPoll:
+                    case Magic.AnswerTypes.SingleAnswerPoll:
                         hasValidImageAttachment = HasPollOptionChanges;
                         break;
 
-                    case Magic.AnswerTypes.AudioFile:
-                        // Audio answers count as satisfied without looking at attachments or poll
+                    case Magic.AnswerTypes.Information:
+                        // Information answers count as satisfied without looking at attachments or poll
                         // selections.
                         hasValidImageAttachment = true;
                         break;
@@ -424,11 +423,11 @@ namespace MobileBullet
 
         public void AddPollOptionId(int pollOptionId)
         {
-            // PollSurvey is a special type of poll that only allows selection of one poll type
+            // SingleAnswerPoll is a special type of poll that only allows selection of one poll type
             // We expect the user interface to enforce this, but clear just in case
-            if (m_Question.AnswerTypeId == Magic.AnswerTypes.PollSurvey)
+            if (m_Question.AnswerTypeId == Magic.AnswerTypes.SingleAnswerPoll)
             {
-                // PollSurvey keeps at most one selected option.
+                // SingleAnswerPoll keeps at most one selected option.
                 PollOptionIds.Clear();
             }
 
@@ -567,7 +566,7 @@ namespace MobileBullet
                     foreach (var attachment in NewAttachments)
                     {
                         attachment.AttachedTo =
-                                m_Msg.SvrAssignedId == null ? Magic.AttachTarget.PendingMessage : Magic.AttachTarget.SvrMessage;
+                                m_Msg.SvrAssignedId == null ? Magic.AttachTarget.PendingMessage : Magic.AttachTarget.Message;
                         attachment.AttachTargetId =
                                 m_Msg.SvrAssignedId == null ? m_Msg.Id : m_Msg.SvrAssignedId.Value;
                         GlobalState.DOS.AddPendingAttachment(attachment);
@@ -586,7 +585,7 @@ namespace MobileBullet
                     {
                         var pollOptionResponse = new PendingPollOptionResponse
                         {
-                            AttachedTo = m_Msg.SvrAssignedId == null ? Magic.AttachTarget.PendingMessage : Magic.AttachTarget.SvrMessage,
+                            AttachedTo = m_Msg.SvrAssignedId == null ? Magic.AttachTarget.PendingMessage : Magic.AttachTarget.Message,
                             AttachTargetId = m_Msg.SvrAssignedId == null ? m_Msg.Id : m_Msg.SvrAssignedId.GetValueOrDefault(),
                             PollOptionId = optionId
                         };

@@ -18,7 +18,7 @@ namespace MobileBullet
 		/// Ties this view to the not-accepted state, so it is the one shown until acceptance is
 		/// recorded.
 		/// </summary>
-		protected override ZenraRix.MBBoardState ImplicitBoardState { get { return ZenraRix.MBBoardState.EulaNotAccepted; } }
+		protected override MBBoardState ImplicitBoardState { get { return MBBoardState.EulaNotAccepted; } }
 
 		protected override bool CheckPrerequisites()
 		{

@@ -1,6 +1,5 @@
 using System;
 using Peltadex.Mobile;
-using Xamarin.Mobile;
 using System.IO;
 using ZenraRix;
 

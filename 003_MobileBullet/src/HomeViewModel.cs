@@ -13,7 +13,7 @@ namespace MobileBullet
 		{
 			// Failing loudly here keeps the view from reading CurrentBoard when no board is
 			// loaded.
-			if(GlobalState.DOS.BoardState != ZenraRix.MBBoardState.BoardIsVisible)
+			if(GlobalState.DOS.BoardState != MBBoardState.BoardIsVisible)
 				throw new Exception("Shouldn't be in the HomeView when no board is loaded");
 
 			// The nav bar parts depend on the participant's role in the project.
@@ -21,7 +21,7 @@ namespace MobileBullet
 			NavBarModel = new NavBarSubModel(this, part, string.Empty, false);
 		}
 
-		protected override ZenraRix.MBBoardState ImplicitBoardState { get { return ZenraRix.MBBoardState.BoardIsVisible; } }
+		protected override MBBoardState ImplicitBoardState { get { return MBBoardState.BoardIsVisible; } }
 
 		public byte[] BannerImageData { get { return GlobalState.DOS.CurrentBoard.BannerImageData; } }
 

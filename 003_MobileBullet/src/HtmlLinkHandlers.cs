@@ -4,7 +4,6 @@ using System.Linq;
 
 using Peltadex.Mobile;
 using ZenraRix;
-using ZenraRix.Methods;
 
 namespace MobileBullet
 {
@@ -79,7 +78,7 @@ namespace MobileBullet
 					int mid = Util.GetOrDefault<int>(qsParams, "mid");
 					var question = GlobalState.DOS.Get<MobileMessage>(mid, true);
 					// Every participant with the moderator role receives the report.
-					var pidsToReport = from bp in GlobalState.DOS.GetWhere<MobileBoardParticipant>(bp => bp.RoleId == (int)BoardRole.Moderator, true, false) select bp.ParticipantId;
+					var pidsToReport = from bp in GlobalState.DOS.GetWhere<MobileBoardParticipant>(bp => bp.RoleId == RoleTypes.Moderator, true, false) select bp.ParticipantId;
 					var qq = new EditablePrivateMessage(pidsToReport)
 					{
 						Body = Localized.ReportOffensiveBodyFormat.Fmt(question.QuestionId, mid, question.Author.DisplayName(question.Board),

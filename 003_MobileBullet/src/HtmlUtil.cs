@@ -133,7 +133,7 @@ namespace MobileBullet
 			// The callback runs once per field as the template is processed. "[poll-body]" gets a
 			// fresh builder, while "[attachments]" reuses the shared m_HtmlAtts, which
 			// RenderAttachments clears first.
-			TemplateReplacer.Process(NextGen.Mobile.TemplateHtmlSource.Question_html, fieldName =>
+			TemplateReplacer.Process(EmbeddedAssets.Question, fieldName =>
 			{
 				switch (fieldName)
 				{
@@ -168,14 +168,14 @@ namespace MobileBullet
 			    // shares the comment row template.
 			    switch (questionAnswerType)
 			    {
-			        case AnswerTypes.Whiteboard_Html:
+			        case AnswerTypes.IndividualWhiteboard:
 			        {
-			            templateSource = NextGen.Mobile.TemplateHtmlSource.WhiteboardReplyRow_html;
+			            templateSource = EmbeddedAssets.QuestionReplyImageRow;
 			            break;
 			        }
 			        default:
 			        {
-			            templateSource = NextGen.Mobile.TemplateHtmlSource.CommentReplyRow_html;
+			            templateSource = EmbeddedAssets.QuestionReplyRow;
 			            break;
 			        }
 			    }
@@ -227,7 +227,7 @@ namespace MobileBullet
 		/// <summary>Renders the specified comment reply into the specified string builder, as HTML source.</summary>
 		internal static StringBuilder RenderCommentReply(StringBuilder html, ICommentReply row, Vector2 scrollPosition)
 		{
-			TemplateReplacer.Process(NextGen.Mobile.TemplateHtmlSource.CommentReply_html, fieldname =>
+			TemplateReplacer.Process(EmbeddedAssets.CommentReply, fieldname =>
 			{
 				switch (fieldname)
 				{
@@ -262,7 +262,7 @@ namespace MobileBullet
 			foreach (var row in rows)
 				RenderPrivateMessage(m_HtmlMsgs, row);
 
-			TemplateReplacer.Process(NextGen.Mobile.TemplateHtmlSource.Conversation_html, fieldName =>
+			TemplateReplacer.Process(EmbeddedAssets.Conversation, fieldName =>
 			{
 				switch (fieldName)
 				{
@@ -280,7 +280,7 @@ namespace MobileBullet
 			// The participant id is read once for all fields. It sets which side each message
 			// floats to, and messages from the current participant go on "thisAuthor".
 			var pid = GlobalState.DOS.CurrentParticipant.Id;
-			TemplateReplacer.Process(NextGen.Mobile.TemplateHtmlSource.PrivateMessageRow_html, fieldName =>
+			TemplateReplacer.Process(EmbeddedAssets.ConversationRow, fieldName =>
 			{
 				switch (fieldName)
 				{
@@ -328,7 +328,7 @@ namespace MobileBullet
 					continue;
 				}
 
-				TemplateReplacer.Process(NextGen.Mobile.TemplateHtmlSource.AttachmentRow_html, fieldname =>
+				TemplateReplacer.Process(EmbeddedAssets.Attachments, fieldname =>
 				{
 					switch (fieldname)
 					{
@@ -339,7 +339,7 @@ namespace MobileBullet
 						case "[attachment-id]": return attachment.Id.ToString(CultureInfo.InvariantCulture);
 						// For HTML attachments the file URL itself is inserted in place of a
 						// thumbnail img source.
-						case "[attachment]": return attachment.MediaType != MediaFileTypes.HTML ? attachment.ThumbnailHtmlImgSrc : attachment.FileUrl;
+						case "[attachment]": return attachment.MediaType != MediaFileTypes.Whiteboard ? attachment.ThumbnailHtmlImgSrc : attachment.FileUrl;
 					default: return ReplaceField(fieldname, Vector2.Empty);
 					}
 				}, html);
@@ -358,14 +358,14 @@ namespace MobileBullet
 			html.Clear();
 
 			// Polls cant be part of non-poll question types
-			if (question.AnswerTypeId != AnswerTypes.Poll_Multi && question.AnswerTypeId != AnswerTypes.Poll_Single)
+			if (question.AnswerTypeId != AnswerTypes.MultiAnswerPoll && question.AnswerTypeId != AnswerTypes.SingleAnswerPoll)
 				return html;
 
 			// Get the options or stats depending on whether the poll results are to be displayed
 			var pollOptionsHtml = new StringBuilder();
-			// Results are shown unless the viewer is an assistant moderator and the question is
-			// still unanswered. Only that case gets the selectable options.
-			var displayResults = question.IsAnswered || (GlobalState.DOS.CurrentParticipant.ProjectRoleId != RoleTypes.AssistantModerator);
+			// Results are shown unless the viewer is a respondent and the question is still
+			// unanswered. Only that case gets the selectable options.
+			var displayResults = question.IsAnswered || (GlobalState.DOS.CurrentParticipant.ProjectRoleId != RoleTypes.Respondent);
 			if (displayResults)
 			{
 				var stats = question.PollResponseStats;
@@ -375,7 +375,7 @@ namespace MobileBullet
 				{
 					foreach (var po in stats.Responses)
 					{
-						TemplateReplacer.Process(NextGen.Mobile.TemplateHtmlSource.PollResults_html, fieldName =>
+						TemplateReplacer.Process(EmbeddedAssets.PollOptionAnswered, fieldName =>
 						{
 							switch (fieldName)
 							{
@@ -392,14 +392,14 @@ namespace MobileBullet
 			{
 				foreach (var po in question.PollOptions)
 				{
-					TemplateReplacer.Process(NextGen.Mobile.TemplateHtmlSource.PollQuestions_html, fieldName =>
+					TemplateReplacer.Process(EmbeddedAssets.PollOption, fieldName =>
 					{
 						switch (fieldName)
 						{
 							case "[poll-input-type]":
 								// Multi-choice polls render checkboxes and single-choice polls
 								// render radios, so the browser enforces the one-selection rule.
-								return (question.AnswerTypeId == AnswerTypes.Poll_Multi ? "checkbox" : "radio");
+								return (question.AnswerTypeId == AnswerTypes.MultiAnswerPoll ? "checkbox" : "radio");
 							case "[poll-option-id]":
 								return po.Id.ToString(CultureInfo.InvariantCulture);
 							case "[poll-option-text]":
@@ -419,7 +419,7 @@ namespace MobileBullet
 			// With no option rows the outer poll template is skipped completely, so no empty table
 			// or title row appears.
 			if (!pollOptionsHtmlString.IsNullOrEmpty())
-				TemplateReplacer.Process(NextGen.Mobile.TemplateHtmlSource.Poll_html, fieldName =>
+				TemplateReplacer.Process(EmbeddedAssets.Poll, fieldName =>
 				{
 					switch (fieldName)
 					{
@@ -449,7 +449,7 @@ namespace MobileBullet
 
 			var respHtml = new StringBuilder();
 			foreach (var por in rows)
-				TemplateReplacer.Process(NextGen.Mobile.TemplateHtmlSource.PollSelectedOptions_html, fieldName =>
+				TemplateReplacer.Process(EmbeddedAssets.PollOptionResponseRow, fieldName =>
 				{
 					switch (fieldName)
 					{
@@ -460,7 +460,7 @@ namespace MobileBullet
 
 			// The selection wrapper is always rendered, even when the message has no poll
 			// responses.
-			TemplateReplacer.Process(NextGen.Mobile.TemplateHtmlSource.PollSelection_html, fieldName =>
+			TemplateReplacer.Process(EmbeddedAssets.PollOptionResponse, fieldName =>
 			{
 				switch (fieldName)
 				{
@@ -508,7 +508,7 @@ namespace MobileBullet
 			// Render the profile fields
 			m_HtmlMsgs.Clear();
 			foreach (var psr in rows)
-				TemplateReplacer.Process(NextGen.Mobile.TemplateHtmlSource.ProfileSummaryRow_html, fieldName =>
+				TemplateReplacer.Process(EmbeddedAssets.ProfileField, fieldName =>
 				{
 					switch (fieldName)
 					{
@@ -519,7 +519,7 @@ namespace MobileBullet
 					}
 				}, m_HtmlMsgs);
 			
-			TemplateReplacer.Process(NextGen.Mobile.TemplateHtmlSource.ProfileSummary_html, fieldname =>
+			TemplateReplacer.Process(EmbeddedAssets.ProfileSummary, fieldname =>
 			{
 				switch (fieldname)
 				{

@@ -1,4 +1,3 @@
-using Peltadex.Mobile.Universal.Http;
 
 namespace MobileBullet
 {

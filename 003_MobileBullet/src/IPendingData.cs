@@ -1,6 +1,5 @@
 using System;
 using ZenraRix;
-using Peltadex.Mobile.Universal;
 using System.ServiceModel;
 
 namespace MobileBullet {

@@ -1,5 +1,4 @@
 using ZenraRix;
-using Peltadex.Mobile.Universal;
 using System.ServiceModel;
 
 namespace MobileBullet {

@@ -13,7 +13,7 @@ namespace MobileBullet
 			NavBarModel = new NavBarSubModel(this, NavBarSubModel.Part.LoggingInView, Localized.LoggingInTitle, true);
 		}
 
-		protected override ZenraRix.MBBoardState ImplicitBoardState { get { return ZenraRix.MBBoardState.BoardNotChosen; } }
+		protected override MBBoardState ImplicitBoardState { get { return MBBoardState.BoardNotChosen; } }
 
 		/// <summary>
 		/// Needs no loaded data, so it can always be shown.

@@ -80,7 +80,8 @@ namespace MobileBullet
 
         public void SendAttachmentAsync(string hashkey, Guid clientGuid, Guid pendingDataGuid, MobileAttachment attachment, Action<SendAttachmentRequestResponse, Exception> callBack, Action<MobileAttachment, long, long> uploadProgressCallback)
         {
-            if (attachment.Deleted()) return;
+            // A deletion has nothing to upload; it is reported as cancelled so the send queue moves on.
+            if (attachment.Deleted()) { GlobalState.AppBase.BeginInvokeOnMainThread(() => callBack(new SendAttachmentRequestResponse { WasCancelled = true }, null)); return; }
             Log.Debug(this, "Web service call: Sending file " + attachment.FileUrl);
             var webServiceAddress = GlobalState.DOS.WebServiceAddress;
             ThreadPool.QueueUserWorkItem(x =>

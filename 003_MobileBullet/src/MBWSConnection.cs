@@ -65,12 +65,13 @@ namespace MobileBullet
             if (string.IsNullOrEmpty(webServiceAddress))
                 throw new ArgumentException("Should not be trying to create a WCF client before the MBS address is known");
             MBWSConnection.MobileBulletClient mobileBulletClient = new MBWSConnection.MobileBulletClient((System.ServiceModel.Channels.Binding) httpBinding, new System.ServiceModel.EndpointAddress(webServiceAddress));
+            // Opening here means the first call does not pay the channel-open cost, and an
+            // unreachable endpoint can fail at this point, inside CallAsync's try block. It comes
+            // first because reading InnerChannel opens the channel factory.
+            mobileBulletClient.Open();
             // OperationTimeout bounds each call on the channel, matching the two-minute binding
             // timeouts. When it is exceeded, a TimeoutException surfaces in CallAsync.
             mobileBulletClient.InnerChannel.OperationTimeout = TimeSpan.FromMinutes(2.0);
-            // Opening here means the first call does not pay the channel-open cost, and an
-            // unreachable endpoint can fail at this point, inside CallAsync's try block.
-            mobileBulletClient.Open();
             return mobileBulletClient;
         }
 
@@ -387,9 +388,35 @@ namespace MobileBullet
             /// </summary>
             private class MobileBulletClientChannel : System.ServiceModel.ClientBase<IMobileBullet>.ChannelBase<IMobileBullet>, IMobileBullet
             {
+                private readonly System.ServiceModel.ClientBase<IMobileBullet> m_Client;
+
                 public MobileBulletClientChannel(System.ServiceModel.ClientBase<IMobileBullet> client)
                   : base(client)
                 {
+                    m_Client = client;
+                }
+
+                /// <summary>
+                /// Calls the named operation and waits for its result. ChannelBase on .NET offers only
+                /// BeginInvoke/EndInvoke, so the call goes through a channel of the client's factory,
+                /// with this channel's operation timeout.
+                /// </summary>
+                private object Invoke(string methodName, object[] args)
+                {
+                    var channel = (IClientChannel)m_Client.ChannelFactory.CreateChannel();
+                    channel.OperationTimeout = ((IContextChannel)this).OperationTimeout;
+                    try
+                    {
+                        var result = typeof(IMobileBullet).GetMethod(methodName).Invoke(channel, args);
+                        channel.Close();
+                        return result;
+                    }
+                    catch (System.Reflection.TargetInvocationException e)
+                    {
+                        channel.Abort();
+                        System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+                        throw;
+                    }
                 }
 
                 public InterfaceVersionRequestResponse GetInterfaceVersion(InterfaceVersionRequest request)

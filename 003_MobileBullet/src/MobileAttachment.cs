@@ -3,7 +3,7 @@ using Peltadex.Mobile;
 using ZenraRix;
 using System.Linq;
 using System.Runtime.Serialization;
-using IPending;
+using static MobileBullet.IPending;
 
 namespace MobileBullet
 {
@@ -95,10 +95,7 @@ namespace MobileBullet
                 {
                     case MediaFileTypes.Image:
                     case MediaFileTypes.Video:
-                    case MediaFileTypes.Pdf:
-                    case MediaFileTypes.Rtf:
-                    case MediaFileTypes.Xls:
-                    case MediaFileTypes.Unknown:
+                    case MediaFileTypes.Document:
                         return DefaultAttachmentThumbnail;
                     case MediaFileTypes.Audio:
                         return DefaultAudioAttachmentThumbnail;
@@ -142,10 +139,7 @@ namespace MobileBullet
                 {
                     case MediaFileTypes.Image:
                     case MediaFileTypes.Video:
-                    case MediaFileTypes.Pdf:
-                    case MediaFileTypes.Rtf:
-                    case MediaFileTypes.Xls:
-                    case MediaFileTypes.Unknown:
+                    case MediaFileTypes.Document:
                         return DefaultThumbnailHtmlImgSrc;
                     case MediaFileTypes.Audio:
                         return DefaultAudioThumbnailHtmlImgSrc;
@@ -177,7 +171,7 @@ namespace MobileBullet
         public MobileAttachment()
             : base(-1)
         {
-            MediaType = MediaFileTypes.Unknown;
+            MediaType = MediaFileTypes.Document;
             FileUrl = string.Empty;
             ThumbnailUrl = string.Empty;
             Width = 0;

@@ -89,15 +89,15 @@ namespace MobileBullet
 			{
 				switch (AttachedTo)
 				{
-					case AttachTarget.None:																return null;
+					case AttachTarget.Nothing:																return null;
 					case AttachTarget.Question:															return GlobalState.DOS.Get<MobileQuestion>(AttachTargetId, true);
 					case AttachTarget.Message:															return GlobalState.DOS.Get<MobileMessage>(AttachTargetId, true);
 					case AttachTarget.PrivateMessage:													return GlobalState.DOS.Get<MobilePrivateMessage>(AttachTargetId, true);
 					// A pending question still resolves to MobileQuestion, unlike pending
 					// messages, which use their pending types.
-					case AttachTarget.Question|AttachTarget.PendingFlag:								return GlobalState.DOS.Get<MobileQuestion>(AttachTargetId, true);
-					case AttachTarget.Message|AttachTarget.PendingFlag:									return GlobalState.DOS.Get<PendingMessage>(AttachTargetId, true);
-					case AttachTarget.PrivateMessage|AttachTarget.PendingFlag:							return GlobalState.DOS.Get<PendingPrivateMessage>(AttachTargetId, true);
+					case AttachTarget.Question|AttachTarget.PendingBit:								return GlobalState.DOS.Get<MobileQuestion>(AttachTargetId, true);
+					case AttachTarget.Message|AttachTarget.PendingBit:									return GlobalState.DOS.Get<PendingMessage>(AttachTargetId, true);
+					case AttachTarget.PrivateMessage|AttachTarget.PendingBit:							return GlobalState.DOS.Get<PendingPrivateMessage>(AttachTargetId, true);
 					// Any other flag combination throws ArgumentOutOfRangeException.
 					default:																			throw new ArgumentOutOfRangeException();
 				}
@@ -112,7 +112,7 @@ namespace MobileBullet
 
         //----------------------------------------------------------------------
         protected MobileAttachableData(int id)
-            : this(AttachTarget.None, 0, id, null, ZenraRix.Constants.SqlMinTime)
+            : this(AttachTarget.Nothing, 0, id, null, ZenraRix.Constants.SqlMinTime)
         {}
         
         //----------------------------------------------------------------------

@@ -48,7 +48,7 @@ Hashkey = string.Empty;
 BoardId = default(int);
 ParticipantId = default(int);
 // New links start in the participant role until the service supplies another.
-RoleId = RoleTypes.ParticipantOption;
+RoleId = RoleTypes.Respondent;
 LastSeen = default(DateTimeOffset?);
 }
 public MobileBoardParticipant (ZenraRix.IBoardParticipant bp) : base (bp) {

@@ -33,6 +33,10 @@ return GlobalState.DOS.CurrentBoard;
 [Ignore]
 ZenraRix.IBoard ZenraRix.ICommunication.Board { get { return Board; } }
 [Ignore]
+public IEnumerable<MobileParticipant> Recipients { get {
+return RecipientIds.Select(id => GlobalState.DOS.Get<MobileParticipant>(id, true));
+} }
+[Ignore]
 IEnumerable<ZenraRix.IParticipant> ZenraRix.ICommunication.Recipients { get { return Recipients.Cast<ZenraRix.IParticipant>(); } }
 [Ignore]
 public IEnumerable<MobileCommunicationRecipient> CommunicationRecipients { get {

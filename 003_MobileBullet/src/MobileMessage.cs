@@ -76,7 +76,7 @@ public bool IsEditable {
 
                 // Questions with a non-open answer type are editable only if they also ask for
                 // extra text.
-                if (Question.AnswerTypeId != AnswerTypes.Open && !Question.RequiresAdditionalTextAnswer)
+                if (Question.AnswerTypeId != AnswerTypes.Text && !Question.RequiresAdditionalTextAnswer)
                     return false;
 
                 var p = GlobalState.DOS.CurrentProject;
@@ -105,7 +105,7 @@ public bool IsReplyable {
                 if (this.AuthoredByUser)
                     return false;
                 var r = GlobalState.DOS.CurrentBoardParticipant.RoleId;
-                return r == RoleTypes.PrincipalInvestigatorOption || r == RoleTypes.ModeratorOption || r == RoleTypes.ParticipantOption;
+                return r == RoleTypes.Moderator || r == RoleTypes.Respondent;
             }
         }
 [DataMember(Name="AuId")]

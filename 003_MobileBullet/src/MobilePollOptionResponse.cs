@@ -1,6 +1,6 @@
 using System;
 using System.Runtime.Serialization;
-using IPending;
+using static MobileBullet.IPending;
 using ZenraRix;
 
 namespace MobileBullet

@@ -126,10 +126,10 @@ namespace MobileBullet
         public MobileProfileField()
             : base( -1 )
         {
-            FieldType = ProfileFieldTypes.ShortString;
+            FieldType = ProfileFieldTypes.Text;
             DisplayOrder = 0;
             ProjectId = 0;
-            Visibility = ProfileFieldVisibilitySettings.OnlySelf;
+            Visibility = ProfileFieldVisibilitySettings.ModeratorsOnly;
             // This goes through the setter, so the minimum time is kept as its UTC ticks.
             CreatedOn = Constants.SqlMinTime;
         }

@@ -1,7 +1,7 @@
 using System;
 using System.Runtime.Serialization;
 using Peltadex.Mobile.Sqlite;
-using IPending;
+using static MobileBullet.IPending;
 using ZenraRix;
 
 namespace MobileBullet

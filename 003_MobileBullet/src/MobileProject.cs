@@ -83,10 +83,10 @@ namespace MobileBullet
         {
             Name = string.Empty;
             DefaultLanguageId = null;
-            NamePrivacyMode = FullNamePrivacyModes.YesYesOrBlank;
+            NamePrivacyMode = FullNamePrivacyModes.FullName;
             EditMessageTimeInMinutes = null;
             AllowRespondentToRespondentPMs = false;
-            ProfileImagesVisibility = ProfileFieldVisibilitySettings.OnlySelf;
+            ProfileImagesVisibility = ProfileFieldVisibilitySettings.ModeratorsOnly;
             EnableGeolocation = false;
         }
 

@@ -107,8 +107,8 @@ namespace MobileBullet
     public MobileQuestion()
       : base(-1 /*used for tables not copied to client*/)
     {
-      QuestionTypeId = QuestionTypes.Normal;
-      AnswerTypeId = AnswerTypes.HtmlAndOptionalMedia;
+      QuestionTypeId = QuestionTypes.Text;
+      AnswerTypeId = AnswerTypes.Text;
       Title = string.Empty;
       Body = string.Empty;
       Position = 0;

@@ -43,7 +43,7 @@ private long LastAccessTimeTicks { get; set; }
 /// <summary>
 /// Zero ids with the user role form an empty placeholder record.
 /// </summary>
-public MobileQuestionViewed() : this(0, 0, RoleTypes.UserOption) {}
+public MobileQuestionViewed() : this(0, 0, RoleTypes.Respondent) {}
 public MobileQuestionViewed (int participantId, int questionId, RoleTypes role) : base(-1) {
 this.ParticipantId = participantId;
 this.QuestionId = questionId;

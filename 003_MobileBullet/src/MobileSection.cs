@@ -52,7 +52,7 @@ namespace MobileBullet
     long? EndDateSetOnSectionTicks { get; set; }
 
     /// <summary>
-    /// Defaults for deserialisation; the access type falls back to ReadOnly.
+    /// Defaults for deserialisation; the access type falls back to Closed.
     /// </summary>
     public MobileSection()
       : base(-1 /*used for tables not copied to client*/)
@@ -62,7 +62,7 @@ namespace MobileBullet
       Title = string.Empty;
       SectionHeader = string.Empty;
       Position = 0;
-      AccessType = AccessTypes.ReadOnly;
+      AccessType = AccessTypes.Closed;
       PublishDateSetOnSection = null;
       EndDateSetOnSection = null;
     }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
 using Peltadex.Mobile;
 
@@ -35,11 +34,16 @@ namespace MobileBullet
 		public NavBarSubModel NavBarModel { get; protected set; }
 
 		/// <summary>
-		/// Follows the board's culture, which Localized.Culture is set to when a board opens.
+		/// Whether the board's language runs right to left; false while no board is loaded.
 		/// </summary>
 		public bool RTL
 		{
-			get { return (Localized.Culture ?? CultureInfo.CurrentUICulture).TextInfo.IsRightToLeft; }
+			get
+			{
+				var board = GlobalState.DOS.CurrentBoard;
+				var language = board == null ? null : GlobalState.DOS.Find<MobileLanguage>(board.LanguageId);
+				return language != null && language.RightToLeft;
+			}
 		}
 
 		public virtual string ViewDescription

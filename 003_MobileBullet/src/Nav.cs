@@ -62,7 +62,7 @@ class Nav {
 
 	#endregion
 
-	public void NavBack( IView fromView, AnimationStyle animation = AnimationStyle.SlideLeftToRight ) {
+	public void NavBack( IView fromView, AnimationStyle animation = AnimationStyle.Back ) {
 		// flag to stop multiple screen navigations in response to a single action
 		if ( HasNavigated == true )
 			return;
@@ -75,7 +75,7 @@ class Nav {
 			return;
 		HasNavigated = true;
 		// ModalFlipDown reverses the ModalFlipUp used when NavForward opens a non-normal view.
-		GlobalState.AppBase.NavigateBack( fromView, AnimationStyle.ModalFlipDown );
+		GlobalState.AppBase.NavigateBack( fromView, AnimationStyle.ClosePopup );
 	}
 
 	// preserves existing navigation history unless history does not exist
@@ -108,9 +108,9 @@ class Nav {
 			NavTarget nt = ns.Top;
 			// if the top of the stack is a modal view, pop it
 			AnimationStyle animationStyle = AnimationStyle.None;
-			if ( GlobalState.AppBase.GetViewInfo( nt ).Kind == ViewKind.PopUp ) {
+			if ( GlobalState.AppBase.GetViewInfo( nt ).Kind == ViewKind.PopOver ) {
 				ns.Pop();
-				animationStyle = AnimationStyle.ModalFlipDown;
+				animationStyle = AnimationStyle.ClosePopup;
 			}
 			// Comparison is by view id only: a target whose id matches the old or new top is not
 			// pushed, even with other parameters, so several callers remove matching entries
@@ -119,7 +119,7 @@ class Nav {
 				ns.Push( target );
 				// If nothing is pushed, the animation stays None, or ModalFlipDown after a pop-up
 				// was closed.
-				animationStyle = GlobalState.AppBase.GetViewInfo( target ).Kind == ViewKind.Normal ? AnimationStyle.SlideRightToLeft : AnimationStyle.ModalFlipUp;
+				animationStyle = GlobalState.AppBase.GetViewInfo( target ).Kind == ViewKind.Default ? AnimationStyle.Forward : AnimationStyle.OpenPopup;
 			}
 			// save scroll position in view state
 			var scrollable = fromView as IViewWithWebView;

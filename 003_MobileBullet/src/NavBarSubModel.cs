@@ -51,9 +51,9 @@ namespace MobileBullet
 
 		public static Part AdjustPartsForRole(Part parts, RoleTypes role)
 		{
-			// A super-admin shouldn't see the activity button, because populating the actvity count would be expensive
-			// Refer to ToDoViewModel.IsTypeOfInterest
-			return parts & ((role != RoleTypes.SuperAdministrator) ? ~Part.ToDosBtn : ~Part.ActivityBtn);
+			// Respondents, who answer the questions, get the to-do button; the other roles follow the
+			// board's activity instead. Refer to ToDoViewModel.IsTypeOfInterest
+			return parts & ((role != RoleTypes.Respondent) ? ~Part.ToDosBtn : ~Part.ActivityBtn);
 		}
 
 

@@ -43,7 +43,7 @@ namespace MobileBullet
             // A student can respond only while the question is answerable on mobile and open, and
             // is either unanswered or takes more than one submission.
             var isResponsable = question.IsAnswerableOnMobile()  &&  question.CurrentlyWithinStartEndDate()  &&
-                ( !question.IsAnswered  ||  question.AllowMultiSubmission )  &&  roleId == RoleTypes.Student;
+                ( !question.IsAnswered  ||  question.AllowMultiSubmission )  &&  roleId == RoleTypes.Respondent;
             if(isResponsable)
             {
                 parts |= Part.ConversationView;
@@ -62,12 +62,12 @@ namespace MobileBullet
             // never stand in for an unsent reply.
             var isAccomplishable = (question.IsAnswered  ||  !question.CurrentlyWithinStartEndDate()  ||  question.UnanswerableViewed)  &&
                 !((EditableMessage)m_EditableMessage).SendEnabled  &&
-                roleId == RoleTypes.Student;
+                roleId == RoleTypes.Respondent;
             if(isAccomplishable)
             {
                 // The check mark also shows when nothing is left to go to, so the bar is never
                 // empty for a finished student.
-                if( (question.IsAnswered && question.AnswerTypeId != AnswerTypes.Unanswerable) || NextQuestion == null)
+                if( (question.IsAnswered && question.AnswerTypeId != AnswerTypes.Information) || NextQuestion == null)
                     parts |= Part.CheckMark | Part.ResponseText;
                 if(NextQuestion != null)
                     parts |= Part.NextBtn;

@@ -2,12 +2,10 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 using Peltadex.Mobile;
-using Peltadex.Mobile.Graphics;
 using ZenraRix;
 using System.Linq.Expressions;
 using System.Text;
 using Action = System.Action;
-using StudentProf.MD;
 
 namespace MobileBullet
 {
@@ -101,8 +99,8 @@ namespace MobileBullet
                 // The spinner only shows for answerable questions whose discussion should have
                 // messages (already answered, or shared access), while none are loaded and an
                 // update is still running.
-                if( this.Question.AnswerTypeId != AnswerTypes.Unanswerable  &&
-                    ( this.Question.IsAnswered  ||  IQuestionExtns.AccessType(Question) == AccessTypes.Shared ) )
+                if( this.Question.AnswerTypeId != AnswerTypes.Information  &&
+                    ( this.Question.IsAnswered  ||  IQuestionExtns.AccessType(Question) == AccessTypes.Open ) )
                 {
                     if (!VisibleMessages.Any())
                         return GlobalState.DOS.UpdateInProgress();
@@ -117,8 +115,8 @@ namespace MobileBullet
             // If the question has not yet been answered and the user is responsible for it, create an empty unsent
             // message.  The unsent empty message has the purpose of generating a Qualtrics URL. That is done here,
             // because knowing the student has seen the question is a pre-requisite for getting the URL.
-            if(Question.AnswerTypeId == AnswerTypes.Unanswerable  &&  !Question.IsAnswered  &&
-               GlobalState.DOS.CurrentParticipant.ProjectRoleId == RoleTypes.Student)
+            if(Question.AnswerTypeId == AnswerTypes.Information  &&  !Question.IsAnswered  &&
+               GlobalState.DOS.CurrentParticipant.ProjectRoleId == RoleTypes.Respondent)
             {
                 // Throw away any existing draft so the placeholder answer does not carry over
                 // text, poll picks or attachments.

@@ -31,14 +31,13 @@ namespace MobileBullet
 			// Any role not listed throws, so adding a role here means adding a case for it.
 			switch (GlobalState.DOS.CurrentParticipant.ProjectRoleId)
 			{
-				case RoleTypes.Administrator:
+				case RoleTypes.Moderator:
 					// Nothing to hide, all items are true to all roles
 					break;
-				case RoleTypes.Participant:
-				case RoleTypes.Guest:
+				case RoleTypes.Observer:
 					m_TutorialItems.RemoveAll(t => t.m_target == TargetControl.ToDo);
 					break;
-				case RoleTypes.SuperAdministrator:
+				case RoleTypes.Respondent:
 					m_TutorialItems.RemoveAll(t => t.m_target == TargetControl.Activity);
 					break;
 				default:
@@ -143,7 +142,7 @@ namespace MobileBullet
 
 		public void ActionFinish()
 		{
-			Nav.NavBack(View, AnimationStyle.DisplaceHalf);
+			Nav.NavBack(View, AnimationStyle.ClosePopup);
 			RaiseModelChangedEvent(EModelChangedEventSource.ViewModelDataUpdated);
 		}
 		#endregion TutorialViewModel Next/Back buttons

@@ -55,7 +55,7 @@ namespace MobileBullet
 		}
 
 		//----------------------------------------------------------------------
-		public static T ShallowCopy<T>(T from, T to)
+		public static T ShallowCopy<T>(this T from, T to)
 		{
 			// NonPublic is included so private and backing fields are copied too; static fields
 			// are left alone.
@@ -75,6 +75,23 @@ namespace MobileBullet
 			}
 			
 			return to;
+		}
+
+		//----------------------------------------------------------------------
+		/// <summary>
+		/// The public properties of a reference type that hold a value on obj; a property whose
+		/// getter throws counts as holding none.
+		/// </summary>
+		public static IEnumerable<PropertyInfo> NonNullReferenceProperties(this object obj)
+		{
+			return obj.GetType().AllProperties(BindingFlags.Public | BindingFlags.Instance)
+				.Where(p => !p.PropertyType.IsValueType && p.GetIndexParameters().Length == 0 && ValueOrNull(p, obj) != null);
+		}
+
+		static object ValueOrNull(PropertyInfo p, object obj)
+		{
+			try { return p.GetValue(obj, null); }
+			catch (TargetInvocationException) { return null; }
 		}
 
 		//----------------------------------------------------------------------
@@ -298,7 +315,7 @@ namespace MobileBullet
         {
         	switch (Mime.Parse(mime).Type)
         	{
-        		default:		return MediaFileTypes.Unknown;
+        		default:		return MediaFileTypes.Document;
         		case "image":	return MediaFileTypes.Image;
         		case "video":	return MediaFileTypes.Video;
         		case "audio":	return MediaFileTypes.Audio;

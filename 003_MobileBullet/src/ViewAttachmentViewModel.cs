@@ -73,8 +73,8 @@ namespace MobileBullet
 
 
 		/// <summary>
-		/// Computed on each read from NavTarget. Unknown throws, and any unlisted type falls
-		/// through to the video control.
+		/// Computed on each read from NavTarget. Any unlisted type falls through to the video
+		/// control.
 		/// </summary>
 		public DisplayMethod MediaDisplayMethod
 		{
@@ -82,15 +82,11 @@ namespace MobileBullet
 			{
 				switch (NavTarget.AttachmentType)
 				{
-					case MediaFileTypes.Flash:
 					case MediaFileTypes.Image:
 					case MediaFileTypes.Document:
-					case MediaFileTypes.Other:
 						return DisplayMethod.WebViewControl;
 					case MediaFileTypes.Audio:
 						return DisplayMethod.AudioControl;
-					case MediaFileTypes.Unknown:
-						throw new ArgumentOutOfRangeException();
 					case MediaFileTypes.Video:
 					default:
 						return DisplayMethod.VideoControl;

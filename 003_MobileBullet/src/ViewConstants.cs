@@ -1,4 +1,3 @@
-using Xamarin.Mobile;
 using Peltadex.Mobile;
 
 namespace MobileBullet
