@@ -31,5 +31,10 @@ namespace Peltadex.Mobile.Droid
 
 		public bool OwnFile { get; private set; }
 
+		public Stream GetStream()
+		{
+			return File.OpenRead(Path);
+		}
+
 	}
 }

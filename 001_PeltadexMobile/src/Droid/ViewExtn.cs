@@ -42,6 +42,10 @@ namespace Peltadex.Mobile.Droid
 		{
 			return new ViewGroup.LayoutParams(w, h);
 		}
+		public static ViewGroup.LayoutParams FillFill(this Content.Context ctx)
+		{
+			return new ViewGroup.LayoutParams(Fill, Fill);
+		}
 
 		/// <summary>
 		/// The parent is unused here; extension syntax just lets a call read like the typed
@@ -188,6 +192,16 @@ namespace Peltadex.Mobile.Droid
 		public static float dp(this float f, Content.Context ctx)
 		{
 			return TypedValue.ApplyDimension(ComplexUnitType.Dip, f, ctx.Resources.DisplayMetrics);
+		}
+
+		public static int dp(this Content.Context ctx, int i)
+		{
+			return i.dp(ctx);
+		}
+
+		public static float dp(this Content.Context ctx, float f)
+		{
+			return f.dp(ctx);
 		}
 
 		// view hierarchy
