@@ -289,7 +289,18 @@ namespace Android.Support.V4.App
 
       internal FragmentTransaction(FragmentManager manager) { m_manager = manager; }
 
+      public const int TransitNone = 0;
+      public const int TransitFragmentOpen = 4097;
+      public const int TransitFragmentClose = 8194;
+
       internal int[] Animations { get; private set; }
+      internal int Transition { get; private set; }
+
+      public FragmentTransaction SetTransition(int transit)
+      {
+         Transition = transit;
+         return this;
+      }
 
       public FragmentTransaction Add(Fragment fragment, string tag) { return Add(0, fragment, tag); }
       public FragmentTransaction Add(int containerViewId, Fragment fragment, string tag) { m_ops.Add(() => m_manager.Add(fragment, containerViewId, tag)); return this; }

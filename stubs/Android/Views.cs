@@ -150,6 +150,9 @@ namespace Android.Views
          return true;
       }
 
+      /// <summary>Whether a tap on it does something (else it goes to the parent).</summary>
+      internal bool HandlesTaps { get { return Clickable || Touch != null; } }
+
       /// <summary>What a finger tap does: the touch listener sees it first; unhandled, it becomes a click.</summary>
       internal bool DispatchTap()
       {
@@ -160,14 +163,14 @@ namespace Android.Views
             if(a.Handled)
                return true;
          }
-         if(Focusable || FocusableInTouchMode)
-            RequestFocus();
+         RequestFocus();
          return PerformClick();
       }
 
       public bool RequestFocus()
       {
-         if(!(Focusable || FocusableInTouchMode) || Visibility != ViewStates.Visible || !Enabled)
+         // In touch mode only views focusable in touch mode (text fields) take focus.
+         if(!FocusableInTouchMode || Visibility != ViewStates.Visible || !Enabled)
             return false;
          View root = RootView;
          View old = root.m_focused;
@@ -235,6 +238,7 @@ namespace Android.Views
       public DescendantFocusability DescendantFocusability { get; set; } = DescendantFocusability.BeforeDescendants;
       public int ChildCount { get { return m_children.Count; } }
       public View GetChildAt(int index) { return index >= 0 && index < m_children.Count ? m_children[index] : null; }
+      public int IndexOfChild(View child) { return m_children.IndexOf(child); }
 
       public void AddView(View child) { AddView(child, -1); }
 

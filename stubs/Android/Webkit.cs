@@ -192,10 +192,9 @@ namespace Android.Webkit
          return () => href;
       }
 
-      private static string Mark(string attrs)
-      {
-         return "(" + (Regex.IsMatch(attrs, @"\bchecked\b", RegexOptions.IgnoreCase) ? "x" : " ") + ")";
-      }
+      private static bool IsChecked(string attrs) { return Regex.IsMatch(Regex.Replace(attrs, @"""[^""]*""|'[^']*'", ""), @"\bchecked\b", RegexOptions.IgnoreCase); }
+
+      private static string Mark(string attrs) { return "(" + (IsChecked(attrs) ? "x" : " ") + ")"; }
 
       /// <summary>An input's click: a checkbox toggles, a radio button becomes checked; then its onclick
       /// call is worked out with the input's value and checked state.</summary>
@@ -206,7 +205,7 @@ namespace Android.Webkit
          Match fn;
          if(!call.Success || !functions.TryGetValue(call.Groups[1].Value, out fn))
             return null;
-         bool isChecked = Regex.IsMatch(attrs, @"\bchecked\b", RegexOptions.IgnoreCase);
+         bool isChecked = IsChecked(attrs);
          bool radio = string.Equals(Attr(attrs, "type"), "radio", StringComparison.OrdinalIgnoreCase);
          string newChecked = (radio || !isChecked) ? "true" : "false";
          string[] args = call.Groups[2].Value.Split(',').Select(a => a.Trim()).ToArray();
