@@ -47,6 +47,7 @@ namespace Android.Host
       private static Xamarin.Geolocation.Position s_position;
       private static bool s_networkConnected = true;
       private static string s_gcmSender;
+      private static string s_home;
 
       public const string GcmRegister = "com.google.android.c2dm.intent.REGISTER";
       public const string GcmUnregister = "com.google.android.c2dm.intent.UNREGISTER";
@@ -89,6 +90,7 @@ namespace Android.Host
          string personal = Path.Combine(DataDir, "files");
          Directory.CreateDirectory(personal);
          Directory.CreateDirectory(ExternalStorageDir);
+         s_home = System.Environment.GetEnvironmentVariable("HOME");
          System.Environment.SetEnvironmentVariable("HOME", personal);
          m_contentResolver = new ContentResolver();
          SetSticky();
@@ -104,7 +106,7 @@ namespace Android.Host
       }
 
       /// <summary>Finishes every activity (pause, stop, destroy), then stops the main thread and forgets the
-      /// device's state (files stay in DataDir).</summary>
+      /// device's state (files stay in DataDir; HOME is put back).</summary>
       public static void Shutdown()
       {
          Invoke(() =>
@@ -131,6 +133,7 @@ namespace Android.Host
          SharedPreferences.Forget();
          Application = null;
          s_position = null;
+         System.Environment.SetEnvironmentVariable("HOME", s_home);
       }
 
       // ---- main thread ----
