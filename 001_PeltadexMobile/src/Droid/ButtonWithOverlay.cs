@@ -1,0 +1,45 @@
+using System;
+using Android.Content;
+using Android.Graphics;
+using Android.Widget;
+
+namespace Peltadex.Mobile.Droid
+{
+	/// <summary>
+	/// A button with a badge over it, such as a count of new items: OverlayText in a circle with a
+	/// border.
+	/// </summary>
+	public class ButtonWithOverlay : Button
+	{
+		private string m_OverlayText;
+
+		public ButtonWithOverlay(Context context) : base(context)
+		{
+			OverlayPosition = new PointF(0f, 0f);
+		}
+
+		/// <summary>
+		/// null or "" shows no badge.
+		/// </summary>
+		public string OverlayText
+		{
+			get { return m_OverlayText; }
+			set
+			{
+				m_OverlayText = value;
+				Invalidate();
+			}
+		}
+
+		public Color OverlayTextColor { get; set; }
+		public Color OverlayBkgdColor { get; set; }
+		public Color OverlayBorderColor { get; set; }
+		public float OverlayTextSizePx { get; set; }
+
+		/// <summary>
+		/// Where the badge's centre is, from the button's top right corner in badge diameters, x to
+		/// the right and y upwards: (-.5, -.5) puts the badge just inside the corner.
+		/// </summary>
+		public PointF OverlayPosition { get; set; }
+	}
+}

@@ -1,0 +1,59 @@
+using System;
+using Android.Content;
+using Android.Graphics;
+using Android.Views;
+using Android.Widget;
+
+namespace Peltadex.Mobile.Droid
+{
+	/// <summary>
+	/// A pop-over: a rounded box, BoxMargin in from the view's edges, with a pointer from the box
+	/// to the control it is about; the rest of the view is washed with OverlayColour. Children are
+	/// laid out inside the box.
+	/// </summary>
+	public class CalloutBox : RelativeLayout
+	{
+		private static readonly Color BoxColour = Color.Argb(0xE6, 0x30, 0x30, 0x30);
+
+		private Rect m_BoxMargin = new Rect();
+		private View m_Target;
+		private float m_TargetX, m_TargetY;
+
+		public CalloutBox(Context context) : base(context)
+		{
+			CornerRadii = new PointF(0f, 0f);
+		}
+
+		public PointF CornerRadii { get; set; }
+		public Color OverlayColour { get; set; }
+
+		/// <summary>
+		/// The box's distance from each edge of the view; it is also the view's padding, so the
+		/// children stay inside the box.
+		/// </summary>
+		public Rect BoxMargin
+		{
+			get { return m_BoxMargin; }
+			set
+			{
+				m_BoxMargin = value;
+				SetPadding(value.Left, value.Top, value.Right, value.Bottom);
+				Invalidate();
+			}
+		}
+
+		/// <summary>
+		/// Points the box at (px, py) on target: from its centre in halves of its width and height,
+		/// so -1 and 1 are its edges. The target's position is read in its parent's co-ordinates,
+		/// which must share this view's origin. A null target, or a point inside the box, gives no
+		/// pointer.
+		/// </summary>
+		public void TargetControl(View target, float px, float py)
+		{
+			m_Target = target;
+			m_TargetX = px;
+			m_TargetY = py;
+			Invalidate();
+		}
+	}
+}
