@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Runtime.Serialization;
 
 namespace Peltadex.Mobile
 {
@@ -9,10 +8,9 @@ namespace Peltadex.Mobile
 	/// The app's navigation history; the top entry is the view on screen. Enumerates from the
 	/// bottom up.
 	/// </summary>
-	[DataContract]
 	public class NavigationStack : IEnumerable<NavTarget>
 	{
-		[DataMember] private readonly List<NavTarget> m_Stack = new List<NavTarget>();
+		private readonly List<NavTarget> m_Stack = new List<NavTarget>();
 
 		public int Count { get { return m_Stack.Count; } }
 
