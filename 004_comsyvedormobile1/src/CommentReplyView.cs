@@ -6,7 +6,6 @@ using Android.Views;
 using Android.Webkit;
 using Android.Widget;
 using Peltadex.Mobile;
-using Peltadex.Mobile.Cmn;
 using Peltadex.Mobile.Droid;
 using MobileBullet;
 using Java.Lang;

@@ -40,7 +40,7 @@ namespace com.syvedor.mobile1
             // The registration id is kept for developer use before the app state hears about it on
             // the main thread.
             DevOnly.PushNotificationRegId = registrationId;
-            global.BeginInvokeOnMainThread(() => GlobalState.ReceivedPushRegistrationFromProvider(registrationId, PushNotificationDomainModel.PushProviders.Gcm));
+            global.BeginInvokeOnMainThread(() => GlobalState.ReceivedPushRegistrationFromProvider(registrationId, PushNotificationDomainModel.PushProviders.Google));
         }
         protected override void OnUnRegistered(Context context, string registrationId)
         {
