@@ -77,8 +77,8 @@ namespace Android.Host
       };
 
       /// <summary>
-      /// Starts the device with the app's files under dataDir (SpecialFolder.Personal is dataDir/files, the
-      /// external storage dataDir/sdcard), then creates the manifest's Application and calls its OnCreate
+      /// Starts the device with the app's files under dataDir (HOME is dataDir, so SpecialFolder.Personal is
+      /// dataDir/Documents on .NET for Unix; the external storage is dataDir/sdcard), then creates the manifest's Application and calls its OnCreate
       /// on the main thread.
       /// </summary>
       public static void Boot(string dataDir, Manifest manifest, Type resourceClass, string resourceDir)
@@ -87,11 +87,10 @@ namespace Android.Host
          Manifest = manifest;
          ResourceClass = resourceClass;
          ResourceDir = resourceDir;
-         string personal = Path.Combine(DataDir, "files");
-         Directory.CreateDirectory(personal);
-         Directory.CreateDirectory(ExternalStorageDir);
          s_home = System.Environment.GetEnvironmentVariable("HOME");
-         System.Environment.SetEnvironmentVariable("HOME", personal);
+         System.Environment.SetEnvironmentVariable("HOME", DataDir);
+         Directory.CreateDirectory(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal, System.Environment.SpecialFolderOption.DoNotVerify));
+         Directory.CreateDirectory(ExternalStorageDir);
          m_contentResolver = new ContentResolver();
          SetSticky();
          MainLoop.Start();

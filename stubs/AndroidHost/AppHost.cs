@@ -39,15 +39,20 @@ namespace AndroidHost
       private int m_toastsShown;
       private int m_errorsShown;
 
-      /// <summary>The app's manifest in this repository: 004_comsyvedormobile1/Resources/AndroidManifest.xml.</summary>
+      /// <summary>The app's manifest in this repository: 004_comsyvedormobile1/Resources/AndroidManifest.xml
+      /// (the repository as built, else found above the current or the program's directory).</summary>
       public static string AppManifestPath
       {
          get
          {
-            for(string dir = AppContext.BaseDirectory; dir != null; dir = Path.GetDirectoryName(dir))
-               if(File.Exists(Path.Combine(dir, "Zenvotro.sln")))
-                  return Path.Combine(dir, "004_comsyvedormobile1", "Resources", "AndroidManifest.xml");
-            throw new FileNotFoundException("Zenvotro.sln not found above " + AppContext.BaseDirectory);
+            var built = typeof(AppHost).Assembly.GetCustomAttributes(typeof(System.Reflection.AssemblyMetadataAttribute), false)
+                                                .Cast<System.Reflection.AssemblyMetadataAttribute>().FirstOrDefault(a => a.Key == "RepoRoot");
+            IEnumerable<string> starts = new[] { built == null ? null : built.Value, Directory.GetCurrentDirectory(), AppContext.BaseDirectory };
+            foreach(string start in starts.Where(d => d != null))
+               for(string dir = Path.GetFullPath(start); dir != null; dir = Path.GetDirectoryName(dir))
+                  if(File.Exists(Path.Combine(dir, "Zenvotro.sln")))
+                     return Path.Combine(dir, "004_comsyvedormobile1", "Resources", "AndroidManifest.xml");
+            throw new FileNotFoundException("Zenvotro.sln not found");
          }
       }
 
@@ -418,7 +423,7 @@ namespace AndroidHost
          if(id != null)
             sb.Append(" #").Append(id);
          if(v is TextView tv && tv.Text.Length != 0)
-            sb.Append(" \"").Append(tv.Text.Replace("\n", "\\n")).Append('"');
+            sb.Append(" \"").Append(Shorten(tv.Text).Replace("\n", "\\n")).Append('"');
          if(v.Tag is Java.Lang.String tag)
             sb.Append(" tag=\"").Append(tag).Append('"');
          if(v is CompoundButton cb)
@@ -433,6 +438,9 @@ namespace AndroidHost
             sb.Append(" [focused]");
          return sb.ToString();
       }
+
+      /// <summary>A long text is cut, as a screen shows only its start without scrolling.</summary>
+      private static string Shorten(string text) { return text.Length <= 400 ? text : text.Substring(0, 400) + "... (" + (text.Length - 400) + " more characters)"; }
 
       private static string IdName(int id)
       {
