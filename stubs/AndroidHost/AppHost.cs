@@ -143,7 +143,8 @@ namespace AndroidHost
             }
             foreach(Dialog d in Device.Dialogs)
             {
-               sb.AppendLine("dialog: " + string.Join(" / ", d.Lines));
+               string lines = string.Join(" / ", d.Lines);
+               sb.AppendLine(lines.Length == 0 ? "dialog" : "dialog: " + lines);
                if(d.ContentView != null)
                   Tree(sb, d.ContentView, 2);
                string choices = string.Join(" ", d.Choices.Select(c => "[" + c.Key + "]"));
