@@ -28,9 +28,9 @@ namespace Peltadex.Mobile.Droid
 			ReceiverPort = 57456;
 			EchoToLogcat = false;
 			EchoToNetwork = false;
-			// The consumer thread loops forever and is never stopped; it is started last so every
-			// field it reads is already set.
-			new Thread(ConsumeLogEntries).Start(m_Buffer);
+			// The consumer thread loops forever and is never stopped (a background thread, so it
+			// does not keep the process alive); it is started last so every field it reads is already set.
+			new Thread(ConsumeLogEntries) { IsBackground = true }.Start();
 		}
 
 		private struct LogEntry
