@@ -1,5 +1,6 @@
 // Stand-in for Mono.Android's Android.Graphics and Android.Graphics.Drawables over SkiaSharp: bitmaps are
-// really decoded, encoded, scaled, transformed and drawn on; drawables draw themselves on a canvas.
+// really decoded, encoded, scaled, transformed and drawn on; drawables draw themselves on a canvas, and views
+// draw shapes and text on one (the canvas keeps the texts drawn).
 using System;
 using System.IO;
 using System.Linq;
@@ -98,12 +99,53 @@ namespace Android.Graphics
       public LightingColorFilter(int mul, int add) { Sk = SKColorFilter.CreateLighting(new SKColor((uint)mul), new SKColor((uint)add)); }
    }
 
+   public sealed class RectF : Java.Lang.Object
+   {
+      public RectF(float left, float top, float right, float bottom) { Left = left; Top = top; Right = right; Bottom = bottom; }
+
+      public float Left { get; set; }
+      public float Top { get; set; }
+      public float Right { get; set; }
+      public float Bottom { get; set; }
+      public float Width() { return Right - Left; }
+      public float Height() { return Bottom - Top; }
+
+      internal SKRect Sk { get { return new SKRect(Left, Top, Right, Bottom); } }
+   }
+
+   /// <summary>Colour, style and stroke for shapes; size and alignment for text (in the default typeface).</summary>
    public class Paint : Java.Lang.Object
    {
       internal readonly SKPaint Sk = new SKPaint();
+      internal readonly SKFont Font = new SKFont();
       private ColorFilter m_filter;
+      private Align m_align = Align.Left;
+
+      public sealed class Align : Java.Lang.Object
+      {
+         internal readonly SKTextAlign Sk;
+         private Align(SKTextAlign sk) { Sk = sk; }
+         internal static Align Left { get; } = new Align(SKTextAlign.Left);
+         public static Align Center { get; } = new Align(SKTextAlign.Center);
+      }
+
+      public sealed class Style : Java.Lang.Object
+      {
+         internal readonly SKPaintStyle Sk;
+         private Style(SKPaintStyle sk) { Sk = sk; }
+         public static Style Fill { get; } = new Style(SKPaintStyle.Fill);
+         public static Style Stroke { get; } = new Style(SKPaintStyle.Stroke);
+      }
 
       public ColorFilter ColorFilter { get { return m_filter; } set { SetColorFilter(value); } }
+      public Color Color { get { return new Color((int)(uint)Sk.Color); } set { Sk.Color = value.Sk; } }
+      public bool AntiAlias { get { return Sk.IsAntialias; } set { Sk.IsAntialias = value; } }
+      public float StrokeWidth { get { return Sk.StrokeWidth; } set { Sk.StrokeWidth = value; } }
+      public float TextSize { get { return Font.Size; } set { Font.Size = value; } }
+      public Align TextAlign { get { return m_align; } set { m_align = value; } }
+
+      public void SetStyle(Style style) { Sk.Style = style.Sk; }
+      public float MeasureText(string text) { return Font.MeasureText(text, Sk); }
 
       public ColorFilter SetColorFilter(ColorFilter filter)
       {
@@ -112,7 +154,7 @@ namespace Android.Graphics
          return filter;
       }
 
-      protected override void Dispose(bool disposing) { Sk.Dispose(); }
+      protected override void Dispose(bool disposing) { Sk.Dispose(); Font.Dispose(); }
    }
 
    /// <summary>A 3x3 affine transform; SetValues takes row-major scaleX, skewX, transX, skewY, scaleY, transY, 0, 0, 1.</summary>
@@ -300,7 +342,22 @@ namespace Android.Graphics
    {
       internal readonly SKCanvas Sk;
 
+      /// <summary>The texts drawn on it, in order (the host shows them on screen).</summary>
+      internal readonly List<string> Texts = new List<string>();
+
       public Canvas(Bitmap bitmap) { Sk = new SKCanvas(bitmap.Sk); }
+
+      public void DrawColor(Color color) { Sk.DrawColor(color.Sk, SKBlendMode.SrcOver); }
+      public void DrawRect(float left, float top, float right, float bottom, Paint paint) { Sk.DrawRect(new SKRect(left, top, right, bottom), paint.Sk); }
+      public void DrawRoundRect(RectF rect, float rx, float ry, Paint paint) { Sk.DrawRoundRect(rect.Sk, rx, ry, paint.Sk); }
+      public void DrawCircle(float cx, float cy, float radius, Paint paint) { Sk.DrawCircle(cx, cy, radius, paint.Sk); }
+
+      /// <summary>x is where TextAlign puts the text; y is its baseline.</summary>
+      public void DrawText(string text, float x, float y, Paint paint)
+      {
+         Texts.Add(text);
+         Sk.DrawText(text, x, y, paint.TextAlign.Sk, paint.Font, paint.Sk);
+      }
 
       public void DrawBitmap(Bitmap bitmap, float left, float top, Paint paint)
       {

@@ -1,6 +1,6 @@
 // Stand-in for Mono.Android's Android.Views and Android.Views.InputMethods: a view tree that keeps its
-// children, ids, tags, visibility, enabled and focus state, layout params and listeners, without layout
-// or pixels (positions and measured sizes stay 0); menus for context menus; the window's display.
+// children, ids, tags, visibility, enabled and focus state, layout params and listeners, without a layout
+// pass (positions stay 0; sizes come from the layout params); menus for context menus; the window's display.
 using System;
 using System.Collections.Generic;
 using Android.Content;
@@ -53,6 +53,7 @@ namespace Android.Views
       private View m_focused;                       // on a root: the focused view below it
       private EventHandler m_click;
       private int m_scrollX, m_scrollY;
+      internal bool m_willNotDraw;
 
       public View(Context context) { Context = context; }
 
@@ -75,10 +76,19 @@ namespace Android.Views
       public int MinimumHeight { get; private set; }
       public int MinimumWidth { get; private set; }
 
-      // There is no layout pass: positions and measured sizes are 0.
+      // There is no layout pass: positions and measured sizes are 0. A size is the layout params' size in px,
+      // the parent's for MatchParent (the display's at the root), else the minimum size.
+      public int Left { get { return 0; } }
       public int Top { get { return 0; } }
-      public int Bottom { get { return 0; } }
+      public int Bottom { get { return Top + Height; } }
+      public int Width { get { return m_parent == null ? Device.Metrics.WidthPixels : LaidOut(LayoutParameters.Width, m_parent.Width, MinimumWidth); } }
+      public int Height { get { return m_parent == null ? Device.Metrics.HeightPixels : LaidOut(LayoutParameters.Height, m_parent.Height, MinimumHeight); } }
       public int MeasuredHeight { get { return 0; } }
+
+      private static int LaidOut(int size, int parent, int minimum)
+      {
+         return size >= 0 ? size : size == ViewGroup.LayoutParams.MatchParent ? parent : minimum;
+      }
       public int ScrollX { get { return m_scrollX; } }
       public int ScrollY { get { return m_scrollY; } }
 
@@ -220,7 +230,11 @@ namespace Android.Views
       /// <summary>Nothing is drawn until asked (Draw), so invalidating has nothing to do.</summary>
       public void Invalidate() {}
 
-      public virtual void Draw(Canvas canvas) { OnDraw(canvas); }
+      /// <summary>A view that will not draw skips its own OnDraw (a layout's children still draw).</summary>
+      public void SetWillNotDraw(bool willNotDraw) { m_willNotDraw = willNotDraw; }
+
+      public virtual void Draw(Canvas canvas) { DrawSelf(canvas); }
+      internal void DrawSelf(Canvas canvas) { if(!m_willNotDraw) OnDraw(canvas); }
       protected virtual void OnDraw(Canvas canvas) {}
 
       private sealed class WindowBinder : Java.Lang.Object, Android.OS.IBinder
@@ -233,7 +247,8 @@ namespace Android.Views
    {
       private readonly List<View> m_children = new List<View>();
 
-      protected ViewGroup(Context context) : base(context) {}
+      /// <summary>As on Android, a layout draws only its children until SetWillNotDraw(false).</summary>
+      protected ViewGroup(Context context) : base(context) { m_willNotDraw = true; }
 
       public DescendantFocusability DescendantFocusability { get; set; } = DescendantFocusability.BeforeDescendants;
       public int ChildCount { get { return m_children.Count; } }

@@ -23,10 +23,12 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using System.Text.Json;
 using System.Threading;
 using Android.App;
+using Android.Graphics;
 using Android.Host;
 using Android.Views;
 using Android.Webkit;
@@ -418,7 +420,8 @@ namespace AndroidHost
       {
          string id = IdName(v.Id);
          bool plainGroup = v is ViewGroup && !(v is AdapterView) && !(v is WebView);
-         if(plainGroup && id == null && !v.Clickable)
+         IList<string> drawn = Drawn(v);
+         if(plainGroup && id == null && !v.Clickable && drawn.Count == 0)
             return null;
          var sb = new StringBuilder(v.GetType().Name);
          if(id != null)
@@ -433,11 +436,27 @@ namespace AndroidHost
             sb.Append(ct.Checked ? " [x]" : " [ ]");
          if(v is WebView wv && wv.Url != null)
             sb.Append(" ").Append(wv.Url.Length > 80 ? wv.Url.Substring(0, 80) + "..." : wv.Url);
+         if(drawn.Count != 0)
+            sb.Append(" drew ").Append(string.Join(" ", drawn.Select(t => "\"" + t + "\"")));
          if(!v.Enabled)
             sb.Append(" [disabled]");
          if(v.IsFocused)
             sb.Append(" [focused]");
          return sb.ToString();
+      }
+
+      /// <summary>The texts a view of a class that draws itself (overrides OnDraw) draws on a bitmap of its size.</summary>
+      private static IList<string> Drawn(View v)
+      {
+         MethodInfo onDraw = v.GetType().GetMethod("OnDraw", BindingFlags.Instance | BindingFlags.NonPublic);
+         if(onDraw.DeclaringType == typeof(View))
+            return new string[0];
+         using(Bitmap bitmap = Bitmap.CreateBitmap(Math.Max(1, v.Width), Math.Max(1, v.Height), Bitmap.Config.Argb8888))
+         using(var canvas = new Canvas(bitmap))
+         {
+            v.DrawSelf(canvas);
+            return canvas.Texts;
+         }
       }
 
       /// <summary>A long text is cut, as a screen shows only its start without scrolling.</summary>
