@@ -43,5 +43,20 @@ namespace Peltadex.Mobile.Droid
 				Invalidate();
 			}
 		}
+
+		protected override void OnDraw(Canvas canvas)
+		{
+			using (var paint = new Paint())
+			{
+				paint.Color = BkgdColor;
+				canvas.DrawRect(0, 0, Width, Height, paint);
+				float filled = Width * m_Fraction;
+				paint.Color = ForeColor;
+				if (RTL)
+					canvas.DrawRect(Width - filled, 0, Width, Height, paint);
+				else
+					canvas.DrawRect(0, 0, filled, Height, paint);
+			}
+		}
 	}
 }
