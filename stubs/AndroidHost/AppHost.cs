@@ -28,7 +28,6 @@ using System.Text;
 using System.Text.Json;
 using System.Threading;
 using Android.App;
-using Android.Graphics;
 using Android.Host;
 using Android.Views;
 using Android.Webkit;
@@ -451,8 +450,8 @@ namespace AndroidHost
          MethodInfo onDraw = v.GetType().GetMethod("OnDraw", BindingFlags.Instance | BindingFlags.NonPublic);
          if(onDraw.DeclaringType == typeof(View))
             return new string[0];
-         using(Bitmap bitmap = Bitmap.CreateBitmap(Math.Max(1, v.Width), Math.Max(1, v.Height), Bitmap.Config.Argb8888))
-         using(var canvas = new Canvas(bitmap))
+         using(var bitmap = Android.Graphics.Bitmap.CreateBitmap(Math.Max(1, v.Width), Math.Max(1, v.Height), Android.Graphics.Bitmap.Config.Argb8888))
+         using(var canvas = new Android.Graphics.Canvas(bitmap))
          {
             v.DrawSelf(canvas);
             return canvas.Texts;
