@@ -22,6 +22,7 @@ namespace Peltadex.Mobile.Droid
 		public CalloutBox(Context context) : base(context)
 		{
 			CornerRadii = new PointF(0f, 0f);
+			SetWillNotDraw(false);
 		}
 
 		public PointF CornerRadii { get; set; }
@@ -54,6 +55,16 @@ namespace Peltadex.Mobile.Droid
 			m_TargetX = px;
 			m_TargetY = py;
 			Invalidate();
+		}
+
+		protected override void OnDraw(Canvas canvas)
+		{
+			canvas.DrawColor(OverlayColour);
+			var box = new RectF(m_BoxMargin.Left, m_BoxMargin.Top, Width - m_BoxMargin.Right, Height - m_BoxMargin.Bottom);
+			using (var paint = new Paint { AntiAlias = true, Color = BoxColour })
+			{
+				canvas.DrawRoundRect(box, CornerRadii.X, CornerRadii.Y, paint);
+			}
 		}
 	}
 }
