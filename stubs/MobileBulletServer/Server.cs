@@ -5,6 +5,7 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Http;
@@ -92,7 +93,7 @@ namespace MobileBulletServer
 
         public void Dispose()
         {
-            m_App.StopAsync().GetAwaiter().GetResult();
+            Task.Run(() => m_App.StopAsync()).GetAwaiter().GetResult();
             ((IDisposable)m_App).Dispose();
         }
     }
