@@ -47,9 +47,10 @@ namespace MobileBullet
     }
 
     /// <summary>
-    /// SendState.Waiting is tested twice; the result is true only for Waiting or Sending.
+    /// True for an item not sent yet: Unsent, Waiting (after a failed attempt) or Sending (an
+    /// attempt that never came back).
     /// </summary>
-    static bool UnsentPredicate<TPending>(TPending pending) where TPending: IPendingDataCore { return pending.SendState==IPending.SendState.Waiting||pending.SendState==IPending.SendState.Sending||pending.SendState==IPending.SendState.Waiting; }
+    static bool UnsentPredicate<TPending>(TPending pending) where TPending: IPendingDataCore { return pending.SendState==IPending.SendState.Waiting||pending.SendState==IPending.SendState.Sending||pending.SendState==IPending.SendState.Unsent; }
     static long PendingCreationOrderId<TPending>(TPending pending) where TPending: IPendingDataCore { return pending.CreationOrderId; }
 
     /// <summary>

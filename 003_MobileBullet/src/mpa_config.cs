@@ -2,6 +2,7 @@ using System;
 using System.Reflection;
 
 [assembly: AssemblyVersion("1.0.0.0")]
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Zenvotro.Tests")]
 
 namespace MobileBullet
 {

@@ -1,0 +1,279 @@
+using System;
+using System.Collections.Concurrent;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using MobileBullet;
+using MobileBulletServer;
+using Peltadex.Mobile;
+using Xunit;
+using ZenraRix;
+
+namespace Zenvotro.Tests
+{
+	/// <summary>
+	/// The client core's rules the jobs rest on, run through DomainObjectService's own code with the
+	/// ORM and the back-end stand-in: the pending-data rules, the send queue and the board-state
+	/// gates. The app is process-wide, so tests that set AppBase&lt;GlobalState&gt; share a collection.
+	/// </summary>
+	[Collection("AppBase")]
+	public class MobileBulletTests : IDisposable
+	{
+		readonly TestApp m_App = new TestApp();
+
+		DomainObjectService Dos { get { return GlobalState.DOS; } }
+
+		public void Dispose()
+		{
+			m_App.Dispose();
+		}
+
+		/// <summary>
+		/// The EULA accepted and the user's board link followed; the versions are fetched and, when
+		/// the app may use the server, one update is done.
+		/// </summary>
+		void LoadBoard(Server server, string hashkey = "HK1")
+		{
+			Dos.EulaAccepted = true;
+			m_App.Dispatch(() => GlobalState.SetUser(server.BoardLink(hashkey)));
+			m_App.Pump(() => Dos.MobileAppRequiredVersion != 0 && !Dos.UpdateInProgress());
+			if (Dos.MobileAppRequiredVersion > 44)
+				return;
+			m_App.Dispatch(() => Dos.UpdateEverything());
+			m_App.Pump(() => !Dos.UpdateInProgress() && !Dos.SendInProgress && Dos.CurrentBoard != null);
+		}
+
+		PendingMessage NewMessage(string body)
+		{
+			return new PendingMessage { Id = -1, AuthorId = 1, QuestionId = 3, Body = body, BoardId = 1 };
+		}
+
+		[Fact]
+		public void PendingEditsSupersedeWhatTheyUpdate()
+		{
+			using (var server = Server.Start(new ServerOptions()))
+			{
+				LoadBoard(server);
+				var original = Dos.GetAll<MobileMessage>(latest: false).First(m => !(m is PendingMessage));
+
+				// An edit of a server message updates it under the same server id and wins while unsent.
+				var edit = new PendingMessage(original) { Body = "edited" };
+				Assert.Equal((IPending.PendingDataType.UpdateToServer, original.Id, original.Id, -1), (edit.PendingDataType, edit.SupersededId, edit.SvrAssignedId, edit.Id));
+				Assert.Equal(IPending.SendState.Unsent, edit.SendState);
+				Assert.NotEqual(Guid.Empty, edit.PendingDataGuid);
+				Assert.True(edit.Supersedes(original));
+				m_App.Dispatch(() => Dos.AddPendingMessage(edit, null));
+				Assert.Equal("edited", Dos.Find<MobileMessage>(original.Id).Body);
+
+				// An edit of that edit carries its server id, and only the later edit wins.
+				var stored = Dos.GetWhere<PendingMessage>(x => x.Body == "edited", false).Single();
+				var second = new PendingMessage(stored) { Body = "edited again" };
+				Assert.Equal((IPending.PendingDataType.UpdateToPending, stored.Id, original.Id), (second.PendingDataType, second.SupersededId, second.SvrAssignedId));
+				Assert.True(second.CreationOrderId > stored.CreationOrderId);
+				Assert.True(second.Supersedes(stored));
+				Assert.False(stored.Supersedes(second));
+
+				// A sent edit wins only while it is as new as the server copy; a failed one never.
+				edit.SendState = IPending.SendState.Sent;
+				edit.UpdatedOn = original.UpdatedOn.AddSeconds(-1);
+				Assert.False(edit.Supersedes(original));
+				edit.UpdatedOn = original.UpdatedOn;
+				Assert.True(edit.Supersedes(original));
+				edit.SendState = IPending.SendState.SendFailed;
+				Assert.False(edit.Supersedes(original));
+				Assert.Throws<Exception>(() => IPending.InitUpdate(edit, edit));
+			}
+		}
+
+		[Fact]
+		public void TheQueueSendsOldestFirstOneAtATimeAndPointsAttachedItemsAtTheServerId()
+		{
+			using (var server = Server.Start(new ServerOptions()))
+			{
+				LoadBoard(server);
+				m_App.ForceOffline = true;
+				var first = NewMessage("first");
+				var second = NewMessage("second");
+				m_App.Dispatch(() =>
+				{
+					Dos.AddPendingMessage(first, null);
+					Dos.AddPendingMessage(second, null);
+					var firstId = Dos.GetWhere<PendingMessage>(x => x.Body == "first", false).Single().Id;
+					Dos.AddPendingPollOptionResponse(new PendingPollOptionResponse { AttachedTo = AttachTarget.PendingMessage, AttachTargetId = firstId, PollOptionId = 1 });
+				});
+				var before = server.State.Rows<MobileMessage>().Length;
+
+				m_App.ForceOffline = false;
+				m_App.Dispatch(() => Assert.True(Dos.BeginSendPendingData()));
+				// One item in flight: asking again starts nothing more.
+				Assert.True(Dos.SendInProgress);
+				m_App.Dispatch(() => Assert.True(Dos.BeginSendPendingData()));
+				m_App.Pump(() => !Dos.SendInProgress && Dos.PendingCount<PendingPollOptionResponse>() == 0 && Dos.PendingCount<PendingMessage>() == 0);
+
+				var sent = server.State.Rows<MobileMessage>().Skip(before).ToArray();
+				Assert.Equal(new[] { "first", "second" }, sent.Select(m => m.Body));
+				var rows = Dos.GetWhere<PendingMessage>(x => true, false).OrderBy(x => x.CreationOrderId).ToArray();
+				Assert.Equal(sent.Select(m => (int?)m.Id), rows.Select(r => r.SvrAssignedId));
+				Assert.All(rows, r => Assert.Equal(IPending.SendState.Sent, r.SendState));
+				var response = Assert.Single(server.State.Rows<MobilePollOptionResponse>(), r => r.PollOptionId == 1 && r.AttachTargetId == sent[0].Id);
+				Assert.Equal(AttachTarget.Message, response.AttachedTo);
+			}
+		}
+
+		[Fact]
+		public void AfterFourFailedAttemptsTheUserIsAskedWhetherToRetry()
+		{
+			using (var server = Server.Start(new ServerOptions()))
+				LoadBoard(server);
+			DomainObjectService.RetrySendEventArgs asked = null;
+			Dos.RetrySendConfirmationNeeded += (s, a) => asked = a;
+			m_App.Dispatch(() => Dos.AddPendingMessage(NewMessage("lost"), null));
+			var id = Dos.GetWhere<PendingMessage>(x => x.Body == "lost", false).Single().Id;
+
+			for (int attempt = 1; attempt <= 4; attempt++)
+			{
+				Assert.Null(asked);
+				m_App.Dispatch(() => Dos.BeginSendPendingData());
+				m_App.Pump(() => !Dos.SendInProgress);
+				Assert.Equal(attempt, Dos.Find<PendingMessage>(id, false).UploadAttempts);
+			}
+			Assert.Equal(id, asked.PendingData.Id);
+			Assert.Equal(IPending.SendState.Waiting, Dos.Find<PendingMessage>(id, false).SendState);
+
+			// Declined, it is not sent again; the queue is empty.
+			asked.Retry = false;
+			Assert.Equal(IPending.SendState.SendFailed, Dos.Find<PendingMessage>(id, false).SendState);
+			m_App.Dispatch(() => Assert.False(Dos.BeginSendPendingData()));
+		}
+
+		[Fact]
+		public void BoardStateGatesComeInOrder()
+		{
+			using (var tooOld = Server.Start(new ServerOptions { RequiredVersion = 45, BoardStart = DateTimeOffset.UtcNow.AddDays(1), BoardEnd = DateTimeOffset.UtcNow.AddDays(-1) }))
+			using (var notStarted = Server.Start(new ServerOptions { BoardStart = DateTimeOffset.UtcNow.AddDays(1), BoardEnd = DateTimeOffset.UtcNow.AddDays(-1) }))
+			using (var closed = Server.Start(new ServerOptions { BoardEnd = DateTimeOffset.UtcNow.AddDays(-1) }))
+			{
+				Assert.Equal(MBBoardState.EulaNotAccepted, Dos.BoardState);
+				Dos.EulaAccepted = true;
+				Assert.Equal(MBBoardState.BoardNotChosen, Dos.BoardState);
+				LoadBoard(tooOld);
+				Assert.Equal(MBBoardState.AppVersionTooOld, Dos.BoardState);
+				LoadBoard(notStarted, "HK2");
+				Assert.Equal(MBBoardState.BoardNotStarted, Dos.BoardState);
+				LoadBoard(closed, "HK3");
+				Assert.Equal(MBBoardState.BoardHasEnded, Dos.BoardState);
+				Dos.EulaAccepted = false;
+				Assert.Equal(MBBoardState.EulaNotAccepted, Dos.BoardState);
+			}
+		}
+
+		/// <summary>
+		/// The app as the client core sees it: a data directory, a main-thread queue the test pumps,
+		/// and a connection that is on unless forced off.
+		/// </summary>
+		class TestApp : AppBase<GlobalState>, IDisposable
+		{
+			readonly BlockingCollection<Action> m_Queue = new BlockingCollection<Action>();
+			readonly string m_Dir = Path.Combine(Path.GetTempPath(), "mbtest-" + Guid.NewGuid());
+			readonly SynchronizationContext m_Context;
+
+			public TestApp()
+			{
+				// Handlers of earlier tests' services stay on the data service's static event.
+				typeof(DomainObjectService).GetField("kk", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+				m_Context = new QueueContext(this);
+				SetInstance(this);
+			}
+
+			protected override void SingletonInitialise()
+			{
+				base.SingletonInitialise();
+				State.Init();
+			}
+
+			/// <summary>Runs queued work on this thread until the condition holds.</summary>
+			public void Pump(Func<bool> until, int timeoutMs = 20000)
+			{
+				var end = DateTime.UtcNow.AddMilliseconds(timeoutMs);
+				OnLoop(() =>
+				{
+					Action work;
+					while (!until())
+					{
+						Assert.True(DateTime.UtcNow < end, "timed out");
+						if (m_Queue.TryTake(out work, 50))
+							work();
+					}
+				});
+			}
+
+			/// <summary>Runs work as the main loop would, then what it queued.</summary>
+			public void Dispatch(Action work)
+			{
+				OnLoop(() =>
+				{
+					work();
+					Action queued;
+					while (m_Queue.TryTake(out queued))
+						queued();
+				});
+			}
+
+			/// <summary>
+			/// Task continuations come back to the queue only while the loop runs, so blocking waits
+			/// elsewhere on this thread (the server's start and stop) don't wait on it.
+			/// </summary>
+			void OnLoop(Action loop)
+			{
+				var previous = SynchronizationContext.Current;
+				SynchronizationContext.SetSynchronizationContext(m_Context);
+				try { loop(); }
+				finally { SynchronizationContext.SetSynchronizationContext(previous); }
+			}
+
+			public void Dispose()
+			{
+				State.Dispose();
+			}
+
+			public override void BeginInvokeOnMainThread(Action task) { m_Queue.Add(task); }
+			public override EPlatform Platform { get { return EPlatform.Android; } }
+			public override string ApplicationDir { get { return m_Dir; } }
+			public override string WorkingDir { get { return m_Dir; } }
+			public override string IPAddress { get { return "127.0.0.1"; } }
+			public override string GatewayIPAddress { get { return "127.0.0.1"; } }
+			public override Peltadex.Mobile.ITimer CreateTimer(double interval, bool autoReset) { return new IdleTimer(); }
+			protected override bool HasInternetConnectionInternal { get { return true; } }
+			public override void CreateConnectivityMonitor() { }
+			public override Xamarin.Geolocation.Geolocator CreateGeolocator(IView view) { return new Xamarin.Geolocation.Geolocator(null); }
+			public override void DisplayViewStack(IView fromView, AnimationStyle animation) { throw new NotSupportedException(); }
+			public override bool SupportsCloseApp { get { return false; } }
+			public override void CloseApp(IView view) { throw new NotSupportedException(); }
+			public override Stream StreamForUrl(string url) { throw new NotSupportedException(); }
+			public override void ShowMessageBox(IView view, string title, string message, string positiveBtnLabel, Action positiveHandler, string neutralBtnLabel, Action neutralHandler, string negativeBtnLabel, Action negativeHandler) { throw new NotSupportedException(); }
+			public override void ShowPromptBox(IView view, string title, string message, string initialPromptText, string positiveBtnLabel, Action<string> positiveHandler, string negativeBtnLabel, Action<string> negativeHandler) { throw new NotSupportedException(); }
+			public override void ChooseFromList(IView view, string[] options, Action<int> selectionHandler) { throw new NotSupportedException(); }
+			public override void UpgradeApp(string upgradeAppLink) { throw new NotSupportedException(); }
+			public override void SetReminderInCalender(DateTimeOffset startDate, DateTimeOffset endDate, string message) { throw new NotSupportedException(); }
+			public override void LaunchUrlInExternalBrowser(string url) { throw new NotSupportedException(); }
+			public override IMediaPicker CreateMediaPicker(IView view) { throw new NotSupportedException(); }
+
+			class QueueContext : SynchronizationContext
+			{
+				readonly TestApp m_App;
+				public QueueContext(TestApp app) { m_App = app; }
+				public override void Post(SendOrPostCallback d, object state) { m_App.BeginInvokeOnMainThread(() => d(state)); }
+			}
+
+			/// <summary>The heartbeat never fires; the tests drive updates and sends themselves.</summary>
+			class IdleTimer : Peltadex.Mobile.ITimer
+			{
+				public void Start() { }
+				public void Stop() { }
+				public double Interval { set { } }
+				public bool AutoReset { get; set; }
+				public event EventHandler Elapsed { add { } remove { } }
+			}
+		}
+	}
+}
