@@ -61,7 +61,22 @@ namespace Android.Views
       public IViewParent Parent { get { return m_parent; } }
       public int Id { get; set; }
       public Java.Lang.Object Tag { get; set; }
-      public ViewStates Visibility { get; set; }
+      private ViewStates m_visibility;
+      /// <summary>Hiding a view that holds the focus (or has it below) clears the focus, as Android does.</summary>
+      public ViewStates Visibility
+      {
+         get { return m_visibility; }
+         set
+         {
+            m_visibility = value;
+            View focused = RootView.m_focused;
+            if(value == ViewStates.Visible || focused == null || !HasFocus || RootView == this)
+               return;
+            RootView.m_focused = null;
+            if(focused.FocusChange != null)
+               focused.FocusChange(focused, new FocusChangeEventArgs(false));
+         }
+      }
       public bool Enabled { get; set; } = true;
       public bool Clickable { get; set; }
       public bool LongClickable { get; set; }
