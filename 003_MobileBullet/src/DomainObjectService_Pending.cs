@@ -333,7 +333,7 @@ namespace MobileBullet
       public void AddParticipantThumbnail (PendingParticipantThumbnail thumbnail)
       {
          Log.Debug (this, "Profile thumbnail added. Participant: {0} Guid: {1}".Fmt (thumbnail.ParticipantId, thumbnail.PendingDataGuid));
-         m_db_board.Insert (thumbnail);
+         m_db_board.Insert (thumbnail, OnInsertConstraint.Replace);
          m_db_board.Table<MobileParticipant> ().Update (Util<MobileParticipant>.MemberName (x => x.ProfilePic),
             thumbnail.Data, thumbnail.ParticipantId);
          RaiseDataUpdatedEvent (typeof (MobileParticipant));
