@@ -58,6 +58,9 @@ namespace MobileBulletServer
             }
             foreach (string file in Directory.GetFiles(Path.Combine(Path.GetDirectoryName(options.SeedFile), "files")))
                 m_Files[Path.GetFileName(file)] = File.ReadAllBytes(file);
+            // A participant's picture goes to the app as bytes (Pic) beside its address.
+            foreach (MobileParticipant participant in RowsOf(typeof(MobileParticipant)))
+                participant.ProfilePic = GetFile(Path.GetFileName(participant.ProfilePicUrl ?? ""));
         }
 
         public SeedUser[] Users { get; private set; }
@@ -251,7 +254,7 @@ namespace MobileBulletServer
         }
 
         /// <summary>
-        /// Publishes the picture under /files and points the participant's ProfilePicUrl at it.
+        /// Publishes the picture under /files, points the participant's ProfilePicUrl at it and keeps its bytes.
         /// </summary>
         public SendParticipantThumbnailRequestResponse SendParticipantThumbnail(SendParticipantThumbnailRequest request)
         {
@@ -263,7 +266,7 @@ namespace MobileBulletServer
                     throw new FaultException<GeneralFault>(new GeneralFault(), new FaultReason("No participant " + request.ParticipantId));
                 participant.UpdatedOn = Stamp();
                 string name = "p" + participant.Id + "_" + participant.UpdatedOn.Ticks + ".jpg";
-                m_Files[name] = request.ThumbnailData;
+                m_Files[name] = participant.ProfilePic = request.ThumbnailData;
                 participant.ProfilePicUrl = m_BaseUrl + "/files/" + name;
                 return new SendParticipantThumbnailRequestResponse { SvrAssignedId = participant.Id, ItemGuid = request.ItemGuid };
             }
