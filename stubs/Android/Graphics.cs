@@ -527,7 +527,7 @@ namespace Android.Graphics.Drawables
 
       public void AddState(int[] stateSet, Drawable drawable) { m_states.Add(new KeyValuePair<int[], Drawable>(stateSet, drawable)); }
 
-      private Drawable Current
+      internal Drawable Current
       {
          get
          {

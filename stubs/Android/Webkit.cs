@@ -1,7 +1,7 @@
 // Stand-in for Mono.Android's Android.Webkit: a WebView that keeps the page it was given or fetched, tells
 // its WebViewClient when loading starts and finishes, and lets a person follow the page's links (anchors,
 // and inputs whose onclick calls a page function that navigates). There is no rendering and no general
-// script engine; only the page's text and its links are known.
+// script engine; only the page's text and its links are known (without elements of a class its style hides).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -151,6 +151,7 @@ namespace Android.Webkit
       private static readonly Regex s_breaks = new Regex(@"<(br|/p|p|/div|div|/tr|/li|hr|/h\d|/table|/label)\b[^>]*>", RegexOptions.IgnoreCase);
       private static readonly Regex s_tags = new Regex(@"<[^>]*>", RegexOptions.Singleline);
       private static readonly Regex s_links = new Regex(@"<a\b([^>]*)>(.*?)</a\s*>|<input\b([^>]*)>([^<]*)", RegexOptions.Singleline | RegexOptions.IgnoreCase);
+      private static readonly Regex s_undisplayed = new Regex(@"(?<![\w-])\.([\w-]+)\s*\{\s*display\s*:\s*none\s*;?\s*\}", RegexOptions.IgnoreCase);
       private static readonly Regex s_functions = new Regex(@"function\s+(\w+)\s*\(([^)]*)\)\s*\{[^{}]*?location\.(?:replace\(|href\s*=)\s*([^;)]*)", RegexOptions.Singleline);
 
       public static string ToText(string html) { return ToText(html, null, null); }
@@ -159,10 +160,16 @@ namespace Android.Webkit
       {
          var functions = s_functions.Matches(html).Cast<Match>().ToDictionary(m => m.Groups[1].Value, m => m, StringComparer.Ordinal);
          string body = s_hidden.Replace(html, "");
+         // An element of a class that the page's style does not display is not on the page.
+         foreach(Match rule in s_undisplayed.Matches(html))
+            body = Regex.Replace(body, @"<(\w+)\b[^>]*\bclass\s*=\s*[""'][^""']*\b" + rule.Groups[1].Value + @"\b[^""']*[""'][^>]*>.*?</\1\s*>", "", RegexOptions.Singleline);
          if(links != null)
             body = s_links.Replace(body, m =>
             {
                Func<string> target = m.Groups[1].Success ? Anchor(Attr(m.Groups[1].Value, "href"), baseUrl) : Input(m.Groups[3].Value, functions);
+               // A link with nothing shown in it cannot be tapped.
+               if(m.Groups[1].Success && Flat(m.Groups[2].Value).Length == 0 && m.Groups[2].Value.IndexOf("<img", StringComparison.OrdinalIgnoreCase) < 0)
+                  target = null;
                if(target == null)
                   return m.Value;
                string text = Flat(m.Groups[1].Success ? m.Groups[2].Value : m.Groups[4].Value);

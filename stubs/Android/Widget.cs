@@ -189,10 +189,12 @@ namespace Android.Widget
       public ImageView(Context context) : base(context) {}
 
       public Drawable Drawable { get; private set; }
+      /// <summary>The drawable resource's name when the image came from one (for the host's screen).</summary>
+      internal string ResourceName { get; private set; }
 
-      public void SetImageBitmap(Bitmap bm) { Drawable = bm == null ? null : new BitmapDrawable(bm); }
-      public void SetImageDrawable(Drawable drawable) { Drawable = drawable; }
-      public void SetImageResource(int resId) { Drawable = resId == 0 ? null : Context.Resources.GetDrawable(resId); }
+      public void SetImageBitmap(Bitmap bm) { SetImageDrawable(bm == null ? null : new BitmapDrawable(bm)); }
+      public void SetImageDrawable(Drawable drawable) { Drawable = drawable; ResourceName = null; }
+      public void SetImageResource(int resId) { SetImageDrawable(resId == 0 ? null : Context.Resources.GetDrawable(resId)); ResourceName = Device.ResourceName("Drawable", resId); }
       public void SetAdjustViewBounds(bool adjustViewBounds) {}
    }
 

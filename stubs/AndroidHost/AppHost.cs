@@ -409,9 +409,17 @@ namespace AndroidHost
          for(int i = 0; i < group.ChildCount; i++)
          {
             if(v is AbsListView list)
-               sb.Append(' ', inner * 2).AppendLine("row " + i + (list.Adapter != null && !list.Adapter.IsEnabled(i) ? " [disabled]" : ""));
+               sb.Append(' ', inner * 2).AppendLine("row " + i + (list.Adapter != null && !list.Adapter.IsEnabled(i) ? " [disabled]" : "") + Colour(group.GetChildAt(i).Background));
             Tree(sb, group.GetChildAt(i), v is AbsListView ? inner + 1 : inner);
          }
+      }
+
+      /// <summary>" bg #AARRGGBB" for a plain colour background (as its current state shows it), else "".</summary>
+      private static string Colour(Android.Graphics.Drawables.Drawable d)
+      {
+         if(d is Android.Graphics.Drawables.StateListDrawable states)
+            d = states.Current;
+         return d is Android.Graphics.Drawables.ColorDrawable c ? " bg " + c.Color : "";
       }
 
       /// <summary>One line for a view; null for a plain layout container (its children move up).</summary>
@@ -433,6 +441,8 @@ namespace AndroidHost
             sb.Append(cb.Checked ? " [x]" : " [ ]");
          if(v is CheckedTextView ct)
             sb.Append(ct.Checked ? " [x]" : " [ ]");
+         if(v is ImageView iv && iv.Drawable != null)
+            sb.Append(iv.ResourceName != null ? " image " + iv.ResourceName : iv.Drawable is Android.Graphics.Drawables.BitmapDrawable bd ? " bitmap " + bd.Bitmap.Width + "x" + bd.Bitmap.Height : "");
          if(v is WebView wv && wv.Url != null)
             sb.Append(" ").Append(wv.Url.Length > 80 ? wv.Url.Substring(0, 80) + "..." : wv.Url);
          if(drawn.Count != 0)
