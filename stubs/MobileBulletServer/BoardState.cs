@@ -53,7 +53,10 @@ namespace MobileBulletServer
             data.Board.EndDate = options.BoardEnd ?? seedTime.AddDays(30);
             foreach (MobileBaseData row in data.Results)
             {
-                row.UpdatedOn = seedTime;
+                // A seed row may carry its own update time (messages: when last edited, which
+                // tells new posts from those a participant has viewed); the others get the load time.
+                if (row.UpdatedOn == ZenraRix.Constants.SqlMinTime)
+                    row.UpdatedOn = seedTime;
                 RowsOf(row.GetType()).Add(row);
             }
             foreach (string file in Directory.GetFiles(Path.Combine(Path.GetDirectoryName(options.SeedFile), "files")))
@@ -172,7 +175,10 @@ namespace MobileBulletServer
         {
             lock (m_Lock)
             {
-                Participant(request.InterfaceVersion, request.Hashkey);
+                // The board participant is last seen at their latest login.
+                var me = Participant(request.InterfaceVersion, request.Hashkey);
+                me.LastSeen = request.Login.LoginDate;
+                me.UpdatedOn = Stamp();
                 return new SendUserLoginRequestResponse { SvrAssignedId = Store(request.Login, true).Id, ItemGuid = request.ItemGuid };
             }
         }
