@@ -53,6 +53,10 @@ namespace MobileBullet
                 m_dos.DataUpdatingProgress += SendOrUpdateStatusChangedHandler;
                 m_dos.SendQueuesEmptied += SendOrUpdateStatusChangedHandler;
                 m_dos.SendQueuesItemAdded += SendOrUpdateStatusChangedHandler;
+                // An item that has failed its last attempt is offered to the user to try again
+                // (a fresh set of attempts) or to give up on.
+                m_dos.RetrySendConfirmationNeeded += (s, a) => AppBase.ShowMessageBox(null, null, Localized.SendFailedMessage,
+                    Localized.TryAgainButtonLabel, () => a.Retry = true, null, null, Localized.Cancel, () => a.Retry = false);
 			}
 			catch (Exception e)
 			{
@@ -75,6 +79,15 @@ namespace MobileBullet
         public static void NavToHome(IView fromView)
 		{
 			new Nav().DoAutoNavigation(fromView);
+		}
+
+        /// <summary>
+        /// Opens a question (at a message of it when given) from outside the core, as a tapped push
+        /// notification does.
+        /// </summary>
+        public static void NavToQuestion(IView fromView, int questionId, int targetMessageId = -1)
+		{
+			new Nav().GoToQuestion(fromView, questionId, targetMessageId);
 		}
 
         /// <summary>

@@ -8,6 +8,7 @@ using Peltadex.Mobile;
 using Peltadex.Mobile.Droid;
 
 using MobileBullet;
+using PushNotificationDomainModel;
 
 namespace com.syvedor.mobile1
 {
@@ -52,9 +53,13 @@ namespace com.syvedor.mobile1
                     // SetUser has logged why the link was rejected; the current user stays.
                 }
             }
-            if (intent.HasExtra(ZENVOTROTag.PushNotification))
+            var push = intent.HasExtra(ZENVOTROTag.PushNotification) ? intent.Extras.Get(ZENVOTROTag.PushNotification) as Intent : null;
+            if (push != null)
                 Log.Info(this, "Opened from a push notification");
             GlobalState.NavToHome(this);
+            // A notification that names a question opens it, at the message when one is named.
+            if (push != null && push.GetStringExtra(PushNotificationFields.Action) == PushNotificationActions.ViewQuestion)
+                GlobalState.NavToQuestion(this, int.Parse(push.GetStringExtra(PushNotificationFields.QuestionId)), int.Parse(push.GetStringExtra(PushNotificationFields.MessageId) ?? "-1"));
         }
 
         protected override void OnResume()
