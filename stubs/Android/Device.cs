@@ -125,6 +125,7 @@ namespace Android.Host
          s_receivers.Clear();
          s_services.Clear();
          m_dialogs.Clear();
+         Android.Widget.MediaController.s_showing.Clear();
          lock(m_toasts) m_toasts.Clear();
          lock(m_notifications) m_notifications.Clear();
          lock(s_started) s_started.Clear();

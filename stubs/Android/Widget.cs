@@ -412,6 +412,9 @@ namespace Android.Widget
 
       public MediaController(Context context) : base(context) {}
 
+      /// <summary>The controllers on screen (Android shows each in a window of its own over its anchor).</summary>
+      internal static readonly List<MediaController> s_showing = new List<MediaController>();
+
       public bool IsShowing { get; private set; }
 
       public void SetAnchorView(View view) { m_anchor = view; }
@@ -420,11 +423,13 @@ namespace Android.Widget
       public void Show(int timeout)
       {
          IsShowing = true;
+         if(!s_showing.Contains(this))
+            s_showing.Add(this);
          if(timeout > 0)
             MainLoop.Post(Hide, timeout);
       }
 
-      public void Hide() { IsShowing = false; }
+      public void Hide() { IsShowing = false; s_showing.Remove(this); }
 
       public interface IMediaPlayerControl : Android.Runtime.IJavaObject
       {
@@ -446,10 +451,11 @@ namespace Android.Widget
    {
       private readonly Android.Media.MediaPlayer m_player = new Android.Media.MediaPlayer();
       private MediaController m_controller;
+      private bool m_prepared, m_playWhenPrepared;
 
       public VideoView(Context context) : base(context)
       {
-         m_player.Prepared += (s, a) => { if(Prepared != null) Prepared(this, a); };
+         m_player.Prepared += (s, a) => { m_prepared = true; if(Prepared != null) Prepared(this, a); if(m_playWhenPrepared) m_player.Start(); };
          m_player.Error += (s, a) => { if(Error != null) Error(this, a); };
       }
 
@@ -478,7 +484,8 @@ namespace Android.Widget
       public bool CanSeekForward() { return true; }
       public void Pause() { m_player.Pause(); }
       public void SeekTo(int msec) { m_player.SeekTo(msec); }
-      public void Start() { m_player.Start(); }
+      /// <summary>Before the player is prepared, playback starts once it is (Android's target state).</summary>
+      public void Start() { if(m_prepared) m_player.Start(); else m_playWhenPrepared = true; }
       public void StopPlayback() { m_player.Stop(); m_player.Release(); }
    }
 }

@@ -3,7 +3,7 @@
 // person's typed commands. The same class drives the app in-process in the tests.
 //
 // Commands (Execute) and their methods:
-//   screen                     Screen()        the current activity's views, dialogs, toasts, notifications
+//   screen                     Screen()        the current activity's views, dialogs, media controls, toasts, notifications
 //   tap ID|"text"              Tap(target)     a tap; a notification's title opens it; in a dialog, a button
 //   hold ID|"text"             Hold(target)    a long press (context menu)
 //   type ID text               Type(id, text)
@@ -152,6 +152,8 @@ namespace AndroidHost
                if(choices.Length != 0)
                   sb.AppendLine("  " + choices);
             }
+            foreach(MediaController mc in MediaController.s_showing)
+               sb.AppendLine("media controls: " + (mc.m_player == null ? "no player" : (mc.m_player.IsPlaying ? "playing" : "paused") + " at " + mc.m_player.CurrentPosition / 1000 + " s"));
             IReadOnlyList<string> toasts = Device.Toasts;
             foreach(string t in toasts.Skip(m_toastsShown))
                sb.AppendLine("toast: " + t);
@@ -443,6 +445,8 @@ namespace AndroidHost
             sb.Append(ct.Checked ? " [x]" : " [ ]");
          if(v is ImageView iv && iv.Drawable != null)
             sb.Append(iv.ResourceName != null ? " image " + iv.ResourceName : iv.Drawable is Android.Graphics.Drawables.BitmapDrawable bd ? " bitmap " + bd.Bitmap.Width + "x" + bd.Bitmap.Height : "");
+         if(v is VideoView vv)
+            sb.Append(vv.IsPlaying ? " playing" : " not playing");
          if(v is WebView wv && wv.Url != null)
             sb.Append(" ").Append(wv.Url.Length > 80 ? wv.Url.Substring(0, 80) + "..." : wv.Url);
          if(drawn.Count != 0)

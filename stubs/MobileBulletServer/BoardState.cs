@@ -334,7 +334,8 @@ namespace MobileBulletServer
                 att.FileUrl = m_BaseUrl + "/files/" + name;
                 att.FileSize = bytes.Length;
                 att.IsAvailable = true;
-                using (var bitmap = SKBitmap.Decode(bytes))
+                using (var codec = SKCodec.Create(new SKMemoryStream(bytes)))
+                using (var bitmap = codec == null ? null : SKBitmap.Decode(codec))
                 {
                     if (bitmap != null)
                     {
