@@ -79,10 +79,16 @@ namespace Java.Lang
 
       public static Runtime GetRuntime() { return s_runtime; }
 
-      /// <summary>Runs the program on this machine. The device's logcat is not a program here; asking
-      /// for it throws as a missing program does on Android.</summary>
+      /// <summary>Runs the program on this machine; "logcat" is the device's own (Android.Util.Log):
+      /// -tN keeps the last N lines, -fPATH is the file they are written to.</summary>
       public Process Exec(string[] prog)
       {
+         if(prog[0] == "logcat")
+         {
+            string t = Array.Find(prog, a => a.StartsWith("-t")), f = Array.Find(prog, a => a.StartsWith("-f"));
+            Android.Util.Log.Dump(f.Substring(2), t == null ? int.MaxValue : int.Parse(t.Substring(2)));
+            return new DoneProcess();
+         }
          var psi = new ProcessStartInfo(prog[0]) { UseShellExecute = false };
          for(int i = 1; i < prog.Length; i++)
             psi.ArgumentList.Add(prog[i]);
@@ -90,6 +96,11 @@ namespace Java.Lang
          try { p = System.Diagnostics.Process.Start(psi); }
          catch(System.ComponentModel.Win32Exception e) { throw new Java.IO.IOException("Cannot run program \"" + prog[0] + "\": " + e.Message); }
          return new OsProcess(p);
+      }
+
+      private sealed class DoneProcess : Process
+      {
+         public override int WaitFor() { return 0; }
       }
 
       private sealed class OsProcess : Process
@@ -218,6 +229,8 @@ namespace Android.Runtime
       public bool Remove(T item) { return m_list.Remove(item); }
       public void RemoveAt(int index) { m_list.RemoveAt(index); }
       System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() { return GetEnumerator(); }
+      /// <summary>As Java's lists print: [a, b].</summary>
+      public override string ToString() { return "[" + string.Join(", ", m_list) + "]"; }
    }
 
    [AttributeUsage(AttributeTargets.All)]

@@ -233,6 +233,17 @@ namespace Android.Util
          return line.Length;
       }
 
+      /// <summary>What "logcat -d -tN -fPATH" writes: the last lines of the log.</summary>
+      internal static void Dump(string path, int lines)
+      {
+         string log = Path.Combine(Device.DataDir, "logcat");
+         lock(s_lock)
+         {
+            string[] all = File.Exists(log) ? File.ReadAllLines(log) : new string[0];
+            File.WriteAllLines(path, all.Skip(Math.Max(0, all.Length - lines)));
+         }
+      }
+
       public static int Debug(string tag, string msg) { return Write('D', tag, msg); }
       public static int Info(string tag, string msg) { return Write('I', tag, msg); }
       public static int Warn(string tag, string msg) { return Write('W', tag, msg); }
