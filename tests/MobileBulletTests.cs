@@ -250,7 +250,8 @@ namespace Zenvotro.Tests
 			public override bool SupportsCloseApp { get { return false; } }
 			public override void CloseApp(IView view) { throw new NotSupportedException(); }
 			public override Stream StreamForUrl(string url) { throw new NotSupportedException(); }
-			public override void ShowMessageBox(IView view, string title, string message, string positiveBtnLabel, Action positiveHandler, string neutralBtnLabel, Action neutralHandler, string negativeBtnLabel, Action negativeHandler) { throw new NotSupportedException(); }
+			// The app's retry offer (GlobalState) is not shown here; the tests answer the event themselves.
+			public override void ShowMessageBox(IView view, string title, string message, string positiveBtnLabel, Action positiveHandler, string neutralBtnLabel, Action neutralHandler, string negativeBtnLabel, Action negativeHandler) { }
 			public override void ShowPromptBox(IView view, string title, string message, string initialPromptText, string positiveBtnLabel, Action<string> positiveHandler, string negativeBtnLabel, Action<string> negativeHandler) { throw new NotSupportedException(); }
 			public override void ChooseFromList(IView view, string[] options, Action<int> selectionHandler) { throw new NotSupportedException(); }
 			public override void UpgradeApp(string upgradeAppLink) { throw new NotSupportedException(); }
