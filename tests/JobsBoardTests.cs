@@ -89,7 +89,8 @@ namespace Zenvotro.Tests
 				string list = h.Host.Screen();
 				Assert.Contains("row 0 [disabled]\n        RelativeLayout #listitem_header\n          TextView #text \"Welcome\"", list);
 				Assert.Contains("row 4 [disabled]\n        RelativeLayout #listitem_header\n          TextView #text \"Polls\"", list);
-				Assert.Contains("TextView #text_count \"2\"\n            TextView #text \"Introduce yourself\"", list);
+				Assert.Contains("ImageView #img_check bitmap 8x8 tint #FFFFFFFF\n            ImageView #divider1\n            ImageView #img_arrow bitmap 8x8 tint #FFFFFFFF\n            TextView #text_count \"2\"\n            TextView #text \"Introduce yourself\"", list);
+				Assert.Contains("ImageView #img_check bitmap 8x8 tint #FFDDE2E8\n            ImageView #divider1\n            ImageView #img_arrow bitmap 8x8 tint #FF145AA0\n            TextView #text \"Your morning\"", list);
 				Assert.Contains("TextView #text_count \"1\"\n            TextView #text \"Favourite season\"", list);
 				h.Host.Row("list", 5);
 				Assert.True(h.Host.WaitFor("| Polls: Favourite season"), h.Host.Screen());
@@ -149,8 +150,8 @@ namespace Zenvotro.Tests
 				h.Host.Tap("btn_todos");
 				string todos = PopOver(h);
 				Assert.Contains("TextView #title \"To do\"", todos);
-				Assert.Contains("row 0\n          RelativeLayout #listitem_question\n            RelativeLayout #group_pad\n              ImageView #img_arrow bitmap 8x8\n              TextView #text \"Your morning\"", todos);
-				Assert.Contains("TextView #text \"Favourite season\"", todos);
+				Assert.Matches("row 0\\s+RelativeLayout #listitem_question\\s+RelativeLayout #group_pad\\s+ImageView #img_arrow[^\\n]*\\s+TextView #text \"Your morning\"", todos);
+				Assert.Matches("row 2\\s+RelativeLayout #listitem_question\\s+RelativeLayout #group_pad\\s+ImageView #img_arrow[^\\n]*\\s+TextView #text \"Favourite season\"", todos);
 				Assert.DoesNotContain("Introduce yourself", todos);
 				Assert.Contains("RelativeLayout #listitem_profile", todos);
 				h.Host.Row("list", 0);
@@ -185,11 +186,14 @@ namespace Zenvotro.Tests
 			{
 				Home(h, "HK1");
 				Assert.Contains("ButtonWithOverlay #btn_notifications drew \"1\"", h.Host.Screen());
+				const string Row = "row 0 bg {0}\n          RelativeLayout #listitem_message\n            ImageViewEx #img_profile bitmap 96x96\n            TextView #text_author \"mia replied to your post\\nIntroduce yourself\"";
 				h.Host.Tap("btn_notifications");
-				Assert.Contains("TextView #text_author \"mia replied to your post\\nIntroduce yourself\"", PopOver(h));
+				Assert.Contains(string.Format(Row, "#FF3CAA5A"), PopOver(h));
 				h.Host.Row("list", 0);
 				Assert.True(h.Host.WaitFor("| Welcome: Introduce yourself"), h.Host.Screen());
 				Assert.Contains("ButtonWithOverlay #btn_notifications\n", h.Host.Screen());
+				h.Host.Tap("btn_notifications");
+				Assert.Contains(string.Format(Row, "#FFDDE2E8"), PopOver(h));
 				Assert.True(SpinWait.SpinUntil(() => h.Server.State.Rows<MobileCommunicationRecipient>().Single(r => r.Id == 3).HasRead, 10000));
 			}
 		}

@@ -96,7 +96,10 @@ namespace Android.Graphics
    /// <summary>Multiplies each colour channel by mul's and adds add's (alpha is kept).</summary>
    public class LightingColorFilter : ColorFilter
    {
-      public LightingColorFilter(int mul, int add) { Sk = SKColorFilter.CreateLighting(new SKColor((uint)mul), new SKColor((uint)add)); }
+      public LightingColorFilter(int mul, int add) { Mul = new Color(mul); Sk = SKColorFilter.CreateLighting(new SKColor((uint)mul), new SKColor((uint)add)); }
+
+      /// <summary>The multiplier: a white image comes out in this colour (for the host's screen).</summary>
+      internal Color Mul { get; private set; }
    }
 
    public sealed class RectF : Java.Lang.Object

@@ -444,7 +444,8 @@ namespace AndroidHost
          if(v is CheckedTextView ct)
             sb.Append(ct.Checked ? " [x]" : " [ ]");
          if(v is ImageView iv && iv.Drawable != null)
-            sb.Append(iv.ResourceName != null ? " image " + iv.ResourceName : iv.Drawable is Android.Graphics.Drawables.BitmapDrawable bd ? " bitmap " + bd.Bitmap.Width + "x" + bd.Bitmap.Height : "");
+            sb.Append(iv.ResourceName != null ? " image " + iv.ResourceName : iv.Drawable is Android.Graphics.Drawables.BitmapDrawable bd ? " bitmap " + bd.Bitmap.Width + "x" + bd.Bitmap.Height : "")
+              .Append(iv.Drawable.ColorFilter is Android.Graphics.LightingColorFilter tint ? " tint " + tint.Mul : "");
          if(v is VideoView vv)
             sb.Append(vv.IsPlaying ? " playing" : " not playing");
          if(v is WebView wv && wv.Url != null)
@@ -509,7 +510,13 @@ namespace AndroidHost
                   yield return v;
       }
 
-      private static View FindId(string id) { return Views(Root()).FirstOrDefault(v => IdName(v.Id) == id); }
+      /// <summary>The first with that id in the top layer of the activity's content (a pop-over over the screen), else below.</summary>
+      private static View FindId(string id)
+      {
+         View root = Root();
+         var layers = root is ViewGroup g && g.Id == Android.Resource.Id.Content ? Enumerable.Range(0, g.ChildCount).Reverse().Select(g.GetChildAt) : new View[0];
+         return layers.Append(root).Select(l => Views(l).FirstOrDefault(v => IdName(v.Id) == id)).FirstOrDefault(v => v != null);
+      }
 
       /// <summary>By id name, else by text (exactly, then as part).</summary>
       private static View Find(string target, bool required)
