@@ -56,8 +56,7 @@ namespace Zenvotro.Tests
                     h.Host.Net(false);
                     h.Host.Type("text_comment", "Toast, offline");
                     h.Host.Tap("btn_send");
-                    h.Host.Wait(500);
-                    Assert.Contains("Toast, offline", h.Host.Screen());
+                    Assert.True(h.Host.WaitFor("Toast, offline"), h.Host.Screen());
                     Assert.DoesNotContain(server.State.Rows<MobileMessage>(), m => m.Body == "Toast, offline");
                     h.Host.Net(true);
                     Assert.True(Until(() => server.State.Rows<MobileMessage>().Any(m => m.Body == "Toast, offline")));
@@ -124,11 +123,12 @@ namespace Zenvotro.Tests
             using (var h = new JobHarness())
             {
                 h.SignedIn();
-                h.Host.Push("{\"alert\":\"Sam replied to your post\",\"hkey\":\"HK2\",\"action\":\"ViewQuestion\",\"qid\":\"1\",\"mid\":\"5\"}");
-                Assert.DoesNotContain("notification 412731", h.Host.Screen());
-
                 h.Host.Push("{\"alert\":\"Sam replied to your post\",\"hkey\":\"HK1\",\"action\":\"ViewQuestion\",\"qid\":\"1\",\"mid\":\"5\"}");
-                Assert.Contains("notification 412731: Demo board - Sam replied to your post", h.Host.Screen());
+                Assert.True(h.Host.WaitFor("notification 412731: Demo board - Sam replied to your post"), h.Host.Screen());
+                // One for another user would replace it (same notification id) if it were shown.
+                h.Host.Push("{\"alert\":\"For Mia\",\"hkey\":\"HK2\",\"action\":\"ViewQuestion\",\"qid\":\"2\"}");
+                h.Host.Wait(500);
+                Assert.DoesNotContain("For Mia", h.Host.Screen());
                 h.Host.Tap("Demo board");
                 Assert.True(h.Host.WaitFor("Hello, I'm Sam."), h.Host.Screen());
                 Assert.Contains("Welcome: Introduce yourself", h.Host.Screen());
@@ -192,11 +192,11 @@ namespace Zenvotro.Tests
                 h.Host.Tap("btn_menu");
                 h.Host.Dialog("Connectivity");
                 h.Host.Dialog("Offline");
-                Assert.Contains("#btn_status \"Offline", h.Host.Screen());
+                Assert.True(h.Host.WaitFor("#btn_status \"Offline"), h.Host.Screen());
                 h.Host.Tap("btn_menu");
                 h.Host.Dialog("Connectivity");
                 h.Host.Dialog("Online");
-                Assert.DoesNotContain("#btn_status", h.Host.Screen());
+                Assert.True(Until(() => !h.Host.Screen().Contains("#btn_status")), h.Host.Screen());
 
                 h.Host.Tap("btn_menu");
                 h.Host.Dialog("Reset Local DB");
