@@ -1,0 +1,289 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using AndroidHost;
+using MobileBullet;
+using SkiaSharp;
+using Xunit;
+using ZenraRix;
+
+namespace Zenvotro.Tests
+{
+	/// <summary>
+	/// Issue 13's jobs from the program's start against the server stand-in: answering, polls, replies,
+	/// editing, reporting, attachments (add, view, upload and cancel) and geo-tags. The seed's HK1 user
+	/// (demo, participant 1) is a respondent; question 1 has the seed's thread, 2 is a poll, 3 is open.
+	/// </summary>
+	[Collection("AndroidHost")]
+	public class JobsAnswerTests
+	{
+		/// <summary>Signs in as HK1 and opens the board's row (1 "Introduce yourself", 2 "Your morning", 5 "Favourite season").</summary>
+		static AppHost Question(JobHarness h, int row, string title)
+		{
+			AppHost host = h.SignedIn("HK1");
+			host.Tap("btn_board");
+			host.Row("list", row);
+			Assert.True(host.WaitFor(title), host.Screen());
+			return host;
+		}
+
+		/// <summary>Waits until the server holds what the app sent.</summary>
+		static T Sent<T>(JobHarness h, Func<T, bool> match) where T : MobileBaseData
+		{
+			for(int i = 0; i < 100; i++, Thread.Sleep(100))
+			{
+				T row = h.Server.State.Rows<T>().FirstOrDefault(match);
+				if(row != null)
+					return row;
+			}
+			throw new Xunit.Sdk.XunitException("the server got no such " + typeof(T).Name);
+		}
+
+		/// <summary>A file the media picker hands over: a JPEG of that size, or (size 0) that many random bytes.</summary>
+		static string MediaFile(JobHarness h, string name, int width, int height, int bytes = 0)
+		{
+			string path = Path.Combine(h.DataDir, "picked", name);
+			Directory.CreateDirectory(Path.GetDirectoryName(path));
+			if(bytes != 0)
+			{
+				var data = new byte[bytes];
+				new Random(1).NextBytes(data);
+				File.WriteAllBytes(path, data);
+				return path;
+			}
+			using(var bitmap = new SKBitmap(width, height))
+			{
+				using(var canvas = new SKCanvas(bitmap))
+					canvas.Clear(SKColors.SteelBlue);
+				using(SKData jpeg = bitmap.Encode(SKEncodedImageFormat.Jpeg, 90))
+					File.WriteAllBytes(path, jpeg.ToArray());
+			}
+			return path;
+		}
+
+		/// <summary>Chooses an existing file and waits for its row (the picked file is handled off the main thread).</summary>
+		static void Pick(AppHost host, string button, string file)
+		{
+			int rows = host.Screen().Split("#img_thumb").Length - 1;
+			host.Tap(button);
+			host.Dialog("Choose existing");
+			host.Pick(file);
+			Assert.True(host.WaitFor("row " + rows + "\n"), host.Screen());
+		}
+
+		[Fact]
+		public void J16_ATypedAnswerIsSentFromTheBottomBarAndEmptyOnesCannotBe()
+		{
+			using(var h = new JobHarness())
+			{
+				AppHost host = Question(h, 2, "Your morning");
+				Assert.Contains("Button #btn_send \"Send\" [disabled]", host.Screen());
+				host.Type("text_comment", "Eggs");
+				host.Type("text_comment", "");
+				Assert.Contains("Button #btn_send \"Send\" [disabled]", host.Screen());
+
+				host.Type("text_comment", "Eggs and toast");
+				host.Tap("btn_send");
+				MobileMessage sent = Sent<MobileMessage>(h, m => m.Body == "Eggs and toast");
+				Assert.Equal(3, sent.QuestionId);
+				Assert.Equal(1, sent.AuthorId);
+				Assert.Null(sent.ParentId);
+				Assert.True(host.WaitFor("Response submitted"), host.Screen());
+				Assert.Contains("| Eggs and toast", host.Screen());
+			}
+		}
+
+		[Fact]
+		public void J17_ChoosingAPollOptionAndSendingRecordsItThenTheResultsShow()
+		{
+			using(var h = new JobHarness())
+			{
+				AppHost host = Question(h, 5, "Favourite season");
+				Assert.Contains("Button #btn_send \"Send\" [disabled]", host.Screen());
+				host.Link("2");
+				Assert.True(host.WaitFor("(x)\n      | Winter"), host.Screen());
+				host.Tap("btn_send");
+
+				MobilePollOptionResponse response = Sent<MobilePollOptionResponse>(h, r => r.PollOptionId == 2);
+				MobileMessage answer = h.Server.State.Rows<MobileMessage>().Single(m => m.Id == response.AttachTargetId);
+				Assert.Equal(AttachTarget.Message, response.AttachedTo);
+				Assert.Equal(2, answer.QuestionId);
+				Assert.True(host.WaitFor("Winter\n      | 50.0% (1)"), host.Screen());
+				Assert.DoesNotContain("( )", host.Screen());
+			}
+		}
+
+		[Fact]
+		public void J19_J20_AMessagesLinkOpensItsPageAndAReplyIsPostedUnderIt()
+		{
+			using(var h = new JobHarness())
+			{
+				AppHost host = Question(h, 1, "Hello, I'm Sam.");
+				host.Link("2");
+				Assert.True(host.WaitFor("Report"), host.Screen());
+				Assert.Contains("| Hello, I'm Sam.", host.Screen());
+				host.Type("text_comment", "Welcome, Sam");
+				host.Tap("btn_send");
+
+				MobileMessage reply = Sent<MobileMessage>(h, m => m.Body == "Welcome, Sam");
+				Assert.Equal(5, reply.ParentId);
+				Assert.Equal(1, reply.QuestionId);
+				Assert.True(host.WaitFor("| Welcome, Sam"), host.Screen());
+			}
+		}
+
+		[Fact]
+		public void J21_MyCommentCanBeEditedWithinTheEditTimeAndNotAfter()
+		{
+			using(var h = new JobHarness())
+			{
+				AppHost host = Question(h, 2, "Your morning");
+				host.Type("text_comment", "Eggs");
+				host.Tap("btn_send");
+				int id = Sent<MobileMessage>(h, m => m.Body == "Eggs").Id;
+				Assert.True(host.WaitFor("| Edit"), host.Screen());
+				host.Link("1");
+				Assert.True(host.WaitFor("EditTextEx #text_comment \"Eggs\""), host.Screen());
+				host.Type("text_comment", "Eggs and tea");
+				host.Tap("btn_send");
+				Sent<MobileMessage>(h, m => m.Id == id && m.Body == "Eggs and tea");
+				Assert.True(host.WaitFor("| Eggs and tea"), host.Screen());
+
+				// The seed's own post of a year ago is past the project's 60 minutes: no Edit, no bar.
+				host.Back();
+				host.Row("list", 1);
+				Assert.True(host.WaitFor("Hi, I'm Demo and I live in Berlin.\n      | [3]"), host.Screen());
+				host.Link("3");
+				Assert.True(host.WaitFor("Responded"), host.Screen());
+				Assert.Contains("| Hi, I'm Demo and I live in Berlin.", host.Screen());
+				Assert.DoesNotContain("text_comment", host.Screen());
+			}
+		}
+
+		[Fact]
+		public void J22_AReportGoesToTheModeratorsOnlyWhenConfirmed()
+		{
+			using(var h = new JobHarness())
+			{
+				AppHost host = Question(h, 1, "Hello, I'm Sam.");
+				host.Link("2");
+				Assert.True(host.WaitFor("Report [2]"), host.Screen());
+				host.Link("2");
+				Assert.Contains("Report this post to the moderators as offensive?", host.Screen());
+				host.Dialog("Cancel");
+				host.Link("2");
+				host.Dialog("Report");
+				Assert.True(host.WaitFor("The moderators have been told about this post."), host.Screen());
+
+				MobilePrivateMessage report = Sent<MobilePrivateMessage>(h, pm => pm.AuthorId == 1 && pm.Body.Contains("reported a post"));
+				Assert.Single(h.Server.State.Rows<MobilePrivateMessage>(), pm => pm.AuthorId == 1 && pm.Body.Contains("reported a post"));
+				Assert.Equal(new[] { 2 }, h.Server.State.Rows<MobileCommunicationRecipient>().Where(r => r.CommunicationId == report.Id).Select(r => r.ParticipantId));
+			}
+		}
+
+		[Fact]
+		public void J23_J24_APickedPhotoIsResizedAndListedRemoveTakesOneOffAndDoneReturns()
+		{
+			using(var h = new JobHarness())
+			{
+				AppHost host = Question(h, 2, "Your morning");
+				host.Tap("btn_attach");
+				Assert.True(host.WaitFor("Button #btn_photo"), host.Screen());
+				Assert.DoesNotContain("btn_video", host.Screen());
+				Pick(host, "btn_photo", MediaFile(h, "big.jpg", 2000, 1500));
+				Pick(host, "btn_photo", MediaFile(h, "small.jpg", 300, 200));
+				// Newest first; the thumbnails are sampled down towards 80x80 (by 4, and by 8 after the resize below).
+				Assert.Contains("row 0\n        RelativeLayout #listitem\n          ImageView #img_thumb bitmap 75x50", host.Screen());
+				Assert.Contains("row 1\n        RelativeLayout #listitem\n          ImageView #img_thumb bitmap 125x93", host.Screen());
+				host.Tap("btn_remove");
+				Assert.True(host.WaitFor("row 0\n        RelativeLayout #listitem\n          ImageView #img_thumb bitmap 125x93"), host.Screen());
+				Assert.DoesNotContain("row 1", host.Screen());
+				host.Tap("btn_done");
+				Assert.True(host.WaitFor("ButtonWithOverlay #btn_attach drew \"1\""), host.Screen());
+
+				host.Type("text_comment", "Breakfast");
+				host.Tap("btn_send");
+				int id = Sent<MobileMessage>(h, m => m.Body == "Breakfast").Id;
+				MobileAttachment photo = Sent<MobileAttachment>(h, a => a.AttachTargetId == id && a.AttachedTo == AttachTarget.Message);
+				// 2000x1500 is sampled by 2 to fit 1024x1024.
+				Assert.Equal((1000, 750), (photo.Width, photo.Height));
+			}
+		}
+
+		[Fact]
+		public void J25_AnImageOpensInTheWebViewAndAudioInThePlayerControls()
+		{
+			using(var h = new JobHarness())
+			{
+				AppHost host = Question(h, 1, "Hello, I'm Sam.");
+				host.Link("1");
+				Assert.True(host.WaitFor("/files/a1.jpg\n      | [image/jpeg, 5923 bytes]"), host.Screen());
+				Assert.Contains("TextView #elem_title_bar \"Attachment\"", host.Screen());
+
+				host.Back();
+				host.Link("2");
+				host.Tap("btn_attach");
+				Pick(host, "btn_audio", MediaFile(h, "voice.mp3", 0, 0, 20000));
+				host.Tap("btn_done");
+				host.Type("text_comment", "Listen");
+				host.Tap("btn_send");
+				int id = Sent<MobileMessage>(h, m => m.Body == "Listen").Id;
+				Sent<MobileAttachment>(h, a => a.AttachTargetId == id && a.MediaType == MediaFileTypes.Audio);
+				Assert.True(host.WaitFor("| Listen"), host.Screen());
+				host.Link("3");
+				Assert.True(host.WaitFor("Responded"), host.Screen());
+				host.Link("3");
+				Assert.True(host.WaitFor("media controls: playing"), host.Screen());
+				Assert.Contains("ImageView #img_icon image ic_audio", host.Screen());
+			}
+		}
+
+		[Fact]
+		public void J26_AnUploadShowsItsProgressAndStoppingItDropsItOnTheServer()
+		{
+			using(var h = new JobHarness())
+			using(var slow = new SlowRelay(h.Server.Address, 256 * 1024))
+			{
+				AppHost host = h.Start("intent://www.boardlink.example/x?host=" + slow.Address + "&mbsvr=" + slow.Address + "&hkey=HK1");
+				host.Tap("btn");
+				Assert.True(host.WaitFor("#btn_board", 30000), host.Screen());
+				host.Tap("btn_board");
+				host.Row("list", 1);
+				Assert.True(host.WaitFor("Hello, I'm Sam."), host.Screen());
+				host.Link("2");
+				host.Tap("btn_attach");
+				Pick(host, "btn_video", MediaFile(h, "clip.mp4", 0, 0, 1024 * 1024));
+				host.Tap("btn_done");
+				host.Type("text_comment", "A clip");
+				host.Tap("btn_send");
+
+				Assert.True(host.WaitFor("Button #btn_status \"Uploading attachment: ", 30000), host.Screen());
+				var progress = System.Text.RegularExpressions.Regex.Match(host.Screen(), "Uploading attachment: (\\d+)% of");
+				Assert.InRange(int.Parse(progress.Groups[1].Value), 0, 99);
+				host.Tap("btn_status");
+				Assert.Contains("Stop upload? / An attachment is still uploading.", host.Screen());
+				host.Dialog("Stop upload");
+				Assert.True(host.WaitFor("Button #btn_status \"Upload stopped\"", 30000), host.Screen());
+				int id = Sent<MobileMessage>(h, m => m.Body == "A clip").Id;
+				Assert.DoesNotContain(h.Server.State.Rows<MobileAttachment>(), a => a.AttachTargetId == id && a.AttachedTo == AttachTarget.Message);
+			}
+		}
+
+		[Fact]
+		public void J43_WithAPositionANewPostCarriesItsLocationToTheServer()
+		{
+			using(var h = new JobHarness())
+			{
+				AppHost host = Question(h, 2, "Your morning");
+				host.Geo(52.52, 13.405);
+				host.Type("text_comment", "Coffee");
+				host.Tap("btn_send");
+				int id = Sent<MobileMessage>(h, m => m.Body == "Coffee").Id;
+				MobileGeoLocation where = Sent<MobileGeoLocation>(h, g => g.AttachTargetId == id);
+				Assert.Equal(AttachTarget.Message, where.AttachedTo);
+				Assert.Equal((52.52, 13.405), (where.Latitude, where.Longitude));
+			}
+		}
+	}
+}
