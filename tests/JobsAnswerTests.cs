@@ -84,6 +84,7 @@ namespace Zenvotro.Tests
 				Assert.Contains("Button #btn_send \"Send\" [disabled]", host.Screen());
 
 				host.Type("text_comment", "Eggs and toast");
+				h.Server.State.AddMessage(2, 3, "<p>Porridge here.</p>");
 				host.Tap("btn_send");
 				MobileMessage sent = Sent<MobileMessage>(h, m => m.Body == "Eggs and toast");
 				Assert.Equal(3, sent.QuestionId);
@@ -91,6 +92,8 @@ namespace Zenvotro.Tests
 				Assert.Null(sent.ParentId);
 				Assert.True(host.WaitFor("Response submitted"), host.Screen());
 				Assert.Contains("| Eggs and toast", host.Screen());
+				// The update that follows the send refreshes the thread with what others posted meanwhile.
+				Assert.True(host.WaitFor("| Porridge here."), host.Screen());
 			}
 		}
 
@@ -212,7 +215,7 @@ namespace Zenvotro.Tests
 		}
 
 		[Fact]
-		public void J25_AnImageOpensInTheWebViewAndAudioInThePlayerControls()
+		public void J25_AnImageOpensInTheWebViewAudioAndVideoInThePlayer()
 		{
 			using(var h = new JobHarness())
 			{
@@ -225,17 +228,21 @@ namespace Zenvotro.Tests
 				host.Link("2");
 				host.Tap("btn_attach");
 				Pick(host, "btn_audio", MediaFile(h, "voice.mp3", 0, 0, 20000));
+				Pick(host, "btn_video", MediaFile(h, "clip.mp4", 0, 0, 30000));
 				host.Tap("btn_done");
-				host.Type("text_comment", "Listen");
+				host.Type("text_comment", "Listen and watch");
 				host.Tap("btn_send");
-				int id = Sent<MobileMessage>(h, m => m.Body == "Listen").Id;
-				Sent<MobileAttachment>(h, a => a.AttachTargetId == id && a.MediaType == MediaFileTypes.Audio);
-				Assert.True(host.WaitFor("| Listen"), host.Screen());
+				int id = Sent<MobileMessage>(h, m => m.Body == "Listen and watch").Id;
+				Sent<MobileAttachment>(h, a => a.AttachTargetId == id && a.MediaType == MediaFileTypes.Video);
+				Assert.True(host.WaitFor("| Listen and watch"), host.Screen());
 				host.Link("3");
 				Assert.True(host.WaitFor("Responded"), host.Screen());
 				host.Link("3");
 				Assert.True(host.WaitFor("media controls: playing"), host.Screen());
 				Assert.Contains("ImageView #img_icon image ic_audio", host.Screen());
+				host.Back();
+				host.Link("4");
+				Assert.True(host.WaitFor("VideoView #video playing"), host.Screen());
 			}
 		}
 
