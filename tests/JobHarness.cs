@@ -45,8 +45,7 @@ namespace Zenvotro.Tests
 			Host?.Dispose();
 			Server.Dispose();
 			Environment.SetEnvironmentVariable("ZENVOTRO_LOGIN_URL", null);
-			if (Directory.Exists(DataDir))
-				Directory.Delete(DataDir, true);
+			// The data dir stays: the app's log thread, never stopped (as on a device), may still write to it.
 		}
 	}
 }

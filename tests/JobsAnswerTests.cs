@@ -250,7 +250,7 @@ namespace Zenvotro.Tests
 		public void J26_AnUploadShowsItsProgressAndStoppingItDropsItOnTheServer()
 		{
 			using(var h = new JobHarness())
-			using(var slow = new SlowRelay(h.Server.Address, 256 * 1024))
+			using(var slow = new Relay(h.Server.Address, bytesPerSecond: 256 * 1024))
 			{
 				AppHost host = h.Start("intent://www.boardlink.example/x?host=" + slow.Address + "&mbsvr=" + slow.Address + "&hkey=HK1");
 				host.Tap("btn");

@@ -35,6 +35,7 @@ namespace MobileBullet
         Database m_db_board;
         MBWSClient m_MBWSClient;
         Peltadex.Mobile.ITimer m_HeartBeatTimer;
+        EventHandler<BoardOpenedOrClosedEventArgs> m_BoardOpenedOrClosedHandler;
         bool m_SendPendingInProgress;
 
         // Cached frequently used objects
@@ -223,7 +224,7 @@ namespace MobileBullet
                                                                              });
                              };
 
-                BoardOpenedOrClosed += (s, a) =>
+                BoardOpenedOrClosed += m_BoardOpenedOrClosedHandler = (s, a) =>
                 {
                     // Culture follows the board on open and on close. Closing, or any other
                     // transitional state, leaves it unchanged.
@@ -300,6 +301,8 @@ namespace MobileBullet
 
         public void Dispose()
         {
+            // The event is static: a disposed service must not go on handling the boards of the next one.
+            BoardOpenedOrClosed -= m_BoardOpenedOrClosedHandler;
             if (m_db_app != null)
             {
                 m_db_app.Close();

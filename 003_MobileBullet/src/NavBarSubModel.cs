@@ -76,6 +76,8 @@ namespace MobileBullet
 				ContainingModel.DataUpdatingProgress += (s, a) => { UpdateStatus(); };
 				ContainingModel.AttachmentUploadProgress += (s, a) => { UpdateStatus(); };
 				ContainingModel.ConnectivityStateChanged += (s, a) => { UpdateStatus(); };
+				// A post added while offline changes the waiting count.
+				ContainingModel.ModelChanged += (s, a) => { UpdateStatus(); };
 				UpdateStatus();
 			}
 		} // constructor

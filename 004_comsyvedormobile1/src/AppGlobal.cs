@@ -51,6 +51,8 @@ namespace com.syvedor.mobile1 {
 		    public override sealed void OnTerminate () {
 		        // Flushes pending crash reports before the base class shuts down.
 		        CrashReporting.Flush (this.ApplicationContext);
+		        // The shared state made in OnCreate (databases, web-service client) ends with the process.
+		        AppBase<GlobalState>.Instance.State.Dispose ();
 		        base.OnTerminate ();
 		    }
 

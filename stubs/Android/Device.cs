@@ -121,6 +121,9 @@ namespace Android.Host
             }
          });
          MainLoop.Stop();
+         // The process ends here, so no work of the app runs after it: Android calls this only in emulated
+         // process environments such as this one.
+         Application?.OnTerminate();
          s_activities.Clear();
          s_receivers.Clear();
          s_services.Clear();
@@ -133,6 +136,7 @@ namespace Android.Host
          SharedPreferences.Forget();
          Application = null;
          s_position = null;
+         DataDir = null;   // the device is off: its log takes no more lines
          System.Environment.SetEnvironmentVariable("HOME", s_home);
       }
 

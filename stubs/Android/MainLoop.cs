@@ -63,10 +63,13 @@ namespace Android.Host
          }
       }
 
+      /// <summary>Queues work; work posted while no loop runs (the app's process has ended) is dropped.</summary>
       public static void Post(Action work, long delayMillis)
       {
          lock(s_lock)
          {
+            if(s_thread == null)
+               return;
             var item = new Item { Due = Now + Math.Max(0, delayMillis), Seq = s_seq++, Work = work };
             int i = s_queue.Count;
             while(i > 0 && s_queue[i - 1].Due > item.Due)
