@@ -1,8 +1,5 @@
 using System;
-using System.Collections.Concurrent;
-using System.IO;
 using System.Linq;
-using System.Threading;
 using MobileBullet;
 using MobileBulletServer;
 using Peltadex.Mobile;
@@ -164,116 +161,6 @@ namespace Zenvotro.Tests
 				Assert.Equal(MBBoardState.BoardHasEnded, Dos.BoardState);
 				Dos.EulaAccepted = false;
 				Assert.Equal(MBBoardState.EulaNotAccepted, Dos.BoardState);
-			}
-		}
-
-		/// <summary>
-		/// The app as the client core sees it: a data directory, a main-thread queue the test pumps,
-		/// and a connection that is on unless forced off.
-		/// </summary>
-		class TestApp : AppBase<GlobalState>, IDisposable
-		{
-			readonly BlockingCollection<Action> m_Queue = new BlockingCollection<Action>();
-			readonly string m_Dir = Path.Combine(Path.GetTempPath(), "mbtest-" + Guid.NewGuid());
-			readonly SynchronizationContext m_Context;
-
-			public TestApp()
-			{
-				// Handlers of earlier tests' services stay on the data service's static event.
-				typeof(DomainObjectService).GetField("kk", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
-				m_Context = new QueueContext(this);
-				SetInstance(this);
-			}
-
-			protected override void SingletonInitialise()
-			{
-				base.SingletonInitialise();
-				State.Init();
-			}
-
-			/// <summary>Runs queued work on this thread until the condition holds.</summary>
-			public void Pump(Func<bool> until, int timeoutMs = 20000)
-			{
-				var end = DateTime.UtcNow.AddMilliseconds(timeoutMs);
-				OnLoop(() =>
-				{
-					Action work;
-					while (!until())
-					{
-						Assert.True(DateTime.UtcNow < end, "timed out");
-						if (m_Queue.TryTake(out work, 50))
-							work();
-					}
-				});
-			}
-
-			/// <summary>Runs work as the main loop would, then what it queued.</summary>
-			public void Dispatch(Action work)
-			{
-				OnLoop(() =>
-				{
-					work();
-					Action queued;
-					while (m_Queue.TryTake(out queued))
-						queued();
-				});
-			}
-
-			/// <summary>
-			/// Task continuations come back to the queue only while the loop runs, so blocking waits
-			/// elsewhere on this thread (the server's start and stop) don't wait on it.
-			/// </summary>
-			void OnLoop(Action loop)
-			{
-				var previous = SynchronizationContext.Current;
-				SynchronizationContext.SetSynchronizationContext(m_Context);
-				try { loop(); }
-				finally { SynchronizationContext.SetSynchronizationContext(previous); }
-			}
-
-			public void Dispose()
-			{
-				State.Dispose();
-			}
-
-			public override void BeginInvokeOnMainThread(Action task) { m_Queue.Add(task); }
-			public override EPlatform Platform { get { return EPlatform.Android; } }
-			public override string ApplicationDir { get { return m_Dir; } }
-			public override string WorkingDir { get { return m_Dir; } }
-			public override string IPAddress { get { return "127.0.0.1"; } }
-			public override string GatewayIPAddress { get { return "127.0.0.1"; } }
-			public override Peltadex.Mobile.ITimer CreateTimer(double interval, bool autoReset) { return new IdleTimer(); }
-			protected override bool HasInternetConnectionInternal { get { return true; } }
-			public override void CreateConnectivityMonitor() { }
-			public override Xamarin.Geolocation.Geolocator CreateGeolocator(IView view) { return new Xamarin.Geolocation.Geolocator(null); }
-			public override void DisplayViewStack(IView fromView, AnimationStyle animation) { throw new NotSupportedException(); }
-			public override bool SupportsCloseApp { get { return false; } }
-			public override void CloseApp(IView view) { throw new NotSupportedException(); }
-			public override Stream StreamForUrl(string url) { throw new NotSupportedException(); }
-			// The app's retry offer (GlobalState) is not shown here; the tests answer the event themselves.
-			public override void ShowMessageBox(IView view, string title, string message, string positiveBtnLabel, Action positiveHandler, string neutralBtnLabel, Action neutralHandler, string negativeBtnLabel, Action negativeHandler) { }
-			public override void ShowPromptBox(IView view, string title, string message, string initialPromptText, string positiveBtnLabel, Action<string> positiveHandler, string negativeBtnLabel, Action<string> negativeHandler) { throw new NotSupportedException(); }
-			public override void ChooseFromList(IView view, string[] options, Action<int> selectionHandler) { throw new NotSupportedException(); }
-			public override void UpgradeApp(string upgradeAppLink) { throw new NotSupportedException(); }
-			public override void SetReminderInCalender(DateTimeOffset startDate, DateTimeOffset endDate, string message) { throw new NotSupportedException(); }
-			public override void LaunchUrlInExternalBrowser(string url) { throw new NotSupportedException(); }
-			public override IMediaPicker CreateMediaPicker(IView view) { throw new NotSupportedException(); }
-
-			class QueueContext : SynchronizationContext
-			{
-				readonly TestApp m_App;
-				public QueueContext(TestApp app) { m_App = app; }
-				public override void Post(SendOrPostCallback d, object state) { m_App.BeginInvokeOnMainThread(() => d(state)); }
-			}
-
-			/// <summary>The heartbeat never fires; the tests drive updates and sends themselves.</summary>
-			class IdleTimer : Peltadex.Mobile.ITimer
-			{
-				public void Start() { }
-				public void Stop() { }
-				public double Interval { set { } }
-				public bool AutoReset { get; set; }
-				public event EventHandler Elapsed { add { } remove { } }
 			}
 		}
 	}

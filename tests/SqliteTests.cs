@@ -20,13 +20,13 @@ namespace Zenvotro.Tests
 	public class SqliteTests : IDisposable
 	{
 		readonly string m_Dir = Path.Combine(Path.GetTempPath(), "sqlitetest-" + Guid.NewGuid().ToString("N"));
-		SqliteApp m_App;
+		TestApp m_App;
 		Database m_Db;
 		Server m_Server;
 
 		public SqliteTests()
 		{
-			m_App = new SqliteApp(m_Dir);
+			m_App = new TestApp(m_Dir);
 		}
 
 		public void Dispose()
@@ -231,7 +231,7 @@ namespace Zenvotro.Tests
 		void Restart()
 		{
 			m_App.Dispose();
-			m_App = new SqliteApp(m_Dir);
+			m_App = new TestApp(m_Dir);
 		}
 
 		/// <summary>
@@ -243,7 +243,7 @@ namespace Zenvotro.Tests
 			var db = new Database(Path.Combine(m_Dir, "global.db"), OpenFlags.SQLITE_DEFAULT_FLAGS);
 			db.Update(new SavedVariable(key, value));
 			db.Close();
-			m_App = new SqliteApp(m_Dir);
+			m_App = new TestApp(m_Dir);
 		}
 	}
 }

@@ -17,7 +17,7 @@ namespace Zenvotro.Tests
 	[Collection("AppBase")]
 	public class ViewModelTests : IDisposable
 	{
-		readonly SqliteApp m_App = new SqliteApp(Path.Combine(Path.GetTempPath(), "vmtest-" + Guid.NewGuid()));
+		readonly TestApp m_App = new TestApp(Path.Combine(Path.GetTempPath(), "vmtest-" + Guid.NewGuid()));
 		readonly IView m_View = new TestView();
 
 		DomainObjectService Dos { get { return GlobalState.DOS; } }

@@ -9,21 +9,19 @@ using Xunit;
 namespace Zenvotro.Tests
 {
 	/// <summary>
-	/// The app as DomainObjectService sees it in the ORM tests: a data directory that a later
-	/// instance opens again (a restart), a main-thread queue the test pumps, a connection that is
-	/// on, and a heartbeat that never fires.
+	/// The app as the client core sees it: a data directory that a later instance opens again (a
+	/// restart), a main-thread queue the test pumps, a connection that is on unless forced off, and a
+	/// heartbeat that never fires (the tests drive updates and sends themselves).
 	/// </summary>
-	class SqliteApp : AppBase<GlobalState>, IDisposable
+	class TestApp : AppBase<GlobalState>, IDisposable
 	{
 		readonly BlockingCollection<Action> m_Queue = new BlockingCollection<Action>();
 		readonly string m_Dir;
 		readonly SynchronizationContext m_PreviousContext = SynchronizationContext.Current;
 
-		public SqliteApp(string dir)
+		public TestApp(string dir = null)
 		{
-			m_Dir = dir;
-			// Handlers of earlier tests' services stay on the data service's static event.
-			typeof(DomainObjectService).GetField("kk", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+			m_Dir = dir ?? Path.Combine(Path.GetTempPath(), "zenvotro-test-" + Guid.NewGuid().ToString("N"));
 			SynchronizationContext.SetSynchronizationContext(new QueueContext(this));
 			SetInstance(this);
 		}
@@ -35,9 +33,9 @@ namespace Zenvotro.Tests
 		}
 
 		/// <summary>Runs queued work on this thread until the condition holds.</summary>
-		public void Pump(Func<bool> until)
+		public void Pump(Func<bool> until, int timeoutMs = 20000)
 		{
-			var end = DateTime.UtcNow.AddSeconds(20);
+			var end = DateTime.UtcNow.AddMilliseconds(timeoutMs);
 			Action work;
 			while (!until())
 			{
@@ -45,6 +43,15 @@ namespace Zenvotro.Tests
 				if (m_Queue.TryTake(out work, 50))
 					work();
 			}
+		}
+
+		/// <summary>Runs work as the main loop would, then what it queued.</summary>
+		public void Dispatch(Action work)
+		{
+			work();
+			Action queued;
+			while (m_Queue.TryTake(out queued))
+				queued();
 		}
 
 		public void Dispose()
@@ -67,7 +74,8 @@ namespace Zenvotro.Tests
 		public override bool SupportsCloseApp { get { return false; } }
 		public override void CloseApp(IView view) { throw new NotSupportedException(); }
 		public override Stream StreamForUrl(string url) { throw new NotSupportedException(); }
-		public override void ShowMessageBox(IView view, string title, string message, string positiveBtnLabel, Action positiveHandler, string neutralBtnLabel, Action neutralHandler, string negativeBtnLabel, Action negativeHandler) { throw new NotSupportedException(); }
+		// The app's retry offer (GlobalState) is not shown here; the tests answer the event themselves.
+		public override void ShowMessageBox(IView view, string title, string message, string positiveBtnLabel, Action positiveHandler, string neutralBtnLabel, Action neutralHandler, string negativeBtnLabel, Action negativeHandler) { }
 		public override void ShowPromptBox(IView view, string title, string message, string initialPromptText, string positiveBtnLabel, Action<string> positiveHandler, string negativeBtnLabel, Action<string> negativeHandler) { throw new NotSupportedException(); }
 		public override void ChooseFromList(IView view, string[] options, Action<int> selectionHandler) { throw new NotSupportedException(); }
 		public override void UpgradeApp(string upgradeAppLink) { throw new NotSupportedException(); }
@@ -77,8 +85,8 @@ namespace Zenvotro.Tests
 
 		class QueueContext : SynchronizationContext
 		{
-			readonly SqliteApp m_App;
-			public QueueContext(SqliteApp app) { m_App = app; }
+			readonly TestApp m_App;
+			public QueueContext(TestApp app) { m_App = app; }
 			public override void Post(SendOrPostCallback d, object state) { m_App.BeginInvokeOnMainThread(() => d(state)); }
 		}
 
