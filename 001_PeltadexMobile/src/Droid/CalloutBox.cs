@@ -7,9 +7,9 @@ using Android.Widget;
 namespace Peltadex.Mobile.Droid
 {
 	/// <summary>
-	/// A pop-over: a rounded box, BoxMargin in from the view's edges, with a pointer from the box
-	/// to the control it is about; the rest of the view is washed with OverlayColour. Children are
-	/// laid out inside the box.
+	/// A pop-over: a rounded box, BoxMargin in from the view's edges, about a control (TargetControl);
+	/// the rest of the view is washed with OverlayColour. Children are laid out inside the box. The
+	/// pointer to the control is not drawn: the Android stand-in lays out no view positions to aim at.
 	/// </summary>
 	public class CalloutBox : RelativeLayout
 	{
@@ -46,8 +46,7 @@ namespace Peltadex.Mobile.Droid
 		/// <summary>
 		/// Points the box at (px, py) on target: from its centre in halves of its width and height,
 		/// so -1 and 1 are its edges. The target's position is read in its parent's co-ordinates,
-		/// which must share this view's origin. A null target, or a point inside the box, gives no
-		/// pointer.
+		/// which must share this view's origin.
 		/// </summary>
 		public void TargetControl(View target, float px, float py)
 		{
