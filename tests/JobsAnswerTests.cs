@@ -282,7 +282,19 @@ namespace Zenvotro.Tests
 		{
 			using(var h = new JobHarness())
 			{
-				AppHost host = Question(h, 2, "Your morning");
+				// A position that comes only after the post (here a reply) was sent goes with it too.
+				AppHost host = Question(h, 1, "Hello, I'm Sam.");
+				host.Link("2");
+				Assert.True(host.WaitFor("Report"), host.Screen());
+				host.Type("text_comment", "Tea");
+				host.Tap("btn_send");
+				int late = Sent<MobileMessage>(h, m => m.Body == "Tea").Id;
+				host.Geo(48.85, 2.35);
+				Assert.Equal(AttachTarget.Message, Sent<MobileGeoLocation>(h, g => g.AttachTargetId == late).AttachedTo);
+
+				host.Back(); // to the board's list
+				host.Row("list", 2);
+				Assert.True(host.WaitFor("Your morning"), host.Screen());
 				host.Geo(52.52, 13.405);
 				host.Type("text_comment", "Coffee");
 				host.Tap("btn_send");

@@ -116,9 +116,9 @@ namespace Zenvotro.Tests
             }
         }
 
-        /// <summary>J40: a push for this user shows a notification that opens its question; one for another user is ignored.</summary>
+        /// <summary>J40: a push for this user shows a notification that opens its question or conversation; one for another user is ignored.</summary>
         [Fact]
-        public void PushForThisUserOpensTheQuestionAndOneForAnotherIsIgnored()
+        public void PushForThisUserOpensItsTargetAndOneForAnotherIsIgnored()
         {
             using (var h = new JobHarness())
             {
@@ -132,6 +132,11 @@ namespace Zenvotro.Tests
                 h.Host.Tap("Demo board");
                 Assert.True(h.Host.WaitFor("Hello, I'm Sam."), h.Host.Screen());
                 Assert.Contains("Welcome: Introduce yourself", h.Host.Screen());
+                // One for a private message opens its conversation.
+                h.Host.Push("{\"alert\":\"Mia sent you a message\",\"hkey\":\"HK1\",\"action\":\"ViewPrivateMessage\",\"pmid\":\"1\"}");
+                Assert.True(h.Host.WaitFor("Mia sent you a message"), h.Host.Screen());
+                h.Host.Tap("Demo board");
+                Assert.True(h.Host.WaitFor("Hello Demo, welcome to the board!"), h.Host.Screen());
             }
         }
 

@@ -62,10 +62,13 @@ namespace Zenvotro.Tests
 			{
 				try
 				{
-					h.SignedIn("HK1");
+					h.SignedIn("HK2"); // a moderator: no To-do button, so no To-do page
 					Assert.True(h.Host.WaitFor(Welcome), h.Host.Screen());
 					foreach(char c in "NBNNBNNNNNBN")
+					{
+						Assert.DoesNotContain("to-do list", h.Host.Screen());
 						h.Host.Tap(c == 'N' ? "btn_next" : "btn_prev");
+					}
 					h.Host.Tap("btn_done");
 					h.Host.Tap("btn_menu");
 					Assert.Contains("[Refresh] [Status] [Server Address] [Reset Local DB] [Set User] [Set HKey] [Connectivity] [Dump Event Handlers]", h.Host.Screen());

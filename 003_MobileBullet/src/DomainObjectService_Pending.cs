@@ -311,8 +311,10 @@ namespace MobileBullet
                      Timestamp = DateTimeOffset.UtcNow
                   };
                   if (targetType == typeof (PendingMessage)) {
-                     pendingLocation.AttachedTo = target.AttachTargetType;
-                     pendingLocation.AttachTargetId = targetId;
+                     // The post may have been sent while the position was awaited: then it goes to the server's id.
+                     var post = m_db_board.Find<PendingMessage> (targetId) ?? (PendingMessage)target;
+                     pendingLocation.AttachedTo = post.SvrAssignedId == null ? target.AttachTargetType : AttachTarget.Message;
+                     pendingLocation.AttachTargetId = post.SvrAssignedId ?? targetId;
                      AddPendingGeoLocation (pendingLocation);
 
                   } else {

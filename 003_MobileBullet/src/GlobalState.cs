@@ -91,6 +91,17 @@ namespace MobileBullet
 		}
 
         /// <summary>
+        /// Opens the conversation that a private message belongs to, as a tapped push notification
+        /// does; nothing happens when that message is not on the device.
+        /// </summary>
+        public static void NavToPrivateMessage(IView fromView, int privateMessageId)
+		{
+			var pm = DOS.Find<MobilePrivateMessage>(privateMessageId);
+			if (pm != null)
+				new Nav().GoToConversation(fromView, pm.AuthoredByUser ? pm.RecipientIds[0] : pm.AuthorId);
+		}
+
+        /// <summary>
 		/// This can be used to access the app easier from within the core.
 		/// </summary>
 		/// <exception cref="InvalidCastException">if TApp is not the type of app that was registered with AppBase</exception>

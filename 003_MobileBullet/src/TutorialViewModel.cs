@@ -32,8 +32,6 @@ namespace MobileBullet
 			switch (GlobalState.DOS.CurrentParticipant.ProjectRoleId)
 			{
 				case RoleTypes.Moderator:
-					// Nothing to hide, all items are true to all roles
-					break;
 				case RoleTypes.Observer:
 					m_TutorialItems.RemoveAll(t => t.m_target == TargetControl.ToDo);
 					break;

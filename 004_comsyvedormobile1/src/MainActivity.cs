@@ -57,9 +57,13 @@ namespace com.syvedor.mobile1
             if (push != null)
                 Log.Info(this, "Opened from a push notification");
             GlobalState.NavToHome(this);
-            // A notification that names a question opens it, at the message when one is named.
-            if (push != null && push.GetStringExtra(PushNotificationFields.Action) == PushNotificationActions.ViewQuestion)
+            // A notification that names a question opens it, at the message when one is named; one
+            // that names a private message opens its conversation.
+            string action = push == null ? null : push.GetStringExtra(PushNotificationFields.Action);
+            if (action == PushNotificationActions.ViewQuestion)
                 GlobalState.NavToQuestion(this, int.Parse(push.GetStringExtra(PushNotificationFields.QuestionId)), int.Parse(push.GetStringExtra(PushNotificationFields.MessageId) ?? "-1"));
+            else if (action == PushNotificationActions.ViewPrivateMessage)
+                GlobalState.NavToPrivateMessage(this, int.Parse(push.GetStringExtra(PushNotificationFields.PrivateMessageId)));
         }
 
         protected override void OnResume()
