@@ -1,4 +1,6 @@
 using System;
+using System.Net;
+using System.Net.Http;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -211,8 +213,9 @@ namespace Zenvotro.Tests
         }
 
         /// <summary>
-        /// J49, J51, J52: the test-user list shows, handlers and the page are dumped, the log echoes
-        /// to logcat, and a receiver address without a port shows the toast.
+        /// J49, J51, J52: the first test user opens its board through the proxy setting, handlers and
+        /// the page are dumped, the log echoes to logcat, and a receiver address without a port shows
+        /// the toast.
         /// </summary>
         [Fact]
         public void DevMenuUserListDumpsAndLogEchoes()
@@ -244,6 +247,21 @@ namespace Zenvotro.Tests
                 h.Host.Tap("btn_menu");
                 h.Host.Dialog("Dump html");
                 Assert.Contains("Tell us about yourself", File.ReadAllText(Path.Combine(h.DataDir, "Documents", "view.html")));
+
+                // The first test link's hosts reach this machine through the proxy setting (what HTTP_PROXY fills).
+                IWebProxy proxy = HttpClient.DefaultProxy;
+                HttpClient.DefaultProxy = new WebProxy(h.Server.BaseUrl);
+                try
+                {
+                    h.Host.Tap("btn_menu");
+                    h.Host.Dialog("Set User");
+                    h.Host.Dialog("DemoUser on Non-Seq Board (Torvitec)");
+                    Assert.True(h.Host.WaitFor("Button #btn_board \"Board\""), h.Host.Screen());
+                }
+                finally
+                {
+                    HttpClient.DefaultProxy = proxy;
+                }
             }
         }
     }

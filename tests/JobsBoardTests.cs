@@ -198,6 +198,21 @@ namespace Zenvotro.Tests
 				h.Host.Tap("btn_notifications");
 				Assert.Contains(string.Format(Row, "#FFDDE2E8"), PopOver(h));
 				Assert.True(SpinWait.SpinUntil(() => h.Server.State.Rows<MobileCommunicationRecipient>().Single(r => r.Id == 3).HasRead, 10000));
+
+				// demo replies to sam's post: sam is told of it.
+				h.Host.Back();
+				h.Host.Link("2");
+				Assert.True(h.Host.WaitFor("Report"), h.Host.Screen());
+				Assert.Contains("| Hello, I'm Sam.", h.Host.Screen());
+				h.Host.Type("text_comment", "Welcome, Sam");
+				h.Host.Tap("btn_send");
+				Assert.True(SpinWait.SpinUntil(() => h.Server.State.Rows<MobilePrivateMessage>().Any(pm => pm.RecipientIds.SequenceEqual(new[] { 3 })), 10000));
+				h.Start(h.Server.BoardLink("HK3"));
+				Assert.True(h.Host.WaitFor("ButtonWithOverlay #btn_notifications drew \"1\""), h.Host.Screen());
+				h.Host.Tap("btn_notifications");
+				Assert.Contains("TextView #text_author \"demo replied to your post\\nIntroduce yourself\"", PopOver(h));
+				h.Host.Row("list", 0);
+				Assert.True(h.Host.WaitFor("| Welcome: Introduce yourself"), h.Host.Screen());
 			}
 		}
 

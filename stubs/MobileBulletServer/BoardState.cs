@@ -184,7 +184,9 @@ namespace MobileBulletServer
         }
 
         /// <summary>
-        /// A new message (Id -1) gets a new id; an edit (the server id) replaces the stored one.
+        /// A new message (Id -1) gets a new id; an edit (the server id) replaces the stored one. A new
+        /// reply to another participant's post tells that post's author with a system private
+        /// message linking to the reply.
         /// </summary>
         public SendMessageRequestResponse SendMessage(SendMessageRequest request)
         {
@@ -194,7 +196,20 @@ namespace MobileBulletServer
                 var message = request.Message;
                 message.AuthorId = me.ParticipantId;
                 message.BoardId = me.BoardId;
-                return new SendMessageRequestResponse { SvrAssignedId = Store(message, request.IsNew).Id, ItemGuid = request.ItemGuid };
+                Store(message, request.IsNew);
+                var parent = RowsOf(typeof(MobileMessage)).Cast<MobileMessage>().FirstOrDefault(m => m.Id == message.ParentId);
+                if (request.IsNew && parent != null && parent.AuthorId != me.ParticipantId)
+                {
+                    var replier = RowsOf(typeof(MobileParticipant)).Cast<MobileParticipant>().First(p => p.Id == me.ParticipantId);
+                    var system = RowsOf(typeof(MobileBoardParticipant)).Cast<MobileBoardParticipant>().First(bp => bp.BoardId == me.BoardId && bp.RoleId == ZenraRix.RoleTypes.System);
+                    var notice = Store(new MobilePrivateMessage
+                    {
+                        BoardId = me.BoardId, AuthorId = system.ParticipantId, RecipientIds = new[] { parent.AuthorId }, Subject = "New reply", CreatedOn = DateTimeOffset.UtcNow,
+                        Body = string.Format("<a href=\"http://com.syvedor.appcommand/CommentReply?qid={0}&mid={1}\">{2} {3} has replied to your post</a>", message.QuestionId, message.Id, replier.FirstName, replier.LastName)
+                    }, true);
+                    Store(new MobileCommunicationRecipient { CommunicationId = notice.Id, ParticipantId = parent.AuthorId, HasRead = false }, true);
+                }
+                return new SendMessageRequestResponse { SvrAssignedId = message.Id, ItemGuid = request.ItemGuid };
             }
         }
 
