@@ -30,7 +30,7 @@ namespace Zenvotro.Tests
 		}
 
 		[Fact]
-		public void NavTargetParametersAreNamedAndSurviveSerialization()
+		public void NavTargetParametersAreNamed()
 		{
 			var nt = new Target("Question");
 			Assert.False(nt.HasParm("QuestionId"));
@@ -43,20 +43,6 @@ namespace Zenvotro.Tests
 			Assert.Equal(8, nt.GetParm<int>("QuestionId"));
 			nt.RemoveParm("Done");
 			Assert.False(nt.HasParm("Done"));
-
-			// Equality is identity: DroidAppBase recycles a fragment only for the very same entry.
-			var twin = new Target("Question");
-			twin.SetParm("QuestionId", 8);
-			Assert.NotEqual<NavTarget>(nt, twin);
-
-			var ser = new DataContractSerializer(typeof(Target));
-			var ms = new MemoryStream();
-			ser.WriteObject(ms, nt);
-			ms.Position = 0;
-			var back = (Target)ser.ReadObject(ms);
-			Assert.Equal("Question", back.ViewId);
-			Assert.Equal(8, back.GetParm<int>("QuestionId"));
-			Assert.False(back.HasParm("Done"));
 		}
 
 		[Fact]

@@ -1,7 +1,11 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Threading;
 using AndroidHost;
+using MobileBullet;
 using MobileBulletServer;
+using SkiaSharp;
 using Xunit;
 
 namespace Zenvotro.Tests
@@ -38,6 +42,45 @@ namespace Zenvotro.Tests
 			Host.Tap("btn");
 			Assert.True(Host.WaitFor("#btn_board"), Host.Screen());
 			return Host;
+		}
+
+		/// <summary>Polls every 100 ms until the condition holds; false when it has not within the time.</summary>
+		public static bool Until(Func<bool> done, int timeoutMs = 15000)
+		{
+			for(DateTime end = DateTime.UtcNow.AddMilliseconds(timeoutMs); !done(); Thread.Sleep(100))
+				if(DateTime.UtcNow > end)
+					return false;
+			return true;
+		}
+
+		/// <summary>Waits until the server holds what the app sent.</summary>
+		public T Sent<T>(Func<T, bool> match) where T : MobileBaseData
+		{
+			T row = null;
+			Assert.True(Until(() => (row = Server.State.Rows<T>().FirstOrDefault(match)) != null), "the server got no such " + typeof(T).Name);
+			return row;
+		}
+
+		/// <summary>A file the media picker hands over: a JPEG of that size, or (size 0) that many random bytes.</summary>
+		public string MediaFile(string name, int width, int height, int bytes = 0)
+		{
+			string path = Path.Combine(DataDir, "picked", name);
+			Directory.CreateDirectory(Path.GetDirectoryName(path));
+			if(bytes != 0)
+			{
+				var data = new byte[bytes];
+				new Random(1).NextBytes(data);
+				File.WriteAllBytes(path, data);
+				return path;
+			}
+			using(var bitmap = new SKBitmap(width, height))
+			{
+				using(var canvas = new SKCanvas(bitmap))
+					canvas.Clear(SKColors.SteelBlue);
+				using(SKData jpeg = bitmap.Encode(SKEncodedImageFormat.Jpeg, 90))
+					File.WriteAllBytes(path, jpeg.ToArray());
+			}
+			return path;
 		}
 
 		public void Dispose()

@@ -1,10 +1,8 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using AndroidHost;
 using MobileBullet;
-using SkiaSharp;
 using Xunit;
 using ZenraRix;
 
@@ -26,40 +24,6 @@ namespace Zenvotro.Tests
 			host.Row("list", row);
 			Assert.True(host.WaitFor(title), host.Screen());
 			return host;
-		}
-
-		/// <summary>Waits until the server holds what the app sent.</summary>
-		static T Sent<T>(JobHarness h, Func<T, bool> match) where T : MobileBaseData
-		{
-			for(int i = 0; i < 100; i++, Thread.Sleep(100))
-			{
-				T row = h.Server.State.Rows<T>().FirstOrDefault(match);
-				if(row != null)
-					return row;
-			}
-			throw new Xunit.Sdk.XunitException("the server got no such " + typeof(T).Name);
-		}
-
-		/// <summary>A file the media picker hands over: a JPEG of that size, or (size 0) that many random bytes.</summary>
-		static string MediaFile(JobHarness h, string name, int width, int height, int bytes = 0)
-		{
-			string path = Path.Combine(h.DataDir, "picked", name);
-			Directory.CreateDirectory(Path.GetDirectoryName(path));
-			if(bytes != 0)
-			{
-				var data = new byte[bytes];
-				new Random(1).NextBytes(data);
-				File.WriteAllBytes(path, data);
-				return path;
-			}
-			using(var bitmap = new SKBitmap(width, height))
-			{
-				using(var canvas = new SKCanvas(bitmap))
-					canvas.Clear(SKColors.SteelBlue);
-				using(SKData jpeg = bitmap.Encode(SKEncodedImageFormat.Jpeg, 90))
-					File.WriteAllBytes(path, jpeg.ToArray());
-			}
-			return path;
 		}
 
 		/// <summary>Chooses an existing file and waits for its row (the picked file is handled off the main thread).</summary>
@@ -86,7 +50,7 @@ namespace Zenvotro.Tests
 				host.Type("text_comment", "Eggs and toast");
 				h.Server.State.AddMessage(2, 3, "<p>Porridge here.</p>");
 				host.Tap("btn_send");
-				MobileMessage sent = Sent<MobileMessage>(h, m => m.Body == "Eggs and toast");
+				MobileMessage sent = h.Sent<MobileMessage>(m => m.Body == "Eggs and toast");
 				Assert.Equal(3, sent.QuestionId);
 				Assert.Equal(1, sent.AuthorId);
 				Assert.Null(sent.ParentId);
@@ -108,7 +72,7 @@ namespace Zenvotro.Tests
 				Assert.True(host.WaitFor("(x)\n      | Winter"), host.Screen());
 				host.Tap("btn_send");
 
-				MobilePollOptionResponse response = Sent<MobilePollOptionResponse>(h, r => r.PollOptionId == 2);
+				MobilePollOptionResponse response = h.Sent<MobilePollOptionResponse>(r => r.PollOptionId == 2);
 				MobileMessage answer = h.Server.State.Rows<MobileMessage>().Single(m => m.Id == response.AttachTargetId);
 				Assert.Equal(AttachTarget.Message, response.AttachedTo);
 				Assert.Equal(2, answer.QuestionId);
@@ -129,7 +93,7 @@ namespace Zenvotro.Tests
 				host.Type("text_comment", "Welcome, Sam");
 				host.Tap("btn_send");
 
-				MobileMessage reply = Sent<MobileMessage>(h, m => m.Body == "Welcome, Sam");
+				MobileMessage reply = h.Sent<MobileMessage>(m => m.Body == "Welcome, Sam");
 				Assert.Equal(5, reply.ParentId);
 				Assert.Equal(1, reply.QuestionId);
 				Assert.True(host.WaitFor("| Welcome, Sam"), host.Screen());
@@ -144,13 +108,13 @@ namespace Zenvotro.Tests
 				AppHost host = Question(h, 2, "Your morning");
 				host.Type("text_comment", "Eggs");
 				host.Tap("btn_send");
-				int id = Sent<MobileMessage>(h, m => m.Body == "Eggs").Id;
+				int id = h.Sent<MobileMessage>(m => m.Body == "Eggs").Id;
 				Assert.True(host.WaitFor("| Edit"), host.Screen());
 				host.Link("1");
 				Assert.True(host.WaitFor("EditTextEx #text_comment \"Eggs\""), host.Screen());
 				host.Type("text_comment", "Eggs and tea");
 				host.Tap("btn_send");
-				Sent<MobileMessage>(h, m => m.Id == id && m.Body == "Eggs and tea");
+				h.Sent<MobileMessage>(m => m.Id == id && m.Body == "Eggs and tea");
 				Assert.True(host.WaitFor("| Eggs and tea"), host.Screen());
 
 				// The seed's own post of a year ago is past the project's 60 minutes: no Edit, no bar.
@@ -179,7 +143,7 @@ namespace Zenvotro.Tests
 				host.Dialog("Report");
 				Assert.True(host.WaitFor("The moderators have been told about this post."), host.Screen());
 
-				MobilePrivateMessage report = Sent<MobilePrivateMessage>(h, pm => pm.AuthorId == 1 && pm.Body.Contains("reported a post"));
+				MobilePrivateMessage report = h.Sent<MobilePrivateMessage>(pm => pm.AuthorId == 1 && pm.Body.Contains("reported a post"));
 				Assert.Single(h.Server.State.Rows<MobilePrivateMessage>(), pm => pm.AuthorId == 1 && pm.Body.Contains("reported a post"));
 				Assert.Equal(new[] { 2 }, h.Server.State.Rows<MobileCommunicationRecipient>().Where(r => r.CommunicationId == report.Id).Select(r => r.ParticipantId));
 			}
@@ -194,8 +158,8 @@ namespace Zenvotro.Tests
 				host.Tap("btn_attach");
 				Assert.True(host.WaitFor("Button #btn_photo"), host.Screen());
 				Assert.DoesNotContain("btn_video", host.Screen());
-				Pick(host, "btn_photo", MediaFile(h, "big.jpg", 2000, 1500));
-				Pick(host, "btn_photo", MediaFile(h, "small.jpg", 300, 200));
+				Pick(host, "btn_photo", h.MediaFile("big.jpg", 2000, 1500));
+				Pick(host, "btn_photo", h.MediaFile("small.jpg", 300, 200));
 				// Newest first; the thumbnails are sampled down towards 80x80 (by 4, and by 8 after the resize below).
 				Assert.Contains("row 0\n        RelativeLayout #listitem\n          ImageView #img_thumb bitmap 75x50", host.Screen());
 				Assert.Contains("row 1\n        RelativeLayout #listitem\n          ImageView #img_thumb bitmap 125x93", host.Screen());
@@ -207,8 +171,8 @@ namespace Zenvotro.Tests
 
 				host.Type("text_comment", "Breakfast");
 				host.Tap("btn_send");
-				int id = Sent<MobileMessage>(h, m => m.Body == "Breakfast").Id;
-				MobileAttachment photo = Sent<MobileAttachment>(h, a => a.AttachTargetId == id && a.AttachedTo == AttachTarget.Message);
+				int id = h.Sent<MobileMessage>(m => m.Body == "Breakfast").Id;
+				MobileAttachment photo = h.Sent<MobileAttachment>(a => a.AttachTargetId == id && a.AttachedTo == AttachTarget.Message);
 				// 2000x1500 is sampled by 2 to fit 1024x1024.
 				Assert.Equal((1000, 750), (photo.Width, photo.Height));
 			}
@@ -227,13 +191,13 @@ namespace Zenvotro.Tests
 				host.Back();
 				host.Link("2");
 				host.Tap("btn_attach");
-				Pick(host, "btn_audio", MediaFile(h, "voice.mp3", 0, 0, 20000));
-				Pick(host, "btn_video", MediaFile(h, "clip.mp4", 0, 0, 30000));
+				Pick(host, "btn_audio", h.MediaFile("voice.mp3", 0, 0, 20000));
+				Pick(host, "btn_video", h.MediaFile("clip.mp4", 0, 0, 30000));
 				host.Tap("btn_done");
 				host.Type("text_comment", "Listen and watch");
 				host.Tap("btn_send");
-				int id = Sent<MobileMessage>(h, m => m.Body == "Listen and watch").Id;
-				Sent<MobileAttachment>(h, a => a.AttachTargetId == id && a.MediaType == MediaFileTypes.Video);
+				int id = h.Sent<MobileMessage>(m => m.Body == "Listen and watch").Id;
+				h.Sent<MobileAttachment>(a => a.AttachTargetId == id && a.MediaType == MediaFileTypes.Video);
 				Assert.True(host.WaitFor("| Listen and watch"), host.Screen());
 				host.Link("3");
 				Assert.True(host.WaitFor("Responded"), host.Screen());
@@ -260,7 +224,7 @@ namespace Zenvotro.Tests
 				Assert.True(host.WaitFor("Hello, I'm Sam."), host.Screen());
 				host.Link("2");
 				host.Tap("btn_attach");
-				Pick(host, "btn_video", MediaFile(h, "clip.mp4", 0, 0, 1024 * 1024));
+				Pick(host, "btn_video", h.MediaFile("clip.mp4", 0, 0, 1024 * 1024));
 				host.Tap("btn_done");
 				host.Type("text_comment", "A clip");
 				host.Tap("btn_send");
@@ -272,7 +236,7 @@ namespace Zenvotro.Tests
 				Assert.Contains("Stop upload? / An attachment is still uploading.", host.Screen());
 				host.Dialog("Stop upload");
 				Assert.True(host.WaitFor("Button #btn_status \"Upload stopped\"", 30000), host.Screen());
-				int id = Sent<MobileMessage>(h, m => m.Body == "A clip").Id;
+				int id = h.Sent<MobileMessage>(m => m.Body == "A clip").Id;
 				Assert.DoesNotContain(h.Server.State.Rows<MobileAttachment>(), a => a.AttachTargetId == id && a.AttachedTo == AttachTarget.Message);
 			}
 		}
@@ -288,9 +252,9 @@ namespace Zenvotro.Tests
 				Assert.True(host.WaitFor("Report"), host.Screen());
 				host.Type("text_comment", "Tea");
 				host.Tap("btn_send");
-				int late = Sent<MobileMessage>(h, m => m.Body == "Tea").Id;
+				int late = h.Sent<MobileMessage>(m => m.Body == "Tea").Id;
 				host.Geo(48.85, 2.35);
-				Assert.Equal(AttachTarget.Message, Sent<MobileGeoLocation>(h, g => g.AttachTargetId == late).AttachedTo);
+				Assert.Equal(AttachTarget.Message, h.Sent<MobileGeoLocation>(g => g.AttachTargetId == late).AttachedTo);
 
 				host.Back(); // to the board's list
 				host.Row("list", 2);
@@ -298,8 +262,8 @@ namespace Zenvotro.Tests
 				host.Geo(52.52, 13.405);
 				host.Type("text_comment", "Coffee");
 				host.Tap("btn_send");
-				int id = Sent<MobileMessage>(h, m => m.Body == "Coffee").Id;
-				MobileGeoLocation where = Sent<MobileGeoLocation>(h, g => g.AttachTargetId == id);
+				int id = h.Sent<MobileMessage>(m => m.Body == "Coffee").Id;
+				MobileGeoLocation where = h.Sent<MobileGeoLocation>(g => g.AttachTargetId == id);
 				Assert.Equal(AttachTarget.Message, where.AttachedTo);
 				Assert.Equal((52.52, 13.405), (where.Latitude, where.Longitude));
 			}

@@ -3,7 +3,6 @@ using System.Net;
 using System.Net.Http;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using MobileBullet;
 using MobileBulletServer;
 using Xunit;
@@ -18,14 +17,6 @@ namespace Zenvotro.Tests
     [Collection("AndroidHost")]
     public class JobsBackgroundTests
     {
-        static bool Until(Func<bool> done, int timeoutMs = 15000)
-        {
-            for (DateTime end = DateTime.UtcNow.AddMilliseconds(timeoutMs); !done(); Thread.Sleep(100))
-                if (DateTime.UtcNow > end)
-                    return false;
-            return true;
-        }
-
         /// <summary>The tutorial from home, tapped in the developer sequence (J44).</summary>
         static void UnlockDevMenu(JobHarness h)
         {
@@ -61,7 +52,7 @@ namespace Zenvotro.Tests
                     Assert.True(h.Host.WaitFor("Toast, offline"), h.Host.Screen());
                     Assert.DoesNotContain(server.State.Rows<MobileMessage>(), m => m.Body == "Toast, offline");
                     h.Host.Net(true);
-                    Assert.True(Until(() => server.State.Rows<MobileMessage>().Any(m => m.Body == "Toast, offline")));
+                    Assert.True(JobHarness.Until(() => server.State.Rows<MobileMessage>().Any(m => m.Body == "Toast, offline")));
 
                     string address = server.BaseUrl;
                     server.Dispose();
@@ -76,7 +67,7 @@ namespace Zenvotro.Tests
 
                     server = Server.Start(new ServerOptions { Urls = address });
                     h.Host.Dialog("Try again");
-                    Assert.True(Until(() => server.State.Rows<MobileQuestionViewed>().Any(v => v.QuestionId == 4)));
+                    Assert.True(JobHarness.Until(() => server.State.Rows<MobileQuestionViewed>().Any(v => v.QuestionId == 4)));
                 }
                 finally
                 {
@@ -100,7 +91,7 @@ namespace Zenvotro.Tests
                 h.Host.Wait(1500);
                 h.Host.Back();
                 Assert.True(h.Host.WaitFor("TextView #text_count \"1\"\n            TextView #text \"Your morning\""), h.Host.Screen());
-                Assert.True(Until(() => h.Server.State.Rows<MobileUserLogin>().Length > logins));
+                Assert.True(JobHarness.Until(() => h.Server.State.Rows<MobileUserLogin>().Length > logins));
             }
         }
 
@@ -113,7 +104,7 @@ namespace Zenvotro.Tests
                 h.SignedIn();
                 h.Start();
                 Assert.True(h.Host.WaitFor("#btn_board"), h.Host.Screen());
-                Assert.True(Until(() => h.Server.State.Registrations.Any(r => r.Contains("\"Hashkey\":\"HK1\"") && r.Contains("\"NewRegistrationId\":\"" + Android.Host.Device.GcmRegistrationId + "\""))),
+                Assert.True(JobHarness.Until(() => h.Server.State.Registrations.Any(r => r.Contains("\"Hashkey\":\"HK1\"") && r.Contains("\"NewRegistrationId\":\"" + Android.Host.Device.GcmRegistrationId + "\""))),
                             string.Join("\n", h.Server.State.Registrations));
             }
         }
@@ -203,7 +194,7 @@ namespace Zenvotro.Tests
                 h.Host.Tap("btn_menu");
                 h.Host.Dialog("Connectivity");
                 h.Host.Dialog("Online");
-                Assert.True(Until(() => !h.Host.Screen().Contains("#btn_status")), h.Host.Screen());
+                Assert.True(JobHarness.Until(() => !h.Host.Screen().Contains("#btn_status")), h.Host.Screen());
 
                 h.Host.Tap("btn_menu");
                 h.Host.Dialog("Reset Local DB");
@@ -239,7 +230,7 @@ namespace Zenvotro.Tests
                 h.Host.Type("android:text1", "127.0.0.1");
                 h.Host.Dialog("Ok");
                 Assert.Contains("toast: Failed to connect to receiver", h.Host.Screen());
-                Assert.True(Until(() => File.ReadAllText(Path.Combine(h.DataDir, "logcat")).Contains("DomainObjectService.RetrySendConfirmationNeeded - 1 handlers")));
+                Assert.True(JobHarness.Until(() => File.ReadAllText(Path.Combine(h.DataDir, "logcat")).Contains("DomainObjectService.RetrySendConfirmationNeeded - 1 handlers")));
 
                 h.Host.Tap("btn_board");
                 h.Host.Row("list", 1);

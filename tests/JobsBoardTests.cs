@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Threading;
 using MobileBullet;
 using Xunit;
 
@@ -113,8 +112,8 @@ namespace Zenvotro.Tests
 				Assert.Contains("| Tell us about yourself and share a photo.\n      | [1]", page);
 				Assert.Contains("| Hello, I'm Sam.", page);
 				Assert.True(page.IndexOf("Hi, I'm Demo", StringComparison.Ordinal) < page.IndexOf("Nice to meet you, Demo!", StringComparison.Ordinal), page);
-				Assert.True(SpinWait.SpinUntil(() => h.Server.State.Rows<MobileQuestionViewed>()
-					.Any(v => v.ParticipantId == 1 && v.QuestionId == 1 && v.LastAccessTime.Year > 2025), 10000));
+				Assert.True(JobHarness.Until(() => h.Server.State.Rows<MobileQuestionViewed>()
+					.Any(v => v.ParticipantId == 1 && v.QuestionId == 1 && v.LastAccessTime.Year > 2025)));
 				h.Host.Back();
 				h.Host.Row("list", 5);
 				Assert.True(h.Host.WaitFor("| Polls: Favourite season"), h.Host.Screen());
@@ -140,7 +139,7 @@ namespace Zenvotro.Tests
 				Assert.True(h.Host.WaitFor("TextView #text_status \"All questions answered\""), h.Host.Screen());
 				Assert.Contains("| Welcome: House rules", h.Host.Screen());
 				Assert.DoesNotContain("#btn_next", h.Host.Screen());
-				Assert.True(SpinWait.SpinUntil(() => h.Server.State.Rows<MobileMessage>().Count(m => m.AuthorId == 3 && (m.QuestionId == 3 || m.QuestionId == 4)) == 2, 10000));
+				Assert.True(JobHarness.Until(() => h.Server.State.Rows<MobileMessage>().Count(m => m.AuthorId == 3 && (m.QuestionId == 3 || m.QuestionId == 4)) == 2));
 			}
 		}
 
@@ -197,7 +196,7 @@ namespace Zenvotro.Tests
 				Assert.Contains("ButtonWithOverlay #btn_notifications\n", h.Host.Screen());
 				h.Host.Tap("btn_notifications");
 				Assert.Contains(string.Format(Row, "#FFDDE2E8"), PopOver(h));
-				Assert.True(SpinWait.SpinUntil(() => h.Server.State.Rows<MobileCommunicationRecipient>().Single(r => r.Id == 3).HasRead, 10000));
+				Assert.True(JobHarness.Until(() => h.Server.State.Rows<MobileCommunicationRecipient>().Single(r => r.Id == 3).HasRead));
 
 				// demo replies to sam's post: sam is told of it.
 				h.Host.Back();
@@ -206,7 +205,7 @@ namespace Zenvotro.Tests
 				Assert.Contains("| Hello, I'm Sam.", h.Host.Screen());
 				h.Host.Type("text_comment", "Welcome, Sam");
 				h.Host.Tap("btn_send");
-				Assert.True(SpinWait.SpinUntil(() => h.Server.State.Rows<MobilePrivateMessage>().Any(pm => pm.RecipientIds.SequenceEqual(new[] { 3 })), 10000));
+				Assert.True(JobHarness.Until(() => h.Server.State.Rows<MobilePrivateMessage>().Any(pm => pm.RecipientIds.SequenceEqual(new[] { 3 }))));
 				h.Start(h.Server.BoardLink("HK3"));
 				Assert.True(h.Host.WaitFor("ButtonWithOverlay #btn_notifications drew \"1\""), h.Host.Screen());
 				h.Host.Tap("btn_notifications");

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
-using System.Threading;
 using MobileBullet;
 using SkiaSharp;
 using Xunit;
@@ -16,8 +15,6 @@ namespace Zenvotro.Tests
 	[Collection("AndroidHost")]
 	public class JobsProfileTests
 	{
-		static bool Server(Func<bool> stored) { return SpinWait.SpinUntil(stored, 10000); }
-
 		/// <summary>The number of the first link after the text on the page on screen.</summary>
 		static string LinkAfter(string screen, string text)
 		{
@@ -29,20 +26,6 @@ namespace Zenvotro.Tests
 			h.SignedIn().Tap("btn_profile");
 			Assert.True(h.Host.WaitFor("#listitem_header"), h.Host.Screen());
 			return h.Host.Screen();
-		}
-
-		/// <summary>A JPEG of that size made for the run.</summary>
-		static string Photo(JobHarness h, int width, int height)
-		{
-			string file = Path.Combine(h.DataDir, "photo" + width + ".jpg");
-			using(var bitmap = new SKBitmap(width, height))
-			using(var canvas = new SKCanvas(bitmap))
-			{
-				canvas.Clear(SKColors.SteelBlue);
-				using(var data = bitmap.Encode(SKEncodedImageFormat.Jpeg, 90))
-					File.WriteAllBytes(file, data.ToArray());
-			}
-			return file;
 		}
 
 		static void PickPhoto(JobHarness h, string file)
@@ -79,7 +62,7 @@ namespace Zenvotro.Tests
 				h.Host.Type("edit_body", "Hamburg");
 				h.Host.Tap("btn_send");
 				Assert.Contains("TextView #text \"City: Hamburg\"", h.Host.Screen());
-				Assert.True(Server(() => h.Server.State.Rows<MobileProfileFieldValue>().Any(v => v.ParticipantId == 1 && v.ProfileFieldId == 1 && v.Value == "Hamburg")));
+				Assert.True(JobHarness.Until(() => h.Server.State.Rows<MobileProfileFieldValue>().Any(v => v.ParticipantId == 1 && v.ProfileFieldId == 1 && v.Value == "Hamburg")));
 
 				h.Host.Row("list", 2);
 				h.Host.Row("edit_body", 1);
@@ -87,7 +70,7 @@ namespace Zenvotro.Tests
 				string screen = h.Host.Screen();
 				Assert.Contains("TextView #text \"Age group: 30 and over\"", screen);
 				Assert.Contains("\"Your profile is 66% complete\"", screen);
-				Assert.True(Server(() => h.Server.State.Rows<MobileProfileFieldValue>().Any(v => v.ParticipantId == 1 && v.ProfileFieldId == 2 && v.ProfileFieldOptionId == 2)));
+				Assert.True(JobHarness.Until(() => h.Server.State.Rows<MobileProfileFieldValue>().Any(v => v.ParticipantId == 1 && v.ProfileFieldId == 2 && v.ProfileFieldOptionId == 2)));
 
 				h.Host.Row("list", 1);
 				h.Host.Type("edit_body", "");
@@ -95,7 +78,7 @@ namespace Zenvotro.Tests
 				screen = h.Host.Screen();
 				Assert.Matches("#text_btn \"Add\"\\s+TextView #text \"City:\"", screen);
 				Assert.Contains("\"Your profile is 33% complete\"", screen);
-				Assert.True(Server(() => h.Server.State.Rows<MobileProfileFieldValue>().Any(v => v.ParticipantId == 1 && v.ProfileFieldId == 1 && v.Value == "")));
+				Assert.True(JobHarness.Until(() => h.Server.State.Rows<MobileProfileFieldValue>().Any(v => v.ParticipantId == 1 && v.ProfileFieldId == 1 && v.Value == "")));
 			}
 		}
 
@@ -105,10 +88,10 @@ namespace Zenvotro.Tests
 			using(var h = new JobHarness())
 			{
 				Profile(h);
-				PickPhoto(h, Photo(h, 800, 600));
+				PickPhoto(h, h.MediaFile("photo800.jpg", 800, 600));
 				Assert.True(h.Host.WaitFor("ImageView #img_profile bitmap 400x300"), h.Host.Screen());
 				Assert.Contains("\"Your profile is 66% complete\"", h.Host.Screen());
-				Assert.True(Server(() => h.Server.State.Rows<MobileParticipant>().Single(p => p.Id == 1).ProfilePic != null));
+				Assert.True(JobHarness.Until(() => h.Server.State.Rows<MobileParticipant>().Single(p => p.Id == 1).ProfilePic != null));
 				using(var sent = SKBitmap.Decode(h.Server.State.Rows<MobileParticipant>().Single(p => p.Id == 1).ProfilePic))
 					Assert.Equal((400, 300), (sent.Width, sent.Height));
 
@@ -125,11 +108,11 @@ namespace Zenvotro.Tests
 			{
 				Profile(h);
 				h.Host.Net(false);
-				PickPhoto(h, Photo(h, 800, 600));
-				PickPhoto(h, Photo(h, 640, 640));
+				PickPhoto(h, h.MediaFile("photo800.jpg", 800, 600));
+				PickPhoto(h, h.MediaFile("photo640.jpg", 640, 640));
 				Assert.DoesNotContain("crash:", h.Host.Screen());
 				h.Host.Net(true);
-				Assert.True(Server(() => h.Server.State.Rows<MobileParticipant>().Single(p => p.Id == 1).ProfilePic != null));
+				Assert.True(JobHarness.Until(() => h.Server.State.Rows<MobileParticipant>().Single(p => p.Id == 1).ProfilePic != null));
 				using(var sent = SKBitmap.Decode(h.Server.State.Rows<MobileParticipant>().Single(p => p.Id == 1).ProfilePic))
 					Assert.Equal((320, 320), (sent.Width, sent.Height));
 				Assert.Contains("ImageView #img_profile bitmap 320x320", h.Host.Screen());
@@ -215,7 +198,7 @@ namespace Zenvotro.Tests
 				Assert.True(h.Host.WaitFor("Thank you, Mia!"), h.Host.Screen());
 				string page = h.Host.Screen();
 				Assert.True(page.IndexOf("Hello Demo, welcome to the board!", StringComparison.Ordinal) < page.IndexOf("Thank you, Mia!", StringComparison.Ordinal));
-				Assert.True(Server(() => h.Server.State.Rows<MobileCommunicationRecipient>().Single(r => r.CommunicationId == 1).HasRead));
+				Assert.True(JobHarness.Until(() => h.Server.State.Rows<MobileCommunicationRecipient>().Single(r => r.CommunicationId == 1).HasRead));
 
 				h.Host.Back();
 				h.Host.Tap("btn_messages");
@@ -240,7 +223,7 @@ namespace Zenvotro.Tests
 				string screen = h.Host.Screen();
 				Assert.Contains("#btn_send \"Send\" [disabled]", screen);
 				Assert.True(screen.IndexOf("Thank you, Mia!", StringComparison.Ordinal) < screen.IndexOf("| Can I post photos?", StringComparison.Ordinal), screen);
-				Assert.True(Server(() => h.Server.State.Rows<MobilePrivateMessage>().Any(m => m.AuthorId == 1 && m.Body == "Can I post photos?" && m.RecipientIds.SequenceEqual(new[] { 2 }))));
+				Assert.True(JobHarness.Until(() => h.Server.State.Rows<MobilePrivateMessage>().Any(m => m.AuthorId == 1 && m.Body == "Can I post photos?" && m.RecipientIds.SequenceEqual(new[] { 2 }))));
 			}
 		}
 	}

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Threading;
 using MobileBullet;
 using MobileBulletServer;
 using Xunit;
@@ -15,11 +14,6 @@ namespace Zenvotro.Tests
 	public class JobsStartTests
 	{
 		const string Licence = "TextView #title \"Licence agreement\"";
-
-		static bool Stored(JobHarness h, int boardParticipantId)
-		{
-			return SpinWait.SpinUntil(() => h.Server.State.Rows<MobileUserLogin>().Any(l => l.BoardParticipantId == boardParticipantId), 10000);
-		}
 
 		[Fact]
 		public void J01_TheFirstScreenFollowsTheBoardState()
@@ -64,7 +58,7 @@ namespace Zenvotro.Tests
 				h.Host.Type("edit_password", "demo123");
 				h.Host.Tap("btn_done");
 				Assert.True(h.Host.WaitFor("#btn_board"), h.Host.Screen());
-				Assert.True(Stored(h, 1));
+				Assert.True(JobHarness.Until(() => h.Server.State.Rows<MobileUserLogin>().Any(l => l.BoardParticipantId == 1)));
 			}
 		}
 
@@ -78,7 +72,7 @@ namespace Zenvotro.Tests
 				Assert.Contains("\"Loading your board\"", h.Start(h.Server.BoardLink("HK3").Replace(h.Server.Address, relay.Address)).Screen());
 				relay.Release(1000);
 				Assert.True(h.Host.WaitFor("#btn_board"), h.Host.Screen());
-				Assert.True(Stored(h, 3));
+				Assert.True(JobHarness.Until(() => h.Server.State.Rows<MobileUserLogin>().Any(l => l.BoardParticipantId == 3)));
 			}
 		}
 

@@ -25,21 +25,6 @@ namespace Zenvotro.Tests
 			m_App.Dispose();
 		}
 
-		/// <summary>
-		/// The EULA accepted and the user's board link followed; the versions are fetched and, when
-		/// the app may use the server, one update is done.
-		/// </summary>
-		void LoadBoard(Server server, string hashkey = "HK1")
-		{
-			Dos.EulaAccepted = true;
-			m_App.Dispatch(() => GlobalState.SetUser(server.BoardLink(hashkey)));
-			m_App.Pump(() => Dos.MobileAppRequiredVersion != 0 && !Dos.UpdateInProgress());
-			if (Dos.MobileAppRequiredVersion > 44)
-				return;
-			m_App.Dispatch(() => Dos.UpdateEverything());
-			m_App.Pump(() => !Dos.UpdateInProgress() && !Dos.SendInProgress && Dos.CurrentBoard != null);
-		}
-
 		PendingMessage NewMessage(string body)
 		{
 			return new PendingMessage { Id = -1, AuthorId = 1, QuestionId = 3, Body = body, BoardId = 1 };
@@ -50,7 +35,7 @@ namespace Zenvotro.Tests
 		{
 			using (var server = Server.Start(new ServerOptions()))
 			{
-				LoadBoard(server);
+				m_App.LoadBoard(server);
 				var original = Dos.GetAll<MobileMessage>(latest: false).First(m => !(m is PendingMessage));
 
 				// An edit of a server message updates it under the same server id and wins while unsent.
@@ -87,7 +72,7 @@ namespace Zenvotro.Tests
 		{
 			using (var server = Server.Start(new ServerOptions()))
 			{
-				LoadBoard(server);
+				m_App.LoadBoard(server);
 				m_App.ForceOffline = true;
 				var first = NewMessage("first");
 				var second = NewMessage("second");
@@ -121,7 +106,7 @@ namespace Zenvotro.Tests
 		public void AfterFourFailedAttemptsTheUserIsAskedWhetherToRetry()
 		{
 			using (var server = Server.Start(new ServerOptions()))
-				LoadBoard(server);
+				m_App.LoadBoard(server);
 			DomainObjectService.RetrySendEventArgs asked = null;
 			Dos.RetrySendConfirmationNeeded += (s, a) => asked = a;
 			m_App.Dispatch(() => Dos.AddPendingMessage(NewMessage("lost"), null));
@@ -153,11 +138,11 @@ namespace Zenvotro.Tests
 				Assert.Equal(MBBoardState.EulaNotAccepted, Dos.BoardState);
 				Dos.EulaAccepted = true;
 				Assert.Equal(MBBoardState.BoardNotChosen, Dos.BoardState);
-				LoadBoard(tooOld);
+				m_App.LoadBoard(tooOld);
 				Assert.Equal(MBBoardState.AppVersionTooOld, Dos.BoardState);
-				LoadBoard(notStarted, "HK2");
+				m_App.LoadBoard(notStarted, "HK2");
 				Assert.Equal(MBBoardState.BoardNotStarted, Dos.BoardState);
-				LoadBoard(closed, "HK3");
+				m_App.LoadBoard(closed, "HK3");
 				Assert.Equal(MBBoardState.BoardHasEnded, Dos.BoardState);
 				Dos.EulaAccepted = false;
 				Assert.Equal(MBBoardState.EulaNotAccepted, Dos.BoardState);

@@ -155,8 +155,7 @@ namespace Zenvotro.Tests
 			Assert.Equal((IPending.SendState.Sent, true), (db.Get<PendingMessage>(unsent.Id).SendState, db.Get<MobileMessage>(2).Censored));
 			var doomed = new List<int> { failed.Id };
 			Assert.Equal(1, db.Table(typeof(PendingMessage)).Delete<IPendingData>(p => doomed.Contains(p.Id)));
-			Assert.Equal(1, db.DeleteWhere<PendingMessage>(x => x.SendState == IPending.SendState.Sent));
-			Assert.Empty(db.Table<PendingMessage>());
+			Assert.Equal(unsent.Id, db.Table<PendingMessage>().Single().Id);
 
 			// Given SQL: stored times compare in time order with an argument in another offset
 			// (13:30+02:00 is 11:30Z), a NULL sum counts as 0, rows map by column name.
@@ -196,12 +195,8 @@ namespace Zenvotro.Tests
 		public void DomainObjectServiceKeepsItsDatabasesAcrossRestartsUntilTheirSchemaChanges()
 		{
 			m_Server = Server.Start(new ServerOptions());
+			m_App.LoadBoard(m_Server);
 			var dos = GlobalState.DOS;
-			dos.EulaAccepted = true;
-			GlobalState.SetUser(m_Server.BoardLink("HK1"));
-			m_App.Pump(() => dos.MobileAppRequiredVersion != 0 && !dos.UpdateInProgress());
-			dos.UpdateEverything();
-			m_App.Pump(() => !dos.UpdateInProgress() && dos.CurrentBoard != null);
 
 			// The server's rows went in through the upserts and come back through the queries,
 			// marked read-only by the board database's read hook.

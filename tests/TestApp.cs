@@ -45,6 +45,22 @@ namespace Zenvotro.Tests
 			}
 		}
 
+		/// <summary>
+		/// The EULA accepted and the user's board link followed; the versions are fetched and, when
+		/// the app may use the server, one update is done.
+		/// </summary>
+		public void LoadBoard(MobileBulletServer.Server server, string hashkey = "HK1")
+		{
+			var dos = GlobalState.DOS;
+			dos.EulaAccepted = true;
+			Dispatch(() => GlobalState.SetUser(server.BoardLink(hashkey)));
+			Pump(() => dos.MobileAppRequiredVersion != 0 && !dos.UpdateInProgress());
+			if (dos.MobileAppRequiredVersion > 44)
+				return;
+			Dispatch(() => dos.UpdateEverything());
+			Pump(() => !dos.UpdateInProgress() && !dos.SendInProgress && dos.CurrentBoard != null);
+		}
+
 		/// <summary>Runs work as the main loop would, then what it queued.</summary>
 		public void Dispatch(Action work)
 		{

@@ -32,28 +32,18 @@ namespace Zenvotro.Tests
 		{
 		}
 
-		/// <summary>The seed's respondent (participant 1) with the board loaded.</summary>
-		void LoadBoard(Server server)
-		{
-			Dos.EulaAccepted = true;
-			GlobalState.SetUser(server.BoardLink("HK1"));
-			m_App.Pump(() => Dos.MobileAppRequiredVersion != 0 && !Dos.UpdateInProgress());
-			Dos.UpdateEverything();
-			m_App.Pump(() => !Dos.UpdateInProgress() && Dos.CurrentBoard != null);
-		}
-
 		[Fact]
 		public void QuestionsHaveActivityWhileOthersPostedSinceTheyWereViewed()
 		{
 			using (var server = Server.Start(new ServerOptions()))
 			{
-				LoadBoard(server);
+				m_App.LoadBoard(server);
 				Func<string[]> active = () => new ActivityViewModel(m_View).Rows.Cast<IActivityQuestionRow>().Select(r => r.QuestionTitle).ToArray();
 
 				// Sam's poll answer is new to a participant who never opened the poll.
 				Assert.Equal(new[] { "Introduce yourself", "Favourite season" }, active());
-				var activity = new ActivityViewModel(m_View).Rows.Cast<IActivityQuestionRow>().ToList();
-				Assert.Equal(Dos.TotalNewMessagesCount, activity.Sum(r => r.NewMessagesCount));
+				Assert.Equal(new[] { 2, 1 }, new ActivityViewModel(m_View).Rows.Cast<IActivityQuestionRow>().Select(r => r.NewMessagesCount));
+				Assert.Equal(3, Dos.TotalNewMessagesCount);
 				// The board navigation shows a count on the same questions only.
 				var badges = new BoardNavViewModel(m_View).Rows.OfType<IBoardNavQuestionRow>().Where(r => r.NewMessagesCountText != string.Empty);
 				Assert.Equal(active(), badges.Select(r => r.QuestionTitle));
@@ -72,7 +62,7 @@ namespace Zenvotro.Tests
 		{
 			using (var server = Server.Start(new ServerOptions()))
 			{
-				LoadBoard(server);
+				m_App.LoadBoard(server);
 				Func<IPrivateMessagesRow[]> conversations = () => new PrivateMessagesViewModel(m_View).Rows.Cast<IPrivateMessagesRow>().ToArray();
 
 				// Mia's message and the reply to her are one conversation, shown by the reply and
@@ -106,7 +96,7 @@ namespace Zenvotro.Tests
 		{
 			using (var server = Server.Start(new ServerOptions()))
 			{
-				LoadBoard(server);
+				m_App.LoadBoard(server);
 				Func<ProfileViewModel> profile = () => new ProfileViewModel(m_View);
 				Func<ProfileViewModel, object[]> fields = p => p.Rows.Skip(1).Cast<IProfileFieldRow>().Select(f => (object)(f.FieldName, f.FieldValue, f.Completed)).ToArray();
 

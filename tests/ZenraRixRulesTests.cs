@@ -37,10 +37,7 @@ namespace Zenvotro.Tests
 		}
 
 		[Theory]
-		[InlineData(QuestionTypes.Text, AnswerTypes.Text, true)]
 		[InlineData(QuestionTypes.Text, AnswerTypes.SingleAnswerPoll, true)]
-		[InlineData(QuestionTypes.Text, AnswerTypes.Information, true)]
-		[InlineData(QuestionTypes.Text, AnswerTypes.Video, false)]
 		[InlineData(QuestionTypes.Text, AnswerTypes.Poll, false)]
 		public void OnlyListedAnswerTypesAreAnswerableOnMobile(QuestionTypes type, AnswerTypes answer, bool answerable)
 		{

@@ -47,8 +47,7 @@ namespace MobileBullet
 			// the tint changes.
 			if (m_IconAttachmentImageTinted == null || !m_IconAttachmentImageTintColour.Equals(tint))
 			{
-				// The icon's data had a name written over part of it (rows 29 to 31 lost, left clear); it is the
-				// intact rows encoded again.
+				// The attachment icon: a 32x32 PNG, tinted below.
 				var image = Peltadex.Mobile.ImageTools.LoadImage(Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAACAAAAAgCAYAAABzenr0AAAABGdBTUEAALGPC/xhBQAAAAlwSFlzAAALEAAACxABrSO9dQAAAAd0SU1FB9wMEBYhKwRJ/wsAAAAadEVYdFNvZnR3YXJlAFBhaW50Lk5FVCB2My41LjExR/NCNwAAAyZJREFUeNrtl2tozXEYx8/ZbM0mplxDmJo1ok5MHJxQyCXZkpWUJiRv5NJyXUq5lNubCfFmhUiuzQs1MeWEUF5MLjtyqUmuM5fhHN9H3399+3fO+p//zt751+fF+d2ey+/5Pc9zAoEMfrFYrACEQTXYB9aD8SAv0JUfBHQDc0AU/AYJwX7XgxDoEuG5YAdocwl20wIWgGAmhWeBXWJ1K6gFETAETAdnQDvnP4IpmXR7tVjYDCYkWRcEq8F3rnsCembC8jVy6Aswzu4YZKdYvx38AXGwtjPCjSXgK4W/A1PBRHAePAfXQZUJln29wUPuuWMe9CM8yED6wYO+gGlgeZIgNGsPgRxRvEYCcqgfy2eB9zzkM6gAixl8CXolSgH2+ycolzOWcvwTGJWu8MngDQ/4BpaBmVTEEV5uFoOx4C3HzzlxYXcv1zYiHQVGg9fc/IsBGBEhbYyLoOw5zbl7oLspAS5w7LGNeRVeAp5xo73nzaBMFDLhK1zC+zAYbf4yn2yYMWNjB70KLwL3xfLd9EazpNl1rmgv5GuIMxCrqFBUklWJF+G26TY3xZnhRoJHMrZT370VHVBHwbbmKhgALsnr2OvV+k0iqI7euCuWW7XLlfUWfMe4PkHlhzMW4sSuo8CrAvPAK3ASDAM3RaEjWmJZkPaIcEs4xeCojFly6pduuh0M+oMr4sKzIN9VE7ZKwWlinOyXq7A4GuS3wTglVtidFrrWzGbCsfmXrPs1DFrnyRX5EZ4PTojlDRaYSdZVMiZa+Dw3ijeeppXxXAF1QCy34BuYYm0eM+AYsEoqpOWJMj/Cs10ubPLiQqxZJAXJGo+I32q3Uu7UXFjaUS/HPfNZYGzPBzDXV/9nJVIqmbkw5GHPDBYXpzxX+m4+sXGLJJqFHtaHROF29gXBznQ7TrJp1CyXojyXSsGxeNmgNcGvAjEeeDiVGym8mO/bsXxbsl7QjwIPeGh9qgMto8m6f8WlI2+lq0AtD7WeL5xkvi+4IcKPZ0y4dD6t0mpPYqHJYWPSKJXNUnSPTP/NymIZdlKpZbVb4Jp0M8ZF0MvZhdBvCPz/fH5/AQCunYYFEiVcAAAAAElFTkSuQmCC"));
 				// Tint the image our theme red
 				var tinted = Peltadex.Mobile.ImageTools.TintImage(image, new Colour32(255, tint.R, tint.G, tint.B));

@@ -32,14 +32,6 @@ ProfilePicUrl = string.Empty;
 Pseudonym = string.Empty;
 TimeZone = string.Empty;
 }
-public MobileParticipant (ZenraRix.IParticipant participant) : base (participant) {
-FirstName = participant.FirstName;
-LastName = participant.LastName;
-ProfilePicUrl = participant.ProfilePicUrl;
-Pseudonym = participant.Pseudonym;
-ProjectRoleId = participant.ProjectRoleId;
-TimeZone = participant.TimeZone;
-}
 public override string CacheKey { get { return "mp" + this.Id; } }
 public override string ToString () { return string.Format("[{0}] {1} {2} ({3}) Role:{4}", Id, FirstName, LastName, Pseudonym, ProjectRoleId); }
 }

@@ -74,7 +74,7 @@ class Nav {
 		if ( HasNavigated == true )
 			return;
 		HasNavigated = true;
-		// ModalFlipDown reverses the ModalFlipUp used when NavForward opens a non-normal view.
+		// ClosePopup reverses the OpenPopup used when NavForward opens a non-normal view.
 		GlobalState.AppBase.NavigateBack( fromView, AnimationStyle.ClosePopup );
 	}
 
@@ -117,7 +117,7 @@ class Nav {
 			// first.
 			if ( nt.ViewId != target.ViewId && ns.Top.ViewId != target.ViewId ) {
 				ns.Push( target );
-				// If nothing is pushed, the animation stays None, or ModalFlipDown after a pop-up
+				// If nothing is pushed, the animation stays None, or ClosePopup after a pop-up
 				// was closed.
 				animationStyle = GlobalState.AppBase.GetViewInfo( target ).Kind == ViewKind.Default ? AnimationStyle.Forward : AnimationStyle.OpenPopup;
 			}

@@ -210,11 +210,6 @@ namespace Peltadex.Mobile.Sqlite
 			return Execute(Sqlite.Sql("delete from \"", meta.Name, "\" where \"", meta.Key().Name, "\" = ?"), new[] { meta.Key().Get(item) });
 		}
 
-		public int DeleteWhere<T>(Expression<Func<T, bool>> predicate)
-		{
-			return DeleteWhere(MetaData.GetMetaData(typeof(T)), new List<LambdaExpression> { predicate });
-		}
-
 		internal int DeleteWhere(MetaData meta, List<LambdaExpression> where)
 		{
 			var sql = new StringBuilder("delete from \"").Append(meta.Name).Append('"');
