@@ -202,12 +202,11 @@ namespace MobileBulletServer
                 {
                     var replier = RowsOf(typeof(MobileParticipant)).Cast<MobileParticipant>().First(p => p.Id == me.ParticipantId);
                     var system = RowsOf(typeof(MobileBoardParticipant)).Cast<MobileBoardParticipant>().First(bp => bp.BoardId == me.BoardId && bp.RoleId == ZenraRix.RoleTypes.System);
-                    var notice = Store(new MobilePrivateMessage
+                    Deliver(new MobilePrivateMessage
                     {
                         BoardId = me.BoardId, AuthorId = system.ParticipantId, RecipientIds = new[] { parent.AuthorId }, Subject = "New reply", CreatedOn = DateTimeOffset.UtcNow,
                         Body = string.Format("<a href=\"http://com.syvedor.appcommand/CommentReply?qid={0}&mid={1}\">{2} {3} has replied to your post</a>", message.QuestionId, message.Id, replier.FirstName, replier.LastName)
-                    }, true);
-                    Store(new MobileCommunicationRecipient { CommunicationId = notice.Id, ParticipantId = parent.AuthorId, HasRead = false }, true);
+                    });
                 }
                 return new SendMessageRequestResponse { SvrAssignedId = message.Id, ItemGuid = request.ItemGuid };
             }
@@ -229,9 +228,6 @@ namespace MobileBulletServer
             }
         }
 
-        /// <summary>
-        /// Stores the message and an unread recipient row for each recipient.
-        /// </summary>
         public SendPrivateMessageRequestResponse SendPrivateMessage(SendPrivateMessageRequest request)
         {
             lock (m_Lock)
@@ -240,11 +236,19 @@ namespace MobileBulletServer
                 var message = request.PrivateMessage;
                 message.AuthorId = me.ParticipantId;
                 message.BoardId = me.BoardId;
-                Store(message, true);
-                foreach (int recipient in message.RecipientIds)
-                    Store(new MobileCommunicationRecipient { CommunicationId = message.Id, ParticipantId = recipient, HasRead = false }, true);
-                return new SendPrivateMessageRequestResponse { SvrAssignedId = message.Id, ItemGuid = request.ItemGuid };
+                return new SendPrivateMessageRequestResponse { SvrAssignedId = Deliver(message).Id, ItemGuid = request.ItemGuid };
             }
+        }
+
+        /// <summary>
+        /// Stores the message and an unread recipient row for each recipient.
+        /// </summary>
+        private MobilePrivateMessage Deliver(MobilePrivateMessage message)
+        {
+            Store(message, true);
+            foreach (int recipient in message.RecipientIds)
+                Store(new MobileCommunicationRecipient { CommunicationId = message.Id, ParticipantId = recipient, HasRead = false }, true);
+            return message;
         }
 
         public SendPrivateMessageReadStatusRequestResponse SendPrivateMessageReadStatus(SendPrivateMessageReadStatusRequest request)
