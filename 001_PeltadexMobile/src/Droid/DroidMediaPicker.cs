@@ -297,6 +297,8 @@ namespace Peltadex.Mobile.Droid
 				}
 				catch(Exception ex) {
 					Log.Exception(this, "Failed to launch media picker activity", ex);
+					if(MediaPicked != null)
+						MediaPicked(this, new MediaPickedEventArgs(null, ex));
 					Finish ();
 				}
 			}
