@@ -35,7 +35,7 @@ namespace Peltadex.Mobile.Droid
 
 		private readonly string[] m_SenderIds;
 
-		private string m_RetryToken;
+		private static string m_RetryToken;
 
 		private PushNotificationPrefs m_prefs;
 
@@ -196,9 +196,9 @@ namespace Peltadex.Mobile.Droid
 
 					case "com.google.android.gcm.intent.RETRY":
 						string token = intent.GetStringExtra("token");
-						// Only the retry most recently scheduled by this instance is acted on; any
+						// Only the retry most recently scheduled in this process is acted on; any
 						// other token is logged and ignored.
-						if(token != this.m_RetryToken)
+						if(token != m_RetryToken)
 						{
 							Log.Warn(this, Extensions.Fmt("Push notifications, retry token mismatch. Got {0}, expected {1}", token, m_RetryToken));
 						}
@@ -251,7 +251,7 @@ namespace Peltadex.Mobile.Droid
 					// is 1500 to 4499 ms.
 					int backoffWithJitter = (backoff / 2) + m_BackoffDelta.Next(backoff);
 
-					this.m_RetryToken = System.Guid.NewGuid().ToString();
+					m_RetryToken = System.Guid.NewGuid().ToString();
 					Intent retryIntent = new Intent("com.google.android.gcm.intent.RETRY").PutExtra("token", m_RetryToken);
 					// OneShot broadcast carrying the token that OnHandleIntent checks.
 					PendingIntent retryPendingIntent = PendingIntent.GetBroadcast(ApplicationContext, 0, retryIntent, PendingIntentFlags.OneShot);
