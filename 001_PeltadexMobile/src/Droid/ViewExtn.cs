@@ -391,12 +391,11 @@ namespace Peltadex.Mobile.Droid
 		{
 			var iw = (float)drawable.IntrinsicWidth;
 			var ih = (float)drawable.IntrinsicHeight;
-			// Picks the side whose size differs more from the box. Example: intrinsic 100x50 in a
-			// 40x40 box gives delta 60 - 10 = 50, scale 0.4, bounds 40x20. Changes the drawable's
+			// Picks the smaller of the two side scales so both sides fit. Example: intrinsic 100x50 in a
+			// 40x40 box gives scales 0.4 and 0.8, scale 0.4, bounds 40x20. Changes the drawable's
 			// bounds in place and returns the same instance.
-			var delta = Math.Abs(iw - width) - Math.Abs(ih - height);
-			// if delta is positive, icon is effectively wider than it is tall, so aspect is determined by width
-			var scale = delta > 0.0f ? width / iw : height / ih;
+			// the tighter of the two limits determines the aspect
+			var scale = Math.Min(width / iw, height / ih);
 			// set new dims
 			drawable.SetBounds(0, 0, (int)(scale * iw), (int)(scale * ih));
 			return drawable;
@@ -481,7 +480,7 @@ namespace Peltadex.Mobile.Droid
 			var pos = list.SelectionPosition();
 			list.Adapter = adapter;
 			list.SelectionPosition(pos);
-			if (old != null)
+			if (old != null && !ReferenceEquals(old, adapter))
 				old.Dispose();
 		}
 	}
