@@ -11,7 +11,7 @@ namespace Peltadex.Template
 	/// Fragment that shows its text in a clickable TextView, logs every lifecycle callback and
 	/// offers a one-item context menu.
 	/// </summary>
-	public class DemoFragment : Fragment
+	public class DemoFragment : Android.Support.V4.App.Fragment
 	{
 		/// <summary>
 		/// Parameterless constructor so the framework can re-create the fragment; m_text is then
