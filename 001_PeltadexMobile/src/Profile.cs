@@ -332,7 +332,7 @@ public static class Profile
 				// With no output there is nothing to send; reset only clears the counters.
 				if (reset)
 					foreach (var p in this.Values)
-						p.Reset();
+						((Block)p).Reset();
 				return;
 			}
 
@@ -372,7 +372,7 @@ public static class Profile
 						}
 
 						if (reset)
-							inst.Reset();
+							((Block)inst).Reset();
 					}
 					// The counter goes up even when the size check below throws, so a skipped
 					// packet still uses a sequence number.
@@ -589,7 +589,12 @@ public static class Profile
 			int read;
 			// Read can return fewer bytes than asked for on a network stream, so reading goes on
 			// until the buffer is full.
-			for (read = input.Read(buffer, 0, buffer.Length); read != buffer.Length; read += input.Read(buffer, read, buffer.Length - read)){}
+			for (read = 0; read != buffer.Length; )
+			{
+				var n = input.Read(buffer, read, buffer.Length - read);
+				if (n == 0) throw new EndOfStreamException();
+				read += n;
+			}
 
 			// Unpack the result data into a local array
 			var results = new ResultSet();
@@ -681,7 +686,7 @@ public static class Profile
 			Data.SortProfileId();
 
 			// Merge any entries with the same profile id
-			for (int i = 0; i != Data.Count - 1; ++i)
+			for (int i = 0; i < Data.Count - 1; ++i)
 			{
 				if (Data[i].ProfileId == Data[i+1].ProfileId)
 				{
