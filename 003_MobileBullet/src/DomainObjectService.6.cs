@@ -115,10 +115,10 @@ namespace MobileBullet
                 foreach (var dq in m_db_board.Table<MobileQuestion>().Select(x => new { Id = x.Id, AttachmentCount = x.AttachmentCount }))
                 {
                     int attachCount;
-                    // A row is written only when the tally has an entry for it and the stored
-                    // count differs. Rows with no attachments in the tally keep whatever count
-                    // they already hold.
-                    if (questionAttachments.TryGetValue(dq.Id, out attachCount) && attachCount != dq.AttachmentCount)
+                    // A row is written only when the stored count differs from the tally. Rows
+                    // with no attachments in the tally count as 0.
+                    questionAttachments.TryGetValue(dq.Id, out attachCount);
+                    if (attachCount != dq.AttachmentCount)
                     {
                         m_db_board.Execute(questionSql, new object[] { attachCount, dq.Id });
                     }
@@ -128,7 +128,8 @@ namespace MobileBullet
                 foreach (var dm in m_db_board.Table<MobileMessage>().Select(x => new { Id = x.Id, AttachmentCount = x.AttachmentCount }))
                 {
                     int attachCount;
-                    if (messageAttachments.TryGetValue(dm.Id, out attachCount) && attachCount != dm.AttachmentCount)
+                    messageAttachments.TryGetValue(dm.Id, out attachCount);
+                    if (attachCount != dm.AttachmentCount)
                     {
                         m_db_board.Execute(messageSql, new object[] { attachCount, dm.Id });
                     }
@@ -138,7 +139,8 @@ namespace MobileBullet
                 foreach (var pm in m_db_board.Table<PendingMessage>().Select(x => new { Id = x.Id, AttachmentCount = x.AttachmentCount }))
                 {
                     int attachCount;
-                    if (pendingMessageAttachments.TryGetValue(pm.Id, out attachCount) && attachCount != pm.AttachmentCount)
+                    pendingMessageAttachments.TryGetValue(pm.Id, out attachCount);
+                    if (attachCount != pm.AttachmentCount)
                     {
                         m_db_board.Execute(pendingSql, new object[] { attachCount, pm.Id });
                     }
