@@ -9,7 +9,7 @@ namespace MobileBullet {
   [DataContract(Namespace = "mbws", Name = "GReq")]
   public class GetRequestBase : RequestBase {
     [DataMember(Name = "HKey")] public string Hashkey { get; set; }
-    public DateTimeOffset LastUpdate { get { return new DateTimeOffset(LastUpdateTicks, TimeSpan.Zero); } set { LastUpdateTicks = value.Ticks; } }
+    public DateTimeOffset LastUpdate { get { return new DateTimeOffset(LastUpdateTicks, TimeSpan.Zero); } set { LastUpdateTicks = value.UtcTicks; } }
     [DataMember(Name = "Since")] long LastUpdateTicks { get; set; }
 
     protected GetRequestBase() { }
