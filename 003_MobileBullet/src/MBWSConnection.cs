@@ -31,7 +31,10 @@ namespace MobileBullet
         {
             if (this.m_CurrentClient == null)
                 return;
-            this.m_CurrentClient.Close();
+            if (this.m_CurrentClient.State == System.ServiceModel.CommunicationState.Faulted)
+                this.m_CurrentClient.Abort();
+            else
+                this.m_CurrentClient.Close();
             this.m_CurrentClient = (MBWSConnection.MobileBulletClient) null;
         }
 
