@@ -38,7 +38,7 @@ namespace MobileBullet
     public DateTimeOffset? PublishDateSetOnSection
     {
       get { return PublishDateSetOnSectionTicks != null ? new DateTimeOffset(PublishDateSetOnSectionTicks.Value, TimeSpan.Zero) : (DateTimeOffset?)null; } 
-      set { var date = value; PublishDateSetOnSectionTicks = date == null ? (long?)null : date.Value.Ticks; }
+      set { var date = value; PublishDateSetOnSectionTicks = date == null ? (long?)null : date.Value.UtcTicks; }
     }
     [DataMember(Name = "Pub")]
     long? PublishDateSetOnSectionTicks { get; set; }
@@ -46,7 +46,7 @@ namespace MobileBullet
     public DateTimeOffset? EndDateSetOnSection
     {
       get { return EndDateSetOnSectionTicks != null ? new DateTimeOffset(EndDateSetOnSectionTicks.Value, TimeSpan.Zero) : (DateTimeOffset?)null; }
-      set { var date = value; EndDateSetOnSectionTicks = date == null ? (long?)null : date.Value.Ticks; }
+      set { var date = value; EndDateSetOnSectionTicks = date == null ? (long?)null : date.Value.UtcTicks; }
     }
     [DataMember(Name = "End")]
     long? EndDateSetOnSectionTicks { get; set; }
