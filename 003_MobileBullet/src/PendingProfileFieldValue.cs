@@ -11,7 +11,7 @@ namespace MobileBullet
         public Guid PendingDataGuid { get; set; }
         public IPending.SendState SendState { get; set; }
 
-        public Type BaseDomType { get { return typeof(MobileProfileField); } }
+        public Type BaseDomType { get { return typeof(MobileProfileFieldValue); } }
         public int UploadAttempts { get; set; }
         public int? SvrAssignedId { get; set; }
         public int? SupersededId { get; set; }
