@@ -195,8 +195,8 @@ namespace MobileBullet
 				// contains '=' is dropped.
 				if (items.Length == 2)
 				{
-					// Add throws ArgumentException on a repeated key, for example "?a=1&a=2".
-					queries.Add(items[0], items[1]);
+					// A repeated key keeps its last value, for example "?a=1&a=2" gives a=2.
+					queries[items[0]] = items[1];
 				}
 			}
 			
