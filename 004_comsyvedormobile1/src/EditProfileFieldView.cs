@@ -67,7 +67,7 @@ namespace com.syvedor.mobile1 {
           edit.Gravity = GravityFlags.Top | GravityFlags.Left;
 
           // Sentence capitalisation with multi-line text.
-          edit.InputType = InputTypes.ClassText | InputTypes.TextFlagCapSentences;
+          edit.InputType = InputTypes.ClassText | InputTypes.TextFlagCapSentences | InputTypes.TextFlagMultiLine;
 
           // Every keystroke stores the whole text in the model, so FieldData holds a string in
           // Text mode.
