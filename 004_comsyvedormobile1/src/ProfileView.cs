@@ -226,7 +226,7 @@ namespace com.syvedor.mobile1
                 var buttonPadding = ViewExtn.dp(30, ctx);
                 var btn = root.AppendView(Gui.RedBtn(ctx, textMarginRight, m_Model.RTL,
                     Resource.Id.btn_profile, root.WrapWrap()));
-                btn.RelLayoutParams().AddRule(LayoutRules.LeftOf, Resource.Id.img_profile);
+                btn.RelLayoutParams().AddRule(LayoutRules.RightOf, Resource.Id.img_profile);
                 btn.RelLayoutParams().AddRule(LayoutRules.AlignBottom, Resource.Id.img_profile);
                 btn.Gravity = GravityFlags.Center;
                 btn.SetPadding(buttonPadding, 0, buttonPadding, 0);
