@@ -159,7 +159,7 @@ namespace com.syvedor.mobile1
         protected abstract View CreateUI(Context ctx);
         protected abstract void UpdateUI(View view, bool progressOnly);
 
-        public override void SetCustomTransition(FragmentTransaction tx, AnimationStyle animation)
+        public override void SetCustomTransition(Android.Support.V4.App.FragmentTransaction tx, AnimationStyle animation)
         {
             // With right-to-left layouts every slide direction is mirrored.
             int slideProceedIn = m_Model.RTL ? Resource.Animation.slide_in_left  : Resource.Animation.slide_in_right;

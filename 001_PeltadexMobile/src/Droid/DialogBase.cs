@@ -13,7 +13,7 @@ namespace Peltadex.Mobile.Droid
 	/// <summary>
 	/// Base class for modal dialogs implemented using DialogFragment
 	/// </summary>
-	public class DialogBase : DialogFragment
+	public class DialogBase : Android.Support.V4.App.DialogFragment
 	{
 		/// <summary>Raised after the dialog closes; called from the UI thread</summary>
 		public event EventHandler Dismissed;

@@ -32,7 +32,7 @@ namespace Peltadex.Mobile.Droid
 		/// <summary>
 		/// Each call builds a fresh AlertDialog and wrapper and replaces m_dlg.
 		/// </summary>
-		public void Show(FragmentManager fm, string id)
+		public void Show(Android.Support.V4.App.FragmentManager fm, string id)
 		{
 			m_dlg = m_FactoryFunc(m_Builder.Create());
 			m_dlg.Show(fm, id);
