@@ -35,7 +35,7 @@ namespace MobileBullet
         public DateTimeOffset? DeletedOn
         {
         	get { return (null == DeletedOnTicks) ? null : (DateTimeOffset?) new DateTimeOffset(DeletedOnTicks.Value, TimeSpan.Zero); }
-        	set { DeletedOnTicks = value.HasValue ? value.Value.Ticks : (long?) null; }
+        	set { DeletedOnTicks = value.HasValue ? value.Value.UtcTicks : (long?) null; }
         }
         
         /// <summary>
@@ -48,7 +48,7 @@ namespace MobileBullet
         {
         	// Read with a zero offset, so set values already in UTC to keep the instant unchanged.
         	get { return new DateTimeOffset(UpdatedOnTicks, TimeSpan.Zero); }
-        	set { UpdatedOnTicks = value.Ticks; }
+        	set { UpdatedOnTicks = value.UtcTicks; }
         }
         
         [DataMember(Name = "UpdOn")]

@@ -43,10 +43,10 @@ public string PublicName { get; set; }
 /// Stored as UTC ticks, so any offset on the assigned value is dropped: 10:00 at +02:00 is read
 /// back as 10:00 at +00:00, not 08:00.
 /// </summary>
-public DateTimeOffset StartDate { get{ return new DateTimeOffset(StartDateTicks, new TimeSpan (0));} set{ StartDateTicks=value.Ticks; }}
+public DateTimeOffset StartDate { get{ return new DateTimeOffset(StartDateTicks, new TimeSpan (0));} set{ StartDateTicks=value.UtcTicks; }}
 [DataMember(Name="SD")]
 private long StartDateTicks { get; set; }
-public DateTimeOffset EndDate { get{ return new DateTimeOffset(EndDateTicks, new TimeSpan (0));} set{ EndDateTicks=value.Ticks; }}
+public DateTimeOffset EndDate { get{ return new DateTimeOffset(EndDateTicks, new TimeSpan (0));} set{ EndDateTicks=value.UtcTicks; }}
 [DataMember(Name="ED")]
 private long EndDateTicks { get; set; }
 [DataMember(Name="LgId")]

@@ -40,7 +40,7 @@ public RoleTypes RoleId { get; set; }
 /// <summary>
 /// Null means never seen; a value is kept as UTC ticks, so its original offset is lost.
 /// </summary>
-public DateTimeOffset? LastSeen { get { return LastSeenTicks.HasValue ? new DateTimeOffset(LastSeenTicks.Value, new TimeSpan (0)) : new DateTimeOffset?(); } set { LastSeenTicks=value.HasValue ? value.Value.Ticks : new long?(); }}
+public DateTimeOffset? LastSeen { get { return LastSeenTicks.HasValue ? new DateTimeOffset(LastSeenTicks.Value, new TimeSpan (0)) : new DateTimeOffset?(); } set { LastSeenTicks=value.HasValue ? value.Value.UtcTicks : new long?(); }}
 [DataMember(Name="LS")]
 private long? LastSeenTicks { get; set; }
 public MobileBoardParticipant() : base (-1) {

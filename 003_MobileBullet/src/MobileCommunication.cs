@@ -57,7 +57,7 @@ public int BoardId { get; set; }
 /// <summary>
 /// Held as UTC ticks; the offset of the assigned value is dropped.
 /// </summary>
-public DateTimeOffset CreatedOn { get{ return new DateTimeOffset(CreatedOnTicks, new TimeSpan (0));} set{ CreatedOnTicks=value.Ticks; }}
+public DateTimeOffset CreatedOn { get{ return new DateTimeOffset(CreatedOnTicks, new TimeSpan (0));} set{ CreatedOnTicks=value.UtcTicks; }}
 [DataMember(Name="CtdOn")]
 private long CreatedOnTicks { get; set; }
 [DataMember(Name="Recip")]

@@ -34,7 +34,7 @@ public double Speed { get; set; }
 /// <summary>
 /// Kept as UTC ticks, so the original offset of the fix time is lost.
 /// </summary>
-public DateTimeOffset Timestamp { get{ return new DateTimeOffset(TimestampTicks, new TimeSpan (0));} set{ TimestampTicks=value.Ticks; }}
+public DateTimeOffset Timestamp { get{ return new DateTimeOffset(TimestampTicks, new TimeSpan (0));} set{ TimestampTicks=value.UtcTicks; }}
 [DataMember(Name="TS")]
 private long TimestampTicks { get; set; }
 /// <summary>

@@ -125,10 +125,10 @@ public bool Censored { get; set; }
 /// <summary>
 /// Held as UTC ticks; the offset of the assigned value is dropped.
 /// </summary>
-public DateTimeOffset CreatedOn { get{ return new DateTimeOffset(CreatedOnTicks, new TimeSpan (0));} set{ CreatedOnTicks=value.Ticks; }}
+public DateTimeOffset CreatedOn { get{ return new DateTimeOffset(CreatedOnTicks, new TimeSpan (0));} set{ CreatedOnTicks=value.UtcTicks; }}
 [DataMember(Name="CtdOn")]
 private long CreatedOnTicks { get; set; }
-public DateTimeOffset LastEditedOn { get{ return new DateTimeOffset(LastEditedOnTicks, new TimeSpan (0));} set{ LastEditedOnTicks=value.Ticks; }}
+public DateTimeOffset LastEditedOn { get{ return new DateTimeOffset(LastEditedOnTicks, new TimeSpan (0));} set{ LastEditedOnTicks=value.UtcTicks; }}
 [DataMember(Name="EdtOn")]
 private long LastEditedOnTicks { get; set; }
 [DataMember(Name="GeoId")]

@@ -75,14 +75,14 @@ namespace MobileBullet
     /// stored as the ticks of 10:00 and read back as 10:00 at +00:00, so its clock time is kept but
     /// its instant shifts by the original offset.
     /// </summary>
-    public DateTimeOffset? PublishDateSetOnQuestion { get { return PublishDateSetOnQuestionTicks != null ? new DateTimeOffset(PublishDateSetOnQuestionTicks.Value, TimeSpan.Zero) : (DateTimeOffset?)null; } set { var date = value; PublishDateSetOnQuestionTicks = date == null ? (long?)null : date.Value.Ticks; } }
+    public DateTimeOffset? PublishDateSetOnQuestion { get { return PublishDateSetOnQuestionTicks != null ? new DateTimeOffset(PublishDateSetOnQuestionTicks.Value, TimeSpan.Zero) : (DateTimeOffset?)null; } set { var date = value; PublishDateSetOnQuestionTicks = date == null ? (long?)null : date.Value.UtcTicks; } }
     /// <summary>
     /// Private so that only the ticks are serialised, not the DateTimeOffset wrapper.
     /// </summary>
     [DataMember(Name = "Pub")]
     long? PublishDateSetOnQuestionTicks { get; set; }
 
-    public DateTimeOffset? EndDateSetOnQuestion { get { return EndDateSetOnQuestionTicks != null ? new DateTimeOffset(EndDateSetOnQuestionTicks.Value, TimeSpan.Zero) : (DateTimeOffset?)null; } set { var date = value; EndDateSetOnQuestionTicks = date == null ? (long?)null : date.Value.Ticks; } }
+    public DateTimeOffset? EndDateSetOnQuestion { get { return EndDateSetOnQuestionTicks != null ? new DateTimeOffset(EndDateSetOnQuestionTicks.Value, TimeSpan.Zero) : (DateTimeOffset?)null; } set { var date = value; EndDateSetOnQuestionTicks = date == null ? (long?)null : date.Value.UtcTicks; } }
     [DataMember(Name = "End")]
     long? EndDateSetOnQuestionTicks { get; set; }
 

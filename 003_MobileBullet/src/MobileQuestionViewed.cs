@@ -37,7 +37,7 @@ public int QuestionId { get; set; }
 /// <summary>
 /// Kept as UTC ticks; the offset of the assigned value is dropped.
 /// </summary>
-public DateTimeOffset LastAccessTime { get{ return new DateTimeOffset(LastAccessTimeTicks, new TimeSpan (0));} set{ LastAccessTimeTicks=value.Ticks; }}
+public DateTimeOffset LastAccessTime { get{ return new DateTimeOffset(LastAccessTimeTicks, new TimeSpan (0));} set{ LastAccessTimeTicks=value.UtcTicks; }}
 [DataMember(Name="Acs")]
 private long LastAccessTimeTicks { get; set; }
 /// <summary>

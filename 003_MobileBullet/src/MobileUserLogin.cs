@@ -27,7 +27,7 @@ namespace MobileBullet
     /// <summary>
     /// Stored as UTC ticks; the offset is dropped, so only the clock time survives a round trip.
     /// </summary>
-    public DateTimeOffset LoginDate { get { return new DateTimeOffset(LoginDateTicks, TimeSpan.Zero); } set { LoginDateTicks = value.Ticks; } }
+    public DateTimeOffset LoginDate { get { return new DateTimeOffset(LoginDateTicks, TimeSpan.Zero); } set { LoginDateTicks = value.UtcTicks; } }
     [DataMember(Name = "Date")] long LoginDateTicks { get; set; }
     [DataMember(Name = "Usr")] public string UserAgent { get; set; }
     [DataMember(Name = "Br")] public string Browser { get; set; }
