@@ -178,11 +178,13 @@ namespace Android.App
       public virtual void OnDestroy() {}
    }
 
-   /// <summary>Handles each intent it is started with, one at a time, on its own worker thread.</summary>
+   /// <summary>Handles each intent it is started with, one at a time, on its own worker thread, and stops
+   /// itself once none is left (a later intent then goes to a new instance).</summary>
    public abstract class IntentService : Service
    {
       private readonly string m_name;
       private System.Threading.Tasks.Task m_worker = System.Threading.Tasks.Task.CompletedTask;
+      internal int m_queued;
 
       protected IntentService() : this(null) {}
       protected IntentService(string name) { m_name = name; }
@@ -192,11 +194,17 @@ namespace Android.App
       internal void Enqueue(Intent intent)
       {
          lock(this)
+         {
+            ++m_queued;
             m_worker = m_worker.ContinueWith(_ =>
             {
                try { OnHandleIntent(intent); }
                catch(Exception e) { Device.ReportError(e); }
+               lock(this)
+                  if(--m_queued == 0)
+                     MainLoop.Post(() => Device.StopSelf(this), 0);
             }, System.Threading.Tasks.TaskScheduler.Default);
+         }
       }
    }
 

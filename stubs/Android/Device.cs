@@ -389,6 +389,21 @@ namespace Android.Host
          return new ComponentName(Manifest.Package, type.FullName);
       }
 
+      /// <summary>Ends an IntentService whose queue is still empty now that this runs on the main thread,
+      /// where new intents are queued.</summary>
+      internal static void StopSelf(IntentService service)
+      {
+         lock(service)
+            if(service.m_queued != 0)
+               return;
+         Service running;
+         if(s_services.TryGetValue(service.GetType(), out running) && running == service)
+         {
+            s_services.Remove(service.GetType());
+            service.OnDestroy();
+         }
+      }
+
       // ---- network ----
 
       /// <summary>The Wi-Fi connection; changing it sends the connectivity broadcast.</summary>
