@@ -95,14 +95,24 @@ namespace Zenvotro.Tests
             }
         }
 
-        /// <summary>J39: the push service's registration id reaches the server's registration address.</summary>
+        /// <summary>J39: the push service's registration id reaches the server's registration address, also when it comes from a retry.</summary>
         [Fact]
         public void PushRegistrationIdIsSentToTheServer()
         {
             using (var h = new JobHarness())
             {
-                h.SignedIn();
-                h.Start();
+                // Google's service is unavailable at the start: the retry that the app schedules (1.5 to 4.5 s later) registers.
+                Android.Host.Device.GcmError = "SERVICE_NOT_AVAILABLE";
+                try
+                {
+                    h.Start(h.Server.BoardLink("HK1"));
+                    h.Host.Wait(500);
+                }
+                finally
+                {
+                    Android.Host.Device.GcmError = null;
+                }
+                h.Host.Tap("btn");
                 Assert.True(h.Host.WaitFor("#btn_board"), h.Host.Screen());
                 Assert.True(JobHarness.Until(() => h.Server.State.Registrations.Any(r => r.Contains("\"Hashkey\":\"HK1\"") && r.Contains("\"NewRegistrationId\":\"" + Android.Host.Device.GcmRegistrationId + "\""))),
                             string.Join("\n", h.Server.State.Registrations));
