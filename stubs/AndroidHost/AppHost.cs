@@ -40,7 +40,7 @@ namespace AndroidHost
       private int m_toastsShown;
       private int m_errorsShown;
 
-      /// <summary>The app's manifest in this repository: 004_comsyvedormobile1/Resources/AndroidManifest.xml
+      /// <summary>The app's manifest in this repository: comsyvedormobile1/Resources/AndroidManifest.xml
       /// (the repository as built, else found above the current or the program's directory).</summary>
       public static string AppManifestPath
       {
@@ -52,7 +52,7 @@ namespace AndroidHost
             foreach(string start in starts.Where(d => d != null))
                for(string dir = Path.GetFullPath(start); dir != null; dir = Path.GetDirectoryName(dir))
                   if(File.Exists(Path.Combine(dir, "Zenvotro.sln")))
-                     return Path.Combine(dir, "004_comsyvedormobile1", "Resources", "AndroidManifest.xml");
+                     return Path.Combine(dir, "comsyvedormobile1", "Resources", "AndroidManifest.xml");
             throw new FileNotFoundException("Zenvotro.sln not found");
          }
       }
