@@ -578,24 +578,24 @@ THE REMAINING SECTIONS (14, 15) ARE FOR iOS APPLICATION VERSION ONLY
 			{
 				// Subscribe and unsubscribe are lock-free. A compare-and-swap is retried until no
 				// other thread has replaced the delegate in between.
-				EventHandler<BoardOpenedOrClosedEventArgs> current = kk;
+				EventHandler<BoardOpenedOrClosedEventArgs> current = m_BoardOpenedOrClosed;
 				EventHandler<BoardOpenedOrClosedEventArgs> previous;
 				do
 				{
 					previous = current;
 					var combined = (EventHandler<BoardOpenedOrClosedEventArgs>)Delegate.Combine(previous, value);
-					current = Interlocked.CompareExchange(ref kk, combined, previous);
+					current = Interlocked.CompareExchange(ref m_BoardOpenedOrClosed, combined, previous);
 				} while (current != previous);
 			}
 			remove
 			{
-				EventHandler<BoardOpenedOrClosedEventArgs> current = kk;
+				EventHandler<BoardOpenedOrClosedEventArgs> current = m_BoardOpenedOrClosed;
 				EventHandler<BoardOpenedOrClosedEventArgs> previous;
 				do
 				{
 					previous = current;
 					var reduced = (EventHandler<BoardOpenedOrClosedEventArgs>)Delegate.Remove(previous, value);
-					current = Interlocked.CompareExchange(ref kk, reduced, previous);
+					current = Interlocked.CompareExchange(ref m_BoardOpenedOrClosed, reduced, previous);
 				} while (current != previous);
 			}
 		}
@@ -604,32 +604,32 @@ THE REMAINING SECTIONS (14, 15) ARE FOR iOS APPLICATION VERSION ONLY
 		{
 			Log.Info(this, @"Board database opened: {0}".Fmt(boardDbFilepath));
 			
-			// kk is read twice here, so a handler removed on another thread between the null check
+			// m_BoardOpenedOrClosed is read twice here, so a handler removed on another thread between the null check
 			// and the call can still leave the call running on a null delegate.
-			if (kk == null)
+			if (m_BoardOpenedOrClosed == null)
 				return;
 
-			kk(this, new BoardOpenedOrClosedEventArgs(EOpenState.Opened, boardDbFilepath));
+			m_BoardOpenedOrClosed(this, new BoardOpenedOrClosedEventArgs(EOpenState.Opened, boardDbFilepath));
 		}
 
 		private void RaiseBoardClosing(string boardDbFilepath)
 		{
 			Log.Info(this, @"Board database closing");
 
-			if (kk == null)
+			if (m_BoardOpenedOrClosed == null)
 				return;
 
-			kk(this, new BoardOpenedOrClosedEventArgs(EOpenState.Closing, boardDbFilepath));
+			m_BoardOpenedOrClosed(this, new BoardOpenedOrClosedEventArgs(EOpenState.Closing, boardDbFilepath));
 		}
 
 		private void RaiseBoardClosed()
 		{
 			Log.Info(this, @"Board database closed");
 
-			if (kk == null)
+			if (m_BoardOpenedOrClosed == null)
 				return;
 			
-                        kk(this, new BoardOpenedOrClosedEventArgs(EOpenState.Closed, string.Empty));
+                        m_BoardOpenedOrClosed(this, new BoardOpenedOrClosedEventArgs(EOpenState.Closed, string.Empty));
 		}
 
                 private object MarkDomTypesAsReadonly(object item)

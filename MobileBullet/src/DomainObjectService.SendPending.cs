@@ -527,16 +527,16 @@ namespace MobileBullet
     #region connectivity
     public event EventHandler<ConnectivityChangedEventArgs> ConnectivityChanged
     {
-      add { kp += value; }
-      remove { kp -= value; }
+      add { m_ConnectivityChanged += value; }
+      remove { m_ConnectivityChanged -= value; }
     }
     /// <summary>
     /// Nothing is raised when there are no subscribers.
     /// </summary>
     public void RaiseConnectivityChangedEvent(bool mbsReachable)
     {
-      if (this.kp == null) return;
-      this.kp(this,new ConnectivityChangedEventArgs(mbsReachable));
+      if (this.m_ConnectivityChanged == null) return;
+      this.m_ConnectivityChanged(this,new ConnectivityChangedEventArgs(mbsReachable));
     }
 
     public bool MBSAvailable

@@ -17,20 +17,20 @@ namespace MobileBullet
     {
         public event EventHandler<DataUpdatedEventArgs> DataUpdated
         {
-            add { kq += value; }
-            remove { kq -= value; }
+            add { m_DataUpdated += value; }
+            remove { m_DataUpdated -= value; }
         }
         public event EventHandler<DataUpdatingProgressEventArgs> DataUpdatingProgress
         {
-            add { kr += value; }
-            remove { kr -= value; }
+            add { m_DataUpdatingProgress += value; }
+            remove { m_DataUpdatingProgress -= value; }
         }
 
         void RaiseDataUpdatedEvent(HashSet<Type> updated, Exception error)
         {
-            if (null == kq)
+            if (null == m_DataUpdated)
                 return;
-            kq(this, new DataUpdatedEventArgs(updated, error));
+            m_DataUpdated(this, new DataUpdatedEventArgs(updated, error));
         }
         void RaiseDataUpdatedEvent(Type changedType)
         {
@@ -57,8 +57,8 @@ namespace MobileBullet
                 updateState.Updating = false;
             }
 
-            if (null != kr)
-                kr(this, new DataUpdatingProgressEventArgs(key, inProgress));
+            if (null != m_DataUpdatingProgress)
+                m_DataUpdatingProgress(this, new DataUpdatingProgressEventArgs(key, inProgress));
         }
         /// <summary>
         /// True if any update is in progress

@@ -67,10 +67,10 @@ namespace MobileBullet
 
         // Backing fields of the events BoardOpenedOrClosed, ConnectivityChanged, DataUpdated and
         // DataUpdatingProgress.
-        static EventHandler<BoardOpenedOrClosedEventArgs> kk;
-        EventHandler<ConnectivityChangedEventArgs> kp;
-        EventHandler<DataUpdatedEventArgs> kq;
-        EventHandler<DataUpdatingProgressEventArgs> kr;
+        static EventHandler<BoardOpenedOrClosedEventArgs> m_BoardOpenedOrClosed;
+        EventHandler<ConnectivityChangedEventArgs> m_ConnectivityChanged;
+        EventHandler<DataUpdatedEventArgs> m_DataUpdated;
+        EventHandler<DataUpdatingProgressEventArgs> m_DataUpdatingProgress;
 
         /// <summary>
         /// SQL text from its parts (see Sqlite.Sql); values still go in as parameters.
