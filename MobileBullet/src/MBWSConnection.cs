@@ -35,7 +35,7 @@ namespace MobileBullet
                 this.m_CurrentClient.Abort();
             else
                 this.m_CurrentClient.Close();
-            this.m_CurrentClient = (MBWSConnection.MobileBulletClient) null;
+            this.m_CurrentClient = null;
         }
 
         /// <summary>
@@ -48,7 +48,7 @@ namespace MobileBullet
             BasicHttpBinding httpBinding = new BasicHttpBinding();
             httpBinding.TransferMode = TransferMode.Streamed;
             httpBinding.MaxBufferSize = 16384;
-            httpBinding.MaxReceivedMessageSize = (long) int.MaxValue;
+            httpBinding.MaxReceivedMessageSize = int.MaxValue;
             httpBinding.MaxBufferPoolSize = 2097152L;
             httpBinding.MessageEncoding = WSMessageEncoding.Text;
             httpBinding.OpenTimeout = TimeSpan.FromMinutes(2.0);
@@ -67,7 +67,7 @@ namespace MobileBullet
             // The binding is built before this check, but no client is created without an address.
             if (string.IsNullOrEmpty(webServiceAddress))
                 throw new ArgumentException("Should not be trying to create a WCF client before the MBS address is known");
-            MBWSConnection.MobileBulletClient mobileBulletClient = new MBWSConnection.MobileBulletClient((System.ServiceModel.Channels.Binding) httpBinding, new System.ServiceModel.EndpointAddress(webServiceAddress));
+            MBWSConnection.MobileBulletClient mobileBulletClient = new MBWSConnection.MobileBulletClient(httpBinding, new System.ServiceModel.EndpointAddress(webServiceAddress));
             // Opening here means the first call does not pay the channel-open cost, and an
             // unreachable endpoint can fail at this point, inside CallAsync's try block. It comes
             // first because reading InnerChannel opens the channel factory.
@@ -126,29 +126,29 @@ namespace MobileBullet
                         return;
                     if (this.m_CurrentClient.State != System.ServiceModel.CommunicationState.Faulted)
                     {
-                        Log.Info((IInstanceId) this, "Closing the WebService Client");
+                        Log.Info(this, "Closing the WebService Client");
                         this.m_CurrentClient.Close();
                     }
                     else
                     {
-                        Log.Info((IInstanceId) this, "Aborting the WebService Client because its in the Faulted state");
+                        Log.Info(this, "Aborting the WebService Client because its in the Faulted state");
                         this.m_CurrentClient.Abort();
                     }
                 }
                 catch (Exception ex)
                 {
-                    Log.Exception((IInstanceId) this, "Exception Closing web service connection.", ex);
+                    Log.Exception(this, "Exception Closing web service connection.", ex);
                     // Abort is the fallback when Close throws, so the channel is torn down either
                     // way. An exception from Abort is only logged.
                     try
                     {
-                        Log.Info((IInstanceId) this, "Aborting the WebService Client due to exception");
+                        Log.Info(this, "Aborting the WebService Client due to exception");
                         if (this.m_CurrentClient != null)
                             this.m_CurrentClient.Abort();
                     }
                     catch (Exception ex2)
                     {
-                        Log.Exception((IInstanceId) this, "Exception Aborting web service connection.", ex2);
+                        Log.Exception(this, "Exception Aborting web service connection.", ex2);
                     }
                 }
             }
@@ -168,11 +168,11 @@ namespace MobileBullet
             // thread once the call finishes, to tell whether CloseConnection ran in the meantime.
             int issue = this.m_ConnectionId;
             int callId = this.m_CallId++;
-            Log.Debug((IInstanceId) this, Extensions.Fmt("Web service call '{0}' begun ({1}{2}|{3})", typeof (TRequest).Name, (object) this.m_arrow, (object) callId, (object) issue));
+            Log.Debug(this, Extensions.Fmt("Web service call '{0}' begun ({1}{2}|{3})", typeof (TRequest).Name, this.m_arrow, callId, issue));
             // The blocking WCF call runs on a pool thread. Every outcome, whether success or one
             // of the three failures, is marshalled back to the main thread before the callback
             // runs.
-            ThreadPool.QueueUserWorkItem((WaitCallback)(x =>
+            ThreadPool.QueueUserWorkItem(x =>
             {
                 int tickCount = Environment.TickCount;
                 try
@@ -183,89 +183,84 @@ namespace MobileBullet
                     // subtraction still yields the right elapsed milliseconds across one wrap. For
                     // example, int.MaxValue - 5 to int.MinValue + 4 gives 10.
                     int ticks = Environment.TickCount - tickCount;
-                    GlobalState.AppBase.BeginInvokeOnMainThread((Action) (() =>
+                    GlobalState.AppBase.BeginInvokeOnMainThread(() =>
                     {
                         // A call started before the last CloseConnection carries an older issue
                         // number, so its result is discarded here rather than handed to the
                         // caller.
                         if (issue == this.m_ConnectionId)
                         {
-                            Log.Debug((IInstanceId) this, Extensions.Fmt("Web service call '{0}' complete ({1}{2}|{3})(took {4})", new object[] {
-                  (object) typeof (TRequest).Name,
-                  (object) this.m_arrow,
-                  (object) callId,
-                  (object) issue,
-                  (object) TimeSpan.FromMilliseconds((double) ticks)}));
+                            Log.Debug(this, Extensions.Fmt("Web service call '{0}' complete ({1}{2}|{3})(took {4})", new object[] {
+                  typeof (TRequest).Name,
+                  this.m_arrow,
+                  callId,
+                  issue,
+                  TimeSpan.FromMilliseconds(ticks)}));
 
-                            callback(result, (Exception) null);
+                            callback(result, null);
                         }
                         else
                         {
-                            Log.Debug((IInstanceId) this, Extensions.Fmt("Web service call '{0}' ignored as out of date ({1}{2}|{3})(took {4})", new object[] {
-                  (object) typeof (TRequest).Name,
-                  (object) this.m_arrow,
-                  (object) callId,
-                  (object) issue,
-                  (object) TimeSpan.FromMilliseconds((double) ticks)}));
+                            Log.Debug(this, Extensions.Fmt("Web service call '{0}' ignored as out of date ({1}{2}|{3})(took {4})", new object[] {
+                  typeof (TRequest).Name,
+                  this.m_arrow,
+                  callId,
+                  issue,
+                  TimeSpan.FromMilliseconds(ticks)}));
 
                             // Out-of-date calls still invoke the callback exactly once, with an
                             // empty response and a WebException, so a caller waiting on completion
                             // is never left hanging.
-                            callback(Activator.CreateInstance<TResponse>(), (Exception)new System.Net.WebException(Extensions.Fmt("Connection reset locally. Issue number now {0}", (object)this.m_ConnectionId)));
+                            callback(Activator.CreateInstance<TResponse>(), new System.Net.WebException(Extensions.Fmt("Connection reset locally. Issue number now {0}", this.m_ConnectionId)));
                         }
-                    }));
+                    });
                 }
-                catch (TimeoutException ex2)
+                catch (TimeoutException ex)
                 {
-                    // The exception is copied into a local so that the lambda posted to the main
-                    // thread captures it.
-                    var ex = ex2;
                     int ticks = Environment.TickCount - tickCount;
-                    GlobalState.AppBase.BeginInvokeOnMainThread((Action) (() =>
+                    GlobalState.AppBase.BeginInvokeOnMainThread(() =>
                     {
-                        Log.Warn((IInstanceId) this, Extensions.Fmt("Web service call '{0}' timed out ({1}{2}|{3})(took {4})", new object[] {
-              (object) typeof (TRequest).Name,
-              (object) this.m_arrow,
-              (object) callId,
-              (object) issue,
-              (object) TimeSpan.FromMilliseconds((double) ticks)}));
-
-                        callback(Activator.CreateInstance<TResponse>(), (Exception) ex);
-                    }));
-                }
-                catch (System.ServiceModel.EndpointNotFoundException ex2)
-                {
-                    var ex = ex2;
-                    int ticks = Environment.TickCount - tickCount;
-                    GlobalState.AppBase.BeginInvokeOnMainThread((Action) (() =>
-                    {
-                        Log.Warn((IInstanceId) this, Extensions.Fmt("Web service call '{0}' failed ({1}{2}|{3})(took {4}). End point not found", new object[] {
-              (object) typeof (TRequest).Name,
-              (object) this.m_arrow,
-              (object) callId,
-              (object) issue,
-              (object) TimeSpan.FromMilliseconds((double) ticks)}));
-
-                        callback(Activator.CreateInstance<TResponse>(), (Exception) ex);
-                    }));
-                }
-                catch (Exception ex2)
-                {
-                    var ex = ex2;
-                    int ticks = Environment.TickCount - tickCount;
-                    GlobalState.AppBase.BeginInvokeOnMainThread((Action) (() =>
-                    {
-                        Log.Exception((IInstanceId) this, Extensions.Fmt("Web service call '{0}' failed ({1}{2}|{3})(took {4})", new object[] {
-              (object) typeof (TRequest).Name,
-              (object) this.m_arrow,
-              (object) callId,
-              (object) issue,
-              (object) TimeSpan.FromMilliseconds((double) ticks)}), ex);
+                        Log.Warn(this, Extensions.Fmt("Web service call '{0}' timed out ({1}{2}|{3})(took {4})", new object[] {
+              typeof (TRequest).Name,
+              this.m_arrow,
+              callId,
+              issue,
+              TimeSpan.FromMilliseconds(ticks)}));
 
                         callback(Activator.CreateInstance<TResponse>(), ex);
-                    }));
+                    });
                 }
-            }));
+                catch (System.ServiceModel.EndpointNotFoundException ex)
+                {
+                    int ticks = Environment.TickCount - tickCount;
+                    GlobalState.AppBase.BeginInvokeOnMainThread(() =>
+                    {
+                        Log.Warn(this, Extensions.Fmt("Web service call '{0}' failed ({1}{2}|{3})(took {4}). End point not found", new object[] {
+              typeof (TRequest).Name,
+              this.m_arrow,
+              callId,
+              issue,
+              TimeSpan.FromMilliseconds(ticks)}));
+
+                        callback(Activator.CreateInstance<TResponse>(), ex);
+                    });
+                }
+                catch (Exception ex)
+                {
+                    int ticks = Environment.TickCount - tickCount;
+                    GlobalState.AppBase.BeginInvokeOnMainThread(() =>
+                    {
+                        Log.Exception(this, Extensions.Fmt("Web service call '{0}' failed ({1}{2}|{3})(took {4})", new object[] {
+              typeof (TRequest).Name,
+              this.m_arrow,
+              callId,
+              issue,
+              TimeSpan.FromMilliseconds(ticks)}), ex);
+
+                        callback(Activator.CreateInstance<TResponse>(), ex);
+                    });
+                }
+            });
         }
 
         /// <summary>
@@ -298,7 +293,7 @@ namespace MobileBullet
             /// </summary>
             protected override IMobileBullet CreateChannel()
             {
-                return (IMobileBullet)new MBWSConnection.MobileBulletClient.MobileBulletClientChannel(this);
+                return new MBWSConnection.MobileBulletClient.MobileBulletClientChannel(this);
             }
 
             public MobileBulletClient()
@@ -426,7 +421,7 @@ namespace MobileBullet
                 {
                     return (InterfaceVersionRequestResponse)this.Invoke("GetInterfaceVersion", new object[1]
                     {
-             (object) request
+             request
                     });
                 }
 
@@ -434,7 +429,7 @@ namespace MobileBullet
                 {
                     return (EverythingRequestResponse)this.Invoke("GetEverything", new object[1]
                     {
-             (object) request
+             request
                     });
                 }
 
@@ -442,7 +437,7 @@ namespace MobileBullet
                 {
                     return (SendDeviceInfoRequestResponse)this.Invoke("SendDeviceInfo", new object[1]
                     {
-             (object) request
+             request
                     });
                 }
 
@@ -450,7 +445,7 @@ namespace MobileBullet
                 {
                     return (SendUserLoginRequestResponse)this.Invoke("SendUserLogin", new object[1]
                     {
-             (object) request
+             request
                     });
                 }
 
@@ -458,7 +453,7 @@ namespace MobileBullet
                 {
                     return (SendMessageRequestResponse)this.Invoke("SendMessage", new object[1]
                     {
-             (object) request
+             request
                     });
                 }
 
@@ -466,7 +461,7 @@ namespace MobileBullet
                 {
                     return (SendQuestionViewedRequestResponse)this.Invoke("SendQuestionViewed", new object[1]
                     {
-             (object) request
+             request
                     });
                 }
 
@@ -474,7 +469,7 @@ namespace MobileBullet
                 {
                     return (SendPrivateMessageRequestResponse)this.Invoke("SendPrivateMessage", new object[1]
                     {
-             (object) request
+             request
                     });
                 }
 
@@ -482,7 +477,7 @@ namespace MobileBullet
                 {
                     return (SendProfileFieldValueRequestResponse)this.Invoke("SendProfileFieldValue", new object[1]
                     {
-             (object) request
+             request
                     });
                 }
 
@@ -490,7 +485,7 @@ namespace MobileBullet
                 {
                     return (SendParticipantThumbnailRequestResponse)this.Invoke("SendParticipantThumbnail", new object[1]
                     {
-             (object) request
+             request
                     });
                 }
 
@@ -498,7 +493,7 @@ namespace MobileBullet
                 {
                     return (SendAttachmentDataRequestResponse)this.Invoke("SendAttachmentData", new object[1]
                     {
-             (object) request
+             request
                     });
                 }
 
@@ -506,7 +501,7 @@ namespace MobileBullet
                 {
                     return (SendAttachmentRequestResponse)this.Invoke("SendAttachment", new object[1]
                     {
-             (object) request
+             request
                     });
                 }
 
@@ -514,7 +509,7 @@ namespace MobileBullet
                 {
                     return (SendPollOptionResponseRequestResponse)this.Invoke("SendPollOptionResponse", new object[1]
                     {
-             (object) request
+             request
                     });
                 }
 
@@ -522,7 +517,7 @@ namespace MobileBullet
                 {
                     return (SendGeoLocationRequestResponse)this.Invoke("SendGeoLocation", new object[1]
                     {
-             (object) request
+             request
                     });
                 }
 
@@ -530,7 +525,7 @@ namespace MobileBullet
                 {
                     return (SendPrivateMessageReadStatusRequestResponse)this.Invoke("SendPrivateMessageReadStatus", new object[1]
                     {
-             (object) request
+             request
                     });
                 }
 
@@ -538,7 +533,7 @@ namespace MobileBullet
                 {
                     return (CancelUploadRequestResponse)this.Invoke("CancelUpload", new object[1]
                     {
-             (object) request
+             request
                     });
                 }
             }
