@@ -13,7 +13,7 @@ namespace MobileBullet
         /// This is shared across all registrations. It logs completion and includes the error,
         /// which is empty on success.
         /// </summary>
-        private static System.Net.UploadStringCompletedEventHandler pageDownloadCompleted = (s, ue) => Log.Info(s, "PushNotificationRegistration DoRegistration web service call finished. " + ue.Error);
+        private static System.Net.UploadStringCompletedEventHandler uploadCompleted = (s, e) => Log.Info(s, "PushNotificationRegistration DoRegistration web service call finished. " + e.Error);
         /// <summary>
         /// The call is fire-and-forget. The POST completes in the background, and only failures
         /// while starting it are caught here. The result is only logged.
@@ -34,19 +34,19 @@ namespace MobileBullet
                 // The JSON is built by hand, so values are inserted without escaping.
                 // ApplicationDeploymentMode is always sent as Release, and the enums are sent by
                 // name, not by number.
-                StringBuilder stringBuilder = new StringBuilder().Append("{\"Hashkey\":\"").Append(hashkey).Append("\",\n\"OldRegistrationId\":\"").Append(oldRegistrationId).Append("\",\n\"NewRegistrationId\":\"").Append(newRegistrationId).Append("\",\n\"PushProvider\":\"").Append(Enum.GetName(typeof(PushNotificationDomainModel.PushProviders), (object)provider)).Append("\",\n\"ApplicationDeploymentMode\":\"").Append(Enum.GetName(typeof(PushNotificationDomainModel.ApplicationDeploymentModes), (object)PushNotificationDomainModel.ApplicationDeploymentModes.Release)).Append("\",\n\"ApplicationIdentifier\":\"").Append(Enum.GetName(typeof(PushNotificationDomainModel.ApplicationIdentifiers), (object)appId)).Append("\"}");
+                StringBuilder stringBuilder = new StringBuilder().Append("{\"Hashkey\":\"").Append(hashkey).Append("\",\n\"OldRegistrationId\":\"").Append(oldRegistrationId).Append("\",\n\"NewRegistrationId\":\"").Append(newRegistrationId).Append("\",\n\"PushProvider\":\"").Append(Enum.GetName(typeof(PushNotificationDomainModel.PushProviders), provider)).Append("\",\n\"ApplicationDeploymentMode\":\"").Append(Enum.GetName(typeof(PushNotificationDomainModel.ApplicationDeploymentModes), PushNotificationDomainModel.ApplicationDeploymentModes.Release)).Append("\",\n\"ApplicationIdentifier\":\"").Append(Enum.GetName(typeof(PushNotificationDomainModel.ApplicationIdentifiers), appId)).Append("\"}");
                 
                 var client = new System.Net.WebClient();
                 client.Headers[System.Net.HttpRequestHeader.ContentType] = "application/json";
                 // Encoding must be set before the upload so the body is sent as UTF-8, matching
                 // the JSON content type.
                 client.Encoding = Encoding.UTF8;
-                client.UploadStringCompleted += pageDownloadCompleted;
+                client.UploadStringCompleted += uploadCompleted;
                 client.UploadStringAsync(new Uri(address), "POST", stringBuilder.ToString());
             }
             catch (Exception ex)
             {
-                Log.Exception((IInstanceId)null, "Sending the PushNotification Registration to the SyveDor PN server failed.", ex);
+                Log.Exception(null, "Sending the PushNotification Registration to the SyveDor PN server failed.", ex);
             }
         }
     }
