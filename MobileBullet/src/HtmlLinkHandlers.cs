@@ -76,15 +76,15 @@ namespace MobileBullet
 				{
 					var qsParams = Util.ParseQueryString(url);
 					int mid = Util.GetOrDefault<int>(qsParams, "mid");
-					var question = GlobalState.DOS.Get<MobileMessage>(mid, true);
+					var message = GlobalState.DOS.Get<MobileMessage>(mid, true);
 					// Every participant with the moderator role receives the report.
 					var pidsToReport = from bp in GlobalState.DOS.GetWhere<MobileBoardParticipant>(bp => bp.RoleId == RoleTypes.Moderator, true, false) select bp.ParticipantId;
-					var qq = new EditablePrivateMessage(pidsToReport)
+					var report = new EditablePrivateMessage(pidsToReport)
 					{
-						Body = Localized.ReportOffensiveBodyFormat.Fmt(question.QuestionId, mid, question.Author.DisplayName(question.Board),
-							question.Question.Title)
+						Body = Localized.ReportOffensiveBodyFormat.Fmt(message.QuestionId, mid, message.Author.DisplayName(message.Board),
+							message.Question.Title)
 					};
-					qq.Post(view);
+					report.Post(view);
 					// The acknowledgement is marshalled to the main thread and only follows once
 					// Post returns.
 					GlobalState.AppBase.BeginInvokeOnMainThread(delegate

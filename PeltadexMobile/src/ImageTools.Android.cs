@@ -245,11 +245,11 @@ namespace Peltadex.Mobile
 			BitmapFactory.DecodeFile(inFilePath, opts);
 			// A bounds-only decode that fails leaves the width and height at zero; the factor then
 			// falls back to 1 so the division in ScaleFactor never runs on zero.
-			float ar = (opts.OutWidth != 0 && opts.OutHeight != 0) ? ScaleFactor(opts.OutWidth, opts.OutHeight, maxSize.Width, maxSize.Height) : 1f;
+			float scale = (opts.OutWidth != 0 && opts.OutHeight != 0) ? ScaleFactor(opts.OutWidth, opts.OutHeight, maxSize.Width, maxSize.Height) : 1f;
 			// InSampleSize only helps when the image must shrink, so a factor of 1 or more gives
 			// 1. Ceiling rounds the sample size up, so a 4000x3000 file fit into 1000x1000 has a
 			// factor of 0.25 and samples by 4, while a factor of 0.3 gives 4 rather than 3.
-			int sampleSize = Math.Max(1, (int)Math.Ceiling(1f / ar));
+			int sampleSize = Math.Max(1, (int)Math.Ceiling(1f / scale));
 			
 			// Work out the format of the input and output files
 			string inFileExt = (Path.GetExtension(inFilePath) ?? string.Empty).ToLowerInvariant();
@@ -319,11 +319,11 @@ namespace Peltadex.Mobile
 					try {
 						if(bitmap != null)
 						{
-							float ar = ImageTools.ScaleFactor(bitmap.Width, bitmap.Height, width, height);
+							float scale = ImageTools.ScaleFactor(bitmap.Width, bitmap.Height, width, height);
 							// The scaled bitmap is assigned back to bitmap and disposed by the
 							// using block; the micro thumbnail from ThumbnailUtils is never
 							// disposed here.
-							using(Bitmap bm = bitmap = Bitmap.CreateScaledBitmap(bitmap, (int)(ar * bitmap.Width), (int)(ar * bitmap.Height), true))
+							using(Bitmap bm = bitmap = Bitmap.CreateScaledBitmap(bitmap, (int)(scale * bitmap.Width), (int)(scale * bitmap.Height), true))
 							using(MemoryStream ms = new MemoryStream())
 							{
 								bm.Compress(Android.Graphics.Bitmap.CompressFormat.Jpeg, 90, ms);
@@ -418,11 +418,11 @@ namespace Peltadex.Mobile
 			try
 			{
 				Vector2 src = BitmapSize(filepath);
-				float ar = ScaleFactor(src.Width, src.Height, sx, sy);
+				float scale = ScaleFactor(src.Width, src.Height, sx, sy);
 				// This rounds to the nearest sample size rather than up, so the decoded bitmap can
 				// end up somewhat larger than the requested size. For example, a factor of 0.4
 				// gives 2.5, which rounds to 2.
-				int downsample = Math.Max(1, (int)Math.Round(1f / ar));
+				int downsample = Math.Max(1, (int)Math.Round(1f / scale));
 				Bitmap bm = BitmapFactory.DecodeFile(filepath, new BitmapFactory.Options { InSampleSize = downsample });
 				if(bm == null) Log.Warn(null, "Failed to decode bitmap image {0}, scaled with sample size {1}".Fmt(filepath, downsample));
 				return bm;
@@ -444,8 +444,8 @@ namespace Peltadex.Mobile
 			try
 			{
 				Vector2 srcSize = BitmapSize(context, src);
-				float ar = ScaleFactor(srcSize.Width, srcSize.Height, sx, sy);
-				int downsample = Math.Max(1, (int)Math.Round(1f / ar));
+				float scale = ScaleFactor(srcSize.Width, srcSize.Height, sx, sy);
+				int downsample = Math.Max(1, (int)Math.Round(1f / scale));
 				Bitmap bm;
 				using(Stream stream = context.ContentResolver.OpenInputStream(src))
 					bm = BitmapFactory.DecodeStream(stream, null, new BitmapFactory.Options { InSampleSize = downsample });

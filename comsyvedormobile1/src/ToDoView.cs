@@ -44,16 +44,16 @@ namespace com.syvedor.mobile1
                     return retval;
                 }
 
-                var pfr = m_Model[position] as IToDoQuestionRow;
-                if (pfr != null)
+                var questionRow = m_Model[position] as IToDoQuestionRow;
+                if (questionRow != null)
                 {
                     // The factory captures this call's row, but that only matters when the view is
                     // built fresh; reused views keep the row they were created with.
-                    var retval = RecycleView(convertView, pfr, Resource.Id.listitem_question,
+                    var retval = RecycleView(convertView, questionRow, Resource.Id.listitem_question,
                         (ctx, qrow, idx, layoutParams) =>
                         Gui.CompletableListItem(ctx,
                         Gui.CompletableListItemParts.ToDoItem, 0, 0,
-                        pfr.RTL, idx, layoutParams));
+                        questionRow.RTL, idx, layoutParams));
 
                     // To-do questions are open by definition, so every one is drawn in the
                     // not-completed state.
@@ -61,7 +61,7 @@ namespace com.syvedor.mobile1
 
                     var tb = retval.GetViewById<TextView>(Resource.Id.text);
                     tb.SetBackgroundColor(Gui.Theme.Transparent);
-                    tb.Text = pfr.QuestionTitle;
+                    tb.Text = questionRow.QuestionTitle;
                     return retval;
                 }
 
