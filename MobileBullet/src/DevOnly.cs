@@ -337,10 +337,10 @@ namespace MobileBullet
 		/// </summary>
 		public static void DumpViewHtml(ModelBase model)
 		{
-			var mbwwv = model as ModelBaseWithWebView;
-			if (mbwwv == null) return;
+			var webViewModel = model as ModelBaseWithWebView;
+			if (webViewModel == null) return;
 
-			File.WriteAllText(Path.Combine(AppBase.ApplicationDir, "view.html"), mbwwv.HtmlPage);
+			File.WriteAllText(Path.Combine(AppBase.ApplicationDir, "view.html"), webViewModel.HtmlPage);
 		}
 
 		/// <summary>
@@ -355,8 +355,8 @@ namespace MobileBullet
 			var sb = new StringBuilder();
 			var names = new List<string>();
 
-			Type thr = thing.GetType();
-			var fields = Util.AllFields(thr, BindingFlags.Instance | BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public).ToList();
+			Type thingType = thing.GetType();
+			var fields = Util.AllFields(thingType, BindingFlags.Instance | BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public).ToList();
 
 			foreach (var fld in fields.Where(x => x.FieldType.BaseType == typeof(MulticastDelegate)))
 			{
@@ -375,7 +375,7 @@ namespace MobileBullet
 					names.AddRange(res.Select(x1 => string.Format("{0}.{1}", x1.Method.ReflectedType.FullName, x1.Method.Name)).OrderBy(x1 => x1));
 				}
 
-				sb.Append(thr.Name).Append(".").Append(fld.Name).Append(" - ").Append(names.Count).Append(" handlers").AppendLine();
+				sb.Append(thingType.Name).Append(".").Append(fld.Name).Append(" - ").Append(names.Count).Append(" handlers").AppendLine();
 				names.ForEach(x => sb.Append("   ").Append(x).AppendLine());
 				// The builder is cleared after each field so every entry holds only one field's
 				// handlers.

@@ -109,10 +109,10 @@ namespace MobileBullet
 					tx.Commit();
 				}
 
-				var st = m_db_app.Get<SavedVariable>(SavedVariable.PK.AppDbSchema).Value;
+				var storedSchema = m_db_app.Get<SavedVariable>(SavedVariable.PK.AppDbSchema).Value;
 				// On a match the loop ends with the database still open. On a mismatch in the
 				// second pass, the loop ends anyway and the method carries on with that database.
-				if (st == fileSchema)
+				if (storedSchema == fileSchema)
 					break;
 			}
 

@@ -298,9 +298,9 @@ namespace MobileBullet
                         }
                     }
                 }
-                catch (Exception error2) {
-                    Log.Exception(this, "Error while updating local db with web service call result", error2);
-                    updateException = error2;
+                catch (Exception updateError) {
+                    Log.Exception(this, "Error while updating local db with web service call result", updateError);
+                    updateException = updateError;
                 }
             }
             finally {

@@ -91,10 +91,10 @@ namespace com.syvedor.mobile1
         {
             get
             {
-                var acc = this.Activity;
-                var wv = acc.GetViewById<WebView>(Resource.Id.webview);
+                var activity = this.Activity;
+                var wv = activity.GetViewById<WebView>(Resource.Id.webview);
                 Android.Util.DisplayMetrics dm = new Android.Util.DisplayMetrics();
-                acc.WindowManager.DefaultDisplay.GetMetrics(dm);
+                activity.WindowManager.DefaultDisplay.GetMetrics(dm);
                 return new Peltadex.Mobile.Vector2
                     (wv.ScrollX / dm.Density, wv.ScrollY / dm.Density);
             }

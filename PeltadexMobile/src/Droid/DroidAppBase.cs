@@ -301,9 +301,9 @@ namespace Peltadex.Mobile.Droid
             {
                if(info[i].Fragment == null)
                {
-                  DroidView df     = (DroidView)Activator.CreateInstance(info[i].Type);
-                  df.NavTarget     = info[i].NavTarget;
-                  info[i].Fragment = df;
+                  DroidView view   = (DroidView)Activator.CreateInstance(info[i].Type);
+                  view.NavTarget   = info[i].NavTarget;
+                  info[i].Fragment = view;
                }
             }
             catch(Exception e)
