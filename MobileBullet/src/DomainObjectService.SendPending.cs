@@ -139,7 +139,7 @@ namespace MobileBullet
           if (!this.BeginSendPendingData())
             this.OnSendQueuesEmptied();
         }
-        else if (pending.UploadAttempts >= 4)
+        else if (pending.UploadAttempts >= AppConstants.MaxUploadAttempts)
         {
           Log.Info(this,"SendPending - Maximum retries reached for {0}({1} {2})".Fmt(typeof(TPending).Name,pendingId,guid));
           // put state back to waiting so it will upload later

@@ -169,9 +169,9 @@ namespace MobileBullet
                     };
                 GlobalState.AppBase.InternetConnectivityChanged += OnConnectivityChanged;
 
-                // 30000 ms is a 30 s heartbeat. The timer is created before any Start call, but it
+                // A 30 s heartbeat. The timer is created before any Start call, but it
                 // is only started once database initialization has succeeded.
-                m_HeartBeatTimer = GlobalState.AppBase.CreateTimer(30000, true);
+                m_HeartBeatTimer = GlobalState.AppBase.CreateTimer(AppConstants.HeartBeatTimerInterval, true);
                 HeartBeat += (_, __) =>
                              {
                                  // The timer fires off the main thread. All the work is marshalled

@@ -294,7 +294,7 @@ namespace MobileBullet
          var targetType = target.GetType ();
          var targetId = target.Id;
          Peltadex.Mobile.Log.Debug (this, "Task started to acquire the geo location for {0} id:{1}".Fmt (targetType.Name, targetId));
-         var task = geo.GetPositionAsync (30000);
+         var task = geo.GetPositionAsync (AppConstants.AcquireLocationTimeout);
          task.ContinueWith (delegate (Task<Xamarin.Geolocation.Position> task_result) {
             Peltadex.Mobile.Log.Info (this, "CREATE GEOLOCATION TASKRESULT");
             try {

@@ -87,7 +87,7 @@ namespace com.syvedor.mobile1
                     var n = (NotificationManager)GetSystemService(NotificationService);
                     // A fixed id means each new message replaces the previous notification rather
                     // than adding another.
-                    n.Notify(412731, noti);
+                    n.Notify(NotificationId.ReceivedPushNotification, noti);
                     Log.Debug(this, "Created system notification for received push notification");
                 });
             }
