@@ -291,21 +291,11 @@ namespace MobileBullet
         {
             get
             {
-                MobileAttachment pendingAttachment;
-
-                foreach (var temp in NewAttachments)
-                {
-                    pendingAttachment = temp;
+                foreach (var pendingAttachment in NewAttachments)
                     yield return pendingAttachment;
-                }
 
-                MobileAttachment attachment;
-                foreach (var temp in ExistingAttachments)
-                {
-                    attachment = temp;
-
+                foreach (var attachment in ExistingAttachments)
                     yield return attachment;
-                }
             }
         }
 

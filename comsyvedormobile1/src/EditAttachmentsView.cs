@@ -53,7 +53,7 @@ namespace com.syvedor.mobile1 {
         m_Model.RTL ? LayoutRules.AlignParentLeft : LayoutRules.AlignParentRight);
       doneBtn.RelLayoutParams().AddRule(LayoutRules.CenterVertical);
       doneBtn.RelLayoutParams().SetMargins(dp5);
-      ((TextView)doneBtn).Text = m_Model.LabelDone;
+      doneBtn.Text = m_Model.LabelDone;
       doneBtn.Click += (s, a) => m_Model.ActionDone();
 
       //attachments body
@@ -73,7 +73,7 @@ namespace com.syvedor.mobile1 {
           btnGroup.Layout(0, ViewGroup.LayoutParams.WrapContent)));
         btn.LinLayoutParams().SetMargins(dp1, dp2, dp1, dp2);
         btn.LinLayoutParams().Weight = 1F;
-        ((TextView)btn).Text = m_Model.LabelPhoto;
+        btn.Text = m_Model.LabelPhoto;
         btn.Click += (s, a) => m_Model.ActionAcquirePhoto();
       }
 
@@ -82,7 +82,7 @@ namespace com.syvedor.mobile1 {
           btnGroup.Layout(0, ViewGroup.LayoutParams.WrapContent)));
         btn.LinLayoutParams().SetMargins(dp1, dp2, dp1, dp2);
         btn.LinLayoutParams().Weight = 1F;
-        ((TextView)btn).Text = m_Model.LabelVideo;
+        btn.Text = m_Model.LabelVideo;
         btn.Click += (s, a) => m_Model.ActionAcquireVideo();
       }
 
@@ -92,7 +92,7 @@ namespace com.syvedor.mobile1 {
           btnGroup.Layout(0, ViewGroup.LayoutParams.WrapContent)));
         btn.LinLayoutParams().SetMargins(dp1, dp2, dp1, dp2);
         btn.LinLayoutParams().Weight = 1F;
-        ((TextView)btn).Text = m_Model.LabelAudio;
+        btn.Text = m_Model.LabelAudio;
         btn.Click += (s, a) => m_Model.ActionAcquireAudio();
       }
 
@@ -217,7 +217,7 @@ namespace com.syvedor.mobile1 {
         // A focusable button inside a list row stops the ListView from receiving item clicks, so
         // it is made non-focusable.
         btnRemove.Focusable = false;
-        ((TextView) btnRemove).Text = row.LabelRemove;
+        btnRemove.Text = row.LabelRemove;
         btnRemove.Click += (s, a) => {
           // Reads the row from the Tag that GetView set, not from the row captured when the view
           // was built.

@@ -43,7 +43,7 @@ namespace com.syvedor.mobile1 {
         // Send starts disabled and follows the model's SendButtonEnabled through the change event
         // and each full update.
         btnSend.Enabled = false;
-        ((TextView)btnSend).Text = m_Model.LabelSend;
+        btnSend.Text = m_Model.LabelSend;
         btnSend.Click += (s, a) => m_Model.ActionSend();
         // The handler captures this button and is never removed, so it lives as long as the model.
         m_Model.SendButtonEnabledChanged += (s, a) => btnSend.Enabled = m_Model.SendButtonEnabled;
