@@ -9,7 +9,7 @@ using ZenraRix;
 namespace Zenvotro.Tests
 {
 	/// <summary>
-	/// Issue 13's jobs from the program's start against the server stand-in: answering, polls, replies,
+	/// Jobs from the program's start against the server stand-in: answering, polls, replies,
 	/// editing, reporting, attachments (add, view, upload and cancel) and geo-tags. The seed's HK1 user
 	/// (demo, participant 1) is a respondent; question 1 has the seed's thread, 2 is a poll, 3 is open.
 	/// </summary>

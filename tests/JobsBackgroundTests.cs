@@ -11,7 +11,7 @@ using ZenraRix;
 namespace Zenvotro.Tests
 {
     /// <summary>
-    /// Jobs of issue 15 from the program's start: sending in the background, sync, push registration
+    /// Jobs from the program's start: sending in the background, sync, push registration
     /// and receipt, the bug report and the developer menu.
     /// </summary>
     [Collection("AndroidHost")]

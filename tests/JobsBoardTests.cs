@@ -6,7 +6,7 @@ using Xunit;
 namespace Zenvotro.Tests
 {
 	/// <summary>
-	/// Issue 12 from the program's start: home, the overflow menu, board navigation, reading a
+	/// Jobs from the program's start: home, the overflow menu, board navigation, reading a
 	/// question, Next, the to-do, activity and notification pop-overs, and the tutorial.
 	/// </summary>
 	[Collection("AndroidHost")]

@@ -9,7 +9,7 @@ using Xunit;
 namespace Zenvotro.Tests
 {
 	/// <summary>
-	/// Issue 14 from the program's start: my profile, editing its fields and picture, another
+	/// Jobs from the program's start: my profile, editing its fields and picture, another
 	/// participant's profile summary, and private conversations.
 	/// </summary>
 	[Collection("AndroidHost")]

@@ -7,7 +7,7 @@ using Xunit;
 namespace Zenvotro.Tests
 {
 	/// <summary>
-	/// Issue 11 from the program's start: launch, licence, sign-in, board link, the signing-in and
+	/// Jobs from the program's start: launch, licence, sign-in, board link, the signing-in and
 	/// loading screens, offline, the board-date and version gates, and going back.
 	/// </summary>
 	[Collection("AndroidHost")]
