@@ -251,11 +251,11 @@ namespace Android.App
 
    public class AlertDialog : Dialog
    {
-      private readonly Builder m_b;
+      private readonly Builder m_builder;
 
       private AlertDialog(Builder b) : base(b.m_context)
       {
-         m_b = b;
+         m_builder = b;
          m_cancelable = b.m_cancelable;
       }
 
@@ -270,10 +270,10 @@ namespace Android.App
       {
          get
          {
-            if(m_b.m_title != null)
-               yield return m_b.m_title;
-            if(m_b.m_message != null)
-               yield return m_b.m_message;
+            if(m_builder.m_title != null)
+               yield return m_builder.m_title;
+            if(m_builder.m_message != null)
+               yield return m_builder.m_message;
          }
       }
 
@@ -281,20 +281,20 @@ namespace Android.App
       {
          get
          {
-            if(m_b.m_items != null)
-               for(int i = 0; i < m_b.m_items.Length; i++)
+            if(m_builder.m_items != null)
+               for(int i = 0; i < m_builder.m_items.Length; i++)
                {
                   int which = i;
-                  yield return new KeyValuePair<string, Action>(m_b.m_items[i], () => Click(m_b.m_itemsHandler, which));
+                  yield return new KeyValuePair<string, Action>(m_builder.m_items[i], () => Click(m_builder.m_itemsHandler, which));
                }
             // Android lays the buttons out negative, neutral, positive.
-            foreach(var btn in new[] { (DialogButtonType.Negative, m_b.m_negative), (DialogButtonType.Neutral, m_b.m_neutral), (DialogButtonType.Positive, m_b.m_positive) })
+            foreach(var btn in new[] { (DialogButtonType.Negative, m_builder.m_negative), (DialogButtonType.Neutral, m_builder.m_neutral), (DialogButtonType.Positive, m_builder.m_positive) })
                if(btn.Item2.Key != null)
                   yield return new KeyValuePair<string, Action>(btn.Item2.Key, () => Click(btn.Item2.Value, (int)btn.Item1));
          }
       }
 
-      internal override View ContentView { get { return m_b.m_view; } }
+      internal override View ContentView { get { return m_builder.m_view; } }
 
       public class Builder : Java.Lang.Object
       {
