@@ -46,7 +46,7 @@ namespace MobileBullet
         
         public DateTimeOffset UpdatedOn
         {
-        	// Read with a zero offset, so set values already in UTC to keep the instant unchanged.
+        	// Read with a zero offset, as the same instant that was set.
         	get { return new DateTimeOffset(UpdatedOnTicks, TimeSpan.Zero); }
         	set { UpdatedOnTicks = value.UtcTicks; }
         }

@@ -41,7 +41,7 @@ public int ProjectId { get; set; }
 public string PublicName { get; set; }
 /// <summary>
 /// Stored as UTC ticks, so any offset on the assigned value is dropped: 10:00 at +02:00 is read
-/// back as 10:00 at +00:00, not 08:00.
+/// back as 08:00 at +00:00.
 /// </summary>
 public DateTimeOffset StartDate { get{ return new DateTimeOffset(StartDateTicks, new TimeSpan (0));} set{ StartDateTicks=value.UtcTicks; }}
 [DataMember(Name="SD")]

@@ -72,8 +72,8 @@ namespace MobileBullet
 
     /// <summary>
     /// The date travels as UTC ticks with the offset discarded. A value of 10:00 at +02:00 is
-    /// stored as the ticks of 10:00 and read back as 10:00 at +00:00, so its clock time is kept but
-    /// its instant shifts by the original offset.
+    /// stored as the ticks of 08:00 UTC and read back as 08:00 at +00:00, so its instant is kept
+    /// but its original offset is not.
     /// </summary>
     public DateTimeOffset? PublishDateSetOnQuestion { get { return PublishDateSetOnQuestionTicks != null ? new DateTimeOffset(PublishDateSetOnQuestionTicks.Value, TimeSpan.Zero) : (DateTimeOffset?)null; } set { var date = value; PublishDateSetOnQuestionTicks = date == null ? (long?)null : date.Value.UtcTicks; } }
     /// <summary>

@@ -25,7 +25,7 @@ namespace MobileBullet
 
     [DataMember(Name = "BPId")] public int BoardParticipantId { get; set; }
     /// <summary>
-    /// Stored as UTC ticks; the offset is dropped, so only the clock time survives a round trip.
+    /// Stored as UTC ticks; the offset is dropped, so only the instant survives a round trip.
     /// </summary>
     public DateTimeOffset LoginDate { get { return new DateTimeOffset(LoginDateTicks, TimeSpan.Zero); } set { LoginDateTicks = value.UtcTicks; } }
     [DataMember(Name = "Date")] long LoginDateTicks { get; set; }
