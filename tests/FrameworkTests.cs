@@ -46,6 +46,13 @@ namespace Zenvotro.Tests
 		}
 
 		[Fact]
+		public void WithoutTheProfilingSymbolProfileInstGivesADummyInstance()
+		{
+			// Server.Init is compiled away, so there is no profile server to keep the instance.
+			Assert.Equal("dummy", Profile.Inst("block").Name);
+		}
+
+		[Fact]
 		public void NavigationStackIsLastInFirstOutAndRemovesEveryMatch()
 		{
 			var stack = new NavigationStack();

@@ -36,7 +36,7 @@ namespace Zenvotro.Tests
 			using (var server = Server.Start(new ServerOptions()))
 			{
 				m_App.LoadBoard(server);
-				var original = Dos.GetAll<MobileMessage>(latest: false).First(m => !(m is PendingMessage));
+				var original = Dos.Find<MobileMessage>(5);
 
 				// An edit of a server message updates it under the same server id and wins while unsent.
 				var edit = new PendingMessage(original) { Body = "edited" };
@@ -49,11 +49,19 @@ namespace Zenvotro.Tests
 
 				// An edit of that edit carries its server id, and only the later edit wins.
 				var stored = Dos.GetWhere<PendingMessage>(x => x.Body == "edited", false).Single();
+				// The edit (local id 1) shows message 5's attachments, none, not message 1's photo.
+				Assert.Empty(stored.Attachments);
 				var second = new PendingMessage(stored) { Body = "edited again" };
 				Assert.Equal((IPending.PendingDataType.UpdateToPending, stored.Id, original.Id), (second.PendingDataType, second.SupersededId, second.SvrAssignedId));
 				Assert.True(second.CreationOrderId > stored.CreationOrderId);
 				Assert.True(second.Supersedes(stored));
 				Assert.False(stored.Supersedes(second));
+				// Copied as the pending type, the new edit still gets its own guid and a later order.
+				var third = new PendingMessage();
+				IPending.InitUpdate<PendingMessage>(third, stored);
+				Assert.Equal((IPending.PendingDataType.UpdateToPending, stored.Id), (third.PendingDataType, third.SupersededId));
+				Assert.NotEqual(stored.PendingDataGuid, third.PendingDataGuid);
+				Assert.True(third.CreationOrderId > second.CreationOrderId);
 
 				// A sent edit wins only while it is as new as the server copy; a failed one never.
 				edit.SendState = IPending.SendState.Sent;

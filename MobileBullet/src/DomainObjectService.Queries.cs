@@ -390,10 +390,10 @@ namespace MobileBullet
                     return ReduceToLatest<MobileAttachment>(
                         server_objects: m_db_board
                             .Table<MobileAttachment>()
-                            .Where(x => x.AttachedTo == AttachTarget.Message && x.AttachTargetId == message.Id),
+                            .Where(x => x.AttachedTo == AttachTarget.Message && x.AttachTargetId == pendingMsg.SvrAssignedId.Value),
                         pending_objects: m_db_board
                             .Table<PendingAttachment>()
-                            .Where(x => x.AttachedTo == AttachTarget.Message && x.AttachTargetId == message.Id && x.SendState != IPending.SendState.SendFailed)
+                            .Where(x => x.AttachedTo == AttachTarget.Message && x.AttachTargetId == pendingMsg.SvrAssignedId.Value && x.SendState != IPending.SendState.SendFailed)
                         );
                 case IPending.PendingDataType.UpdateToPending:
                     return ReduceToLatest<MobileAttachment>(

@@ -67,11 +67,11 @@ namespace MobileBullet
             {
                 throw new Exception("A pending object cannot be an update to itself");
             }
-            // InitNew runs before the copy and sets PendingDataType, SvrAssignedId and
-            // SupersededId to their new-entity values; the copy then overwrites the fields it
-            // holds, and the pending-link fields are set last so they stick.
-            pending.InitNew();
+            // InitNew runs after the copy, so a copy typed as the pending type does not carry over
+            // the original's guid, send state, attempts or creation order; the pending-link fields
+            // are set last so they stick.
             Util.ShallowCopy<DOMType>(original, pending as DOMType);
+            pending.InitNew();
 
             (pending as DOMType).Id = -1;
             (pending as DOMType).SetReadonlyFlag(false);

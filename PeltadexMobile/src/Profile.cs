@@ -234,8 +234,9 @@ public static class Profile
 
 		public static Instance GetProfileInstance(string sampleId)
 		{
-			// Threads other than the main thread always get a dummy instance
-			if (Thread.CurrentThread.ManagedThreadId != s_this.m_thread_id)
+			// Without a profile server (Init is compiled away unless PROFILE is defined), and on
+			// threads other than the main thread, a dummy instance is returned
+			if (s_this == null || Thread.CurrentThread.ManagedThreadId != s_this.m_thread_id)
 				return new Instance("dummy", 0);
 
 			Instance inst;
